@@ -1,0 +1,940 @@
+internal partial class Module1 {
+    
+    internal static unsafe int SendMessage(HWND__* hWnd,uint Msg,uint wParam,int lParam) {
+        int g = 0;
+        g = SendMessageA(hWnd, Msg, wParam, lParam);
+        return g;
+    }
+    
+    internal static unsafe int MessageBox(HWND__* hWnd,
+    sbyte* lpText,
+    sbyte* lpCaption,
+    uint uType) {
+        int g;
+        g = MessageBoxA(hWnd, lpText, lpCaption, uType);
+        return g;
+    }
+    
+    internal static unsafe void wm_paint() {
+        int* prog = (int*)((byte*)mc + 16);
+        int* hdc = (int*)((byte*)mc + 12);
+        *prog = *(int*)__imp_TUW_hDC;
+        if (*hdc == 0) {
+            *hdc = *prog;
+        }
+        MainCanvas* canvas = mc;
+        jv(canvas, *(DJ_Graphics*)canvas);
+    }
+    
+    internal static unsafe uint fy(MainCanvas* gs,byte sw) {
+        uint t = 0;
+        t = (uint)(byte)(((sw >> 2) & 7) * 255 / 7) | (uint)(byte)((sw >>
+        5) * 255 / 7) << 8 | (uint)(byte)((sw & 3) * 255 / 3) << 16;
+        return t;
+    }
+    
+    internal static unsafe HBRUSH__* fz(MainCanvas* gs,byte sw) {
+        HBRUSH__* t = null;
+        t = CreateSolidBrush(gd(gs, sw));
+        return t;
+    }
+    
+    internal static unsafe int ga(MainCanvas* gs,int n) {
+        int t = 0;
+        if (n >= 0) {
+            t = n;
+        } else {
+            t = -n;
+        }
+        return t;
+    }
+    
+    internal static unsafe int gb(MainCanvas* gs,int i) {
+        int t = 0;
+        if (i == 0) {
+            t = 0;
+        } else {
+            t = 1;
+        }
+        return t;
+    }
+    
+    internal static unsafe uint gd(MainCanvas* gs,int bt) {
+        uint t = 0;
+        t = (uint)(byte)(((bt >> 2) & 7) * 255 / 7) | (uint)(byte)((bt >>
+        5) * 255 / 7) << 8 | (uint)(byte)((bt & 3) * 255 / 3) << 16;
+        return t;
+    }
+    
+    internal static unsafe int ge(MainCanvas* gs,int i) {
+        int t = 0;
+        if (i > 9999) {
+            t = 5;
+        } else if (i > 999) {
+            t = 4;
+        } else if (i > 99) {
+            t = 3;
+        } else if (i > 9) {
+            t = 2;
+        } else {
+            t = 1;
+        }
+        return t;
+    }
+    
+    internal static unsafe int gf(MainCanvas* gs,
+    int iFY1,
+    int iFX1,
+    int iTY1,
+    int iTX1,
+    int iFY2,
+    int iFX2,
+    int iTY2,
+    int iTX2) {
+        int t = 0;
+        if (iTY1 < iFY2) {
+            t = 0;
+        } else if (iTX1 < iFX2) {
+            t = 0;
+        } else if (iTY2 < iFY1) {
+            t = 0;
+        } else if (iTX2 < iFX1) {
+            t = 0;
+        } else {
+            t = 1;
+        }
+        return t;
+    }
+    
+    internal static unsafe sbyte* gg(MainCanvas* gs,
+    sbyte* sbp,
+    int iVal,
+    int iKeta,
+    sbyte sb) {
+        int iIdx = 0;
+        sbyte* t = null;
+        int sw = 0;
+        sw = 0;
+        if (iVal < 0) {
+            iVal = -iVal;
+            sw = 1;
+        }
+        if (iKeta == 0) {
+            iKeta = ge(gs, iVal) + sw;
+        }
+        sbp[iKeta] = 0;
+        sbp[iKeta - 1] = 48;
+        iIdx = iVal;
+        while (iKeta-- > 0) {
+            if (iIdx == 0) {
+                if (sw == 1) {
+                    sbp[iKeta] = 45;
+                    sw = 0;
+                } else if (iVal == 0) {
+                    iVal = -1;
+                } else {
+                    sbp[iKeta] = sb;
+                }
+            } else {
+                sbp[iKeta] = (sbyte)((iIdx % 10) + 48);
+            }
+            iIdx = iIdx / 10;
+        }
+        t = sbp;
+        return t;
+    }
+    
+    internal static unsafe sbyte* gh(MainCanvas* gs,
+    sbyte* sbpDest,
+    int iDest,
+    sbyte* sbpSrc,
+    int iSrc,
+    int count) {
+        sbyte* t = null;
+        while (count-- > 0) {
+            sbpDest[iDest] = sbpSrc[iSrc];
+            ++iDest;
+            ++iSrc;
+        }
+        t = sbpDest;
+        return t;
+    }
+    
+    internal static unsafe sbyte* gh(MainCanvas* gs,
+    sbyte* sbpDest,
+    int iDest,
+    TUJ_byte_a* sbpSrc,
+    int iSrc,
+    int count) {
+        sbyte* t = null;
+        t = gh(gs, sbpDest, iDest, *(sbyte**)sbpSrc, iSrc, count);
+        return t;
+    }
+    
+    internal static unsafe int gi(MainCanvas* gs,
+    int pDest,
+    int pSrc,
+    int count) {
+        int t = 0;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        while (count-- > 0) {
+            TUJ__a[pDest] = TUJ__a[pSrc];
+            ++pDest;
+            ++pSrc;
+        }
+        t = pDest;
+        return t;
+    }
+    
+    internal static unsafe sbyte* gj(MainCanvas* gs,
+    sbyte* sbpDest,
+    int iDest,
+    sbyte c,
+    int count) {
+        sbyte* t = null;
+        while (count-- > 0) {
+            sbpDest[iDest] = c;
+            ++iDest;
+        }
+        t = sbpDest;
+        return t;
+    }
+    
+    internal static unsafe int gj(MainCanvas* gs,int dest,int c,int count) {
+        int t = 0;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        while (count-- > 0) {
+            TUJ__a[dest + count] = c;
+        }
+        t = dest;
+        return t;
+    }
+    
+    internal static unsafe int* gj(MainCanvas* gs,
+    int* sdwpDest,
+    int iDest,
+    int c,
+    int count) {
+        int* t = null;
+        while (count-- > 0) {
+            sdwpDest[iDest] = c;
+            ++iDest;
+        }
+        t = sdwpDest;
+        return t;
+    }
+    
+    internal static unsafe void* gk(MainCanvas* gs,
+    sbyte* s,
+    uint dw,
+    int pos) {
+        void* h = null;
+        void* t = null;
+        uint sw = 0;
+        sw = 3;
+        if (dw == 1073741824) {
+            sw = 2;
+        }
+        h = CreateFileA(s, dw, 0, null, sw, 128, null);
+        if (pos != 0) {
+            SetFilePointer(h, pos, null, 0);
+        }
+        t = h;
+        return t;
+    }
+    
+    internal static unsafe int gl(MainCanvas* gs,sbyte* sp) {
+        int t = 0;
+        t = lstrlenA(sp);
+        return t;
+    }
+    
+    internal static unsafe int gl(MainCanvas* gs,
+    sbyte* sbp,
+    int iIdx) {
+        int t = 0;
+        t = lstrlenA(sbp + iIdx);
+        return t;
+    }
+    
+    internal static unsafe sbyte* gm(MainCanvas* gs,
+    sbyte* string1,
+    sbyte* string2) {
+        sbyte* t = null;
+        do {
+            *string1 = *string2;
+            ++string2;
+        } while (((long)(*string1++)) != 0);
+        t = string1;
+        return t;
+    }
+    
+    internal static unsafe sbyte* gn(MainCanvas* gs,
+    sbyte* string1,
+    sbyte* string2,
+    int count) {
+        sbyte* t = null;
+        do {
+            *string1 = *string2;
+            ++string2;
+            sbyte sw = 0;
+            sw = *string1++;
+            if (((long)sw) == 0) {
+                break;
+            }
+        } while (--count != 0);
+        t = string1;
+        return t;
+    }
+    
+    internal static unsafe sbyte* go(MainCanvas* gs,
+    sbyte* string1,
+    sbyte* string2,
+    int count) {
+        sbyte* t = null;
+        gn(gs, string1, string2, count);
+        string1[count] = 0;
+        t = string1;
+        return t;
+    }
+    
+    internal static unsafe int gp(MainCanvas* gs) {
+        int t = 0;
+        t = gp(gs, 256);
+        return t;
+    }
+    
+    internal static unsafe int gp(MainCanvas* gs,int n) {
+        int* gs_seed1 = (int*)((byte*)gs + 164784);
+        int* gs_seed2 = (int*)((byte*)gs + 164780);
+        if (*gs_seed1 < 1 || *gs_seed1 > 4095) {
+            *gs_seed1 = 1;
+            *gs_seed2 = *gs_seed2 + 1;
+        }
+        if (*gs_seed2 < 1 || *gs_seed2 > 1048575) {
+            *gs_seed2 = 1;
+        }
+        int t = 0;
+        int iIdx = 0;
+        iIdx = 1561650090;
+        iIdx -= *gs_seed2;
+        iIdx /= *gs_seed1;
+        *gs_seed1 = *gs_seed1 + 1;
+        t = iIdx % n;
+        return t;
+    }
+    
+    internal static unsafe void gq(MainCanvas* gs,
+    sbyte* sbp,
+    int iIdx,
+    int sdw) {
+        sbp[iIdx] = (sbyte)(sdw & 255);
+        sdw >>= 8;
+        sbp[iIdx + 1] = (sbyte)(sdw & 255);
+        sdw >>= 8;
+        sbp[iIdx + 2] = (sbyte)(sdw & 255);
+        sdw >>= 8;
+        sbp[iIdx + 3] = (sbyte)sdw;
+    }
+    
+    internal static unsafe int gr(MainCanvas* gs,int i) {
+        int sdw = 0;
+        int t = 0;
+        sdw = 0;
+        while (sdw * sdw <= i) {
+            ++sdw;
+        }
+        t = sdw - 1;
+        return t;
+    }
+    
+    internal static unsafe uint gs(MainCanvas* gs,long l) {
+        uint dw = 0;
+        uint t = 0;
+        dw = 0;
+        while ((long)((ulong)dw * dw) <= l) {
+            ++dw;
+        }
+        t = dw - 1;
+        return t;
+    }
+    
+    internal static unsafe void gt(MainCanvas* gs,
+    sbyte* sbp,
+    int iIdx,
+    int* ip,
+    int iSize) {
+        int i = 0;
+        i = 0;
+        for (; i < iSize; ++i) {
+            sbp[iIdx + i * 2] = (sbyte)((uint)ip[i] & 255);
+            sbp[iIdx + i * 2 + 1] = (sbyte)((uint)ip[i] >>
+            8);
+        }
+    }
+    
+    internal static unsafe void gt(MainCanvas* gs,
+    sbyte* sbp,
+    int* ip,
+    int iSize) {
+        gt(gs, sbp, 0, ip, iSize);
+    }
+    
+    internal static unsafe void gu(MainCanvas* gs,
+    int* ip,
+    sbyte* sbp,
+    int iIdx,
+    int iSize) {
+        int i = 0;
+        i = 0;
+        for (; i < iSize; ++i) {
+            ip[i] = gw(gs, sbp[iIdx + i * 2]) + sbp[iIdx + i * 2 + 1] * 256;
+        }
+    }
+    
+    internal static unsafe void gu(MainCanvas* gs,
+    int* ip,
+    sbyte* sbp,
+    int iSize) {
+        gu(gs, ip, sbp, 0, iSize);
+    }
+    
+    internal static unsafe int gv(MainCanvas* gs,
+    sbyte* sbp,
+    int iIdx) {
+        int iSt = 0;
+        int t = 0;
+        uint sw = 0;
+        sw = (uint)(gw(gs, sbp[iIdx]) + gw(gs, sbp[iIdx + 1]) * 256 + gw(gs, sbp[iIdx + 2]) * 65536 + gw(gs, sbp[iIdx + 3]) * 16777216);
+        iSt = (int)sw;
+        t = iSt;
+        return t;
+    }
+    
+    internal static unsafe int gw(MainCanvas* gs,sbyte sb) {
+        int t = 0;
+        if (((long)sb) < 0) {
+            t = sb + 256;
+        } else {
+            t = sb;
+        }
+        return t;
+    }
+    
+    internal static unsafe int gx(MainCanvas* gs,sbyte* @string,int idx) {
+        int iIdx = 0;
+        int iVal = 0;
+        int t = 0;
+        iVal = 0;
+        iIdx = idx;
+        int iMul = 1;
+        while (@string[iIdx] >= 48 && @string[iIdx] <= 57) {
+            ++iIdx;
+        }
+        while (--iIdx >= idx) {
+            iVal += (@string[iIdx] - 48) * iMul;
+            iMul *= 10;
+        }
+        t = iVal;
+        return t;
+    }
+    
+    internal static unsafe void gy(MainCanvas* gs,
+    int* ipIdx,
+    int iIdx,
+    sbyte* ipDat,
+    int iDat,
+    int iMsg) {
+        while (iMsg-- > 0) {
+            ipIdx[iIdx++] = iDat;
+            ++iDat;
+            while (ipDat[iDat++] != 0) {
+            }
+            if (ipDat[iDat] == 0 && iMsg > 0) {
+                ipIdx[iIdx] = iDat;
+                break;
+            }
+        }
+    }
+    
+    internal static unsafe int gz(MainCanvas* gs,
+    sbyte* strToken,
+    int iIndex,
+    sbyte cDelimit) {
+        sbyte sb = 0;
+        int t = 0;
+        while ((sb = strToken[iIndex++]) != 0) {
+            if (strToken[iIndex - 1] == cDelimit) {
+                strToken[iIndex - 1] = 0;
+                t = iIndex;
+                break;
+            }
+        }
+        return t;
+    }
+    
+    internal static unsafe int gz(MainCanvas* gs,
+    TUJ_byte_a* strToken,
+    int iIndex,
+    sbyte cDelimit) {
+        int t = 0;
+        t = gz(gs, *(sbyte**)strToken, iIndex, cDelimit);
+        return t;
+    }
+    
+    internal static unsafe int gz(MainCanvas* gs,
+    sbyte* strToken,
+    int iIndex,
+    sbyte* strDelimit) {
+        int j = 0;
+        sbyte sb = 0;
+        int iRes = 0;
+        int t = 0;
+        iRes = 0;
+        while ((sb = strToken[iIndex++]) != 0) {
+            for (j = 0; strDelimit[j] != 0; ++j) {
+                if (strToken[iIndex - 1] == strDelimit[j]) {
+                    strToken[iIndex - 1] = 0;
+                    return iIndex;
+                }
+            }
+            iRes = iIndex;
+        }
+        t = iRes;
+        return t;
+    }
+    
+    internal static unsafe int ha(MainCanvas* gs,byte sb) {
+        int t = 0;
+        t = (sb >> 5) * 255 / 7 * 65536 + ((sb >> 2) & 7) * 255 / 7 * 256 + (sb & 3) * 255 / 3;
+        return t;
+    }
+    
+    internal static unsafe int hd(MainCanvas* gs,int ptr) {
+        int iIdx = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        iIdx = 8;
+        while (iIdx < gv(gs,
+        gs_AV, 0)) {
+            if (gv(gs,
+            gs_AV, iIdx) == ptr) {
+                return gv(gs, gs_AV, iIdx + 4) - ptr + 1;
+            }
+            iIdx += 8;
+        }
+        return 0;
+    }
+    
+    internal static unsafe int he(MainCanvas* gs,int ptr) {
+        int iIdx = 0;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        iIdx = 2;
+        while (iIdx < TUJ__a[0]) {
+            if (TUJ__a[iIdx] == ptr) {
+                return TUJ__a[iIdx + 1] - TUJ__a[iIdx] + 1;
+            }
+            iIdx += 2;
+        }
+        return 0;
+    }
+    
+    internal static unsafe int hh(MainCanvas* gs,
+    int p,
+    int n,
+    int b) {
+        int i = 0;
+        int iVal = 0;
+        int j = 0;
+        int sw = 0;
+        int t = 0;
+        int k = 0;
+        int l = 0;
+        int iIdx = 0;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        iIdx = hg(gs, n);
+        gj(gs, iIdx, 0, n);
+        if (b == 0) {
+            sw = int.MaxValue;
+            i = 0;
+            while (i < n) {
+                iVal = int.MinValue;
+                j = 0;
+                for (; j < n; ++j) {
+                    if (sw > TUJ__a[p + j] && (iVal < TUJ__a[p + j])) {
+                        iVal = TUJ__a[p + j];
+                    }
+                }
+                sw = iVal;
+                k = 0;
+                l = 0;
+                for (; l < n; ++l) {
+                    if (iVal == TUJ__a[p + l]) {
+                        TUJ__a[iIdx + l] = i;
+                        ++k;
+                    }
+                }
+                i += k;
+            }
+        }
+        t = iIdx;
+        return t;
+    }
+    
+    internal static unsafe int hj(MainCanvas* gs,int p,int n) {
+        int sdw = 0;
+        int i = 0;
+        int j = 0;
+        int t = 0;
+        int k = 0;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        sdw = hg(gs, n);
+        j = 0;
+        for (i = 0; i < n; ++i) {
+            for (k = 0; k < n; ++k) {
+                if (TUJ__a[p + k] == i) {
+                    TUJ__a[sdw + j] = k;
+                    ++j;
+                }
+            }
+        }
+        t = sdw;
+        return t;
+    }
+    
+    internal static unsafe int hk(MainCanvas* gs,int clr) {
+        int t = 0;
+        t = (clr / 65536 * 256 + (clr & 0xff00) / 256 + (clr & 255) *
+        65536);
+        return t;
+    }
+    
+    internal static unsafe int hl(MainCanvas* gs,int g,int r,int b) {
+        int t = 0;
+        t = g + r * 256 + b * 65536;
+        return t;
+    }
+    
+    internal static unsafe void hm(MainCanvas* gs) {
+        qj((DJ_Graphics*)gs, hk(gs,
+        *(int*)((byte*)gs + 164800)));
+        qh((DJ_Graphics*)gs, 0, 0, getWidth(),
+        getHeight());
+    }
+    
+    internal static unsafe int hq(MainCanvas* gs,int r,int g,int b) {
+        int t = 0;
+        t = r * 256 + g * 65536 + b;
+        return t;
+    }
+    
+    internal static unsafe void hr(MainCanvas* gs,int sw) {
+        qx((TUJ_Font*)((byte*)gs + 131116), 273);
+        qx((TUJ_Font*)((byte*)gs + 131124), 274);
+        qx((TUJ_Font*)((byte*)gs + 131132), 275);
+        hy(gs, sw);
+    }
+    
+    internal static unsafe int ht(MainCanvas* gs) {
+        int rtc = 0;
+        int t = 0;
+        rtc = 0;
+        t = rtc;
+        return t;
+    }
+    
+    internal static unsafe void hu(MainCanvas* gs,sbyte* sbp) {
+        hx(gs, sbp, 0);
+    }
+    
+    internal static unsafe void hv(MainCanvas* gs) {
+        int* keyMask = (int*)((byte*)gs + 164884);
+        keyMask[4] = 1048576;
+        keyMask[6] = 1024;
+        keyMask[7] = 2097152;
+        keyMask[8] = 4194304;
+        if (*(int*)((byte*)gs + 164804) == 0) {
+            keyMask[0] = 131086;
+            keyMask[1] = 525216;
+            keyMask[2] = 65682;
+            keyMask[3] = 262728;
+            keyMask[5] = 2097153;
+        } else {
+            keyMask[0] = 131072;
+            keyMask[1] = 524288;
+            keyMask[2] = 65536;
+            keyMask[3] = 262144;
+            keyMask[5] = 2097152;
+        }
+        keyMask[9] = 1;
+        keyMask[10] = 2;
+        keyMask[11] = 4;
+        keyMask[12] = 8;
+        keyMask[13] = 16;
+        keyMask[14] = 32;
+        keyMask[15] = 64;
+        keyMask[16] = 128;
+        keyMask[17] = 256;
+        keyMask[18] = 512;
+    }
+    
+    internal static unsafe void hw(MainCanvas* gs) {
+        int iIdx = 0;
+        int sdw = 0;
+        int* JOYPAD = (int*)((byte*)gs + 131148);
+        sdw = hp(gs);
+        for (iIdx = 0; iIdx < 19; ++iIdx) {
+            if ((sdw &
+            JOYPAD[iIdx + 8434]) == 0) {
+                if (JOYPAD[iIdx + 8415] != -128) {
+                    --JOYPAD[iIdx + 8415];
+                }
+                if (JOYPAD[iIdx + 8415] > 0) {
+                    JOYPAD[iIdx + 8415] = 0;
+                }
+            } else {
+                if (JOYPAD[iIdx + 8415] != 127) {
+                    ++JOYPAD[iIdx + 8415];
+                }
+                if (JOYPAD[iIdx + 8415] <
+                1) {
+                    JOYPAD[iIdx + 8415] = 1;
+                }
+            }
+        }
+    }
+    
+    internal static unsafe void hz(MainCanvas* gs,sbyte* sbp,int iSize) {
+        hx(gs, sbp, iSize);
+    }
+    
+    internal static unsafe void ib(MainCanvas* gs) {
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        int* ___ts_handle = (int*)((byte*)gs + 131140);
+        *___ts_handle = hg(gs, 5);
+        gj(gs,
+        TUJ__a,
+        *___ts_handle, 0, 5);
+        TUJ__a[*___ts_handle + 2] = 255;
+        TUJ__a[*___ts_handle + 3] = 0;
+    }
+    
+    internal static unsafe int ic(MainCanvas* gs,
+    int* ip,
+    int iIdx) {
+        int iImage = 0;
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        iImage = hf(gs, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
+        gs_AV[iImage + 1] = (sbyte)ip[iIdx];
+        gs_AV[iImage + 2] = (sbyte)ip[iIdx + 1];
+        gs_AV[iImage + 3] = (sbyte)ip[iIdx + 2];
+        gs_AV[iImage + 4] = (sbyte)ip[iIdx + 3];
+        gs_AV[iImage + 5] = (sbyte)ip[iIdx + 4];
+        gs_AV[iImage + 6] = (sbyte)ip[iIdx + 5];
+        gs_AV[iImage + 7] = (sbyte)ip[iIdx + 6];
+        gs_AV[iImage + 8] = (sbyte)ip[iIdx + 7];
+        gs_AV[iImage + 11] = (sbyte)(ip[iIdx + 8] & 255);
+        gs_AV[iImage + 10] = (sbyte)((ip[iIdx + 8] >> 8) & 255);
+        gs_AV[iImage + 9] = (sbyte)(ip[iIdx + 8] >> 16);
+        gs_AV[iImage + 12] = -1;
+        gs_AV[iImage + 16] = 32;
+        id(gs,
+        iImage);
+        t = iImage;
+        return t;
+    }
+    
+    internal static unsafe int ic(MainCanvas* gs,
+    sbyte* ip,
+    int iIdx) {
+        int iImage = 0;
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        iImage = hf(gs, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
+        gs_AV[iImage + 1] = ip[iIdx];
+        gs_AV[iImage + 2] = ip[iIdx + 1];
+        gs_AV[iImage + 3] = ip[iIdx + 2];
+        gs_AV[iImage + 4] = ip[iIdx + 3];
+        gs_AV[iImage + 5] = ip[iIdx + 4];
+        gs_AV[iImage + 6] = ip[iIdx + 5];
+        gs_AV[iImage + 7] = ip[iIdx + 6];
+        gs_AV[iImage + 8] = ip[iIdx + 7];
+        gs_AV[iImage + 11] = ip[iIdx + 8];
+        gs_AV[iImage + 10] = ip[iIdx + 9];
+        gs_AV[iImage + 9] = ip[iIdx + 10];
+        gs_AV[iImage + 12] = ip[iIdx + 11];
+        gs_AV[iImage + 15] = ip[iIdx + 12];
+        gs_AV[iImage + 14] = ip[iIdx + 13];
+        gs_AV[iImage + 13] = ip[iIdx + 14];
+        gs_AV[iImage + 16] = 32;
+        id(gs,
+        iImage);
+        t = iImage;
+        return t;
+    }
+    
+    internal static unsafe void id(MainCanvas* gs,
+    int iNo) {
+        id(gs, iNo,
+        (sbyte)0);
+    }
+    
+    internal static unsafe void id(MainCanvas* gs,
+    int iNo,
+    sbyte sb) {
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        int* ___ts_handle = (int*)((byte*)gs + 131140);
+        int iW = gs_AV[iNo + 3] * gs_AV[iNo + 4];
+        gj(gs,
+        gs_AV,
+        iNo + 18, sb, iW);
+        gj(gs,
+        gs_AV,
+        iNo + 18 + iW, (sbyte)0, iW * 2);
+        TUJ__a[*___ts_handle + 4] = iNo;
+        TUJ__a[*___ts_handle] = 0;
+        TUJ__a[*___ts_handle + 1] = 0;
+    }
+    
+    internal static unsafe void ie(MainCanvas* gs,int p) {
+        hc(gs, p);
+    }
+    
+    internal static unsafe int ig(MainCanvas* gs,int iNo) {
+        int iRes = 0;
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        iRes = gs_AV[iNo + 6];
+        if (((long)iRes) < 0) {
+            iRes = ij(gs, iNo) / -iRes;
+        } else {
+            iRes = iRes * getHeight() / 120;
+        }
+        t = iRes;
+        return t;
+    }
+    
+    internal static unsafe int ih(MainCanvas* gs,
+    int iY,
+    int iX) {
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        int iImage = TUJ__a[*(int*)((byte*)gs + 131140) + 4];
+        int iWidth = gs_AV[iImage + 4];
+        int iPlane = gs_AV[iImage + 3] * iWidth;
+        int iPos = iImage + 18 + iY * iWidth + iX;
+        int iRes = gs_AV[iPos + iPlane];
+        return iRes;
+    }
+    
+    internal static unsafe int ii(MainCanvas* gs,
+    int iY,
+    int iX) {
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        int* TUJ__a = (int*)((byte*)gs + 98336);
+        int iImage = TUJ__a[*(int*)((byte*)gs + 131140) + 4];
+        int iWidth = gs_AV[iImage + 4];
+        int iPlane = gs_AV[iImage + 3] * iWidth;
+        int iPos = iImage + 18 + iY * iWidth + iX;
+        int iRes = gs_AV[iPos + iPlane * 2];
+        return iRes;
+    }
+    
+    internal static unsafe int ij(MainCanvas* gs,int p) {
+        int sw = 0;
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        sw = gs_AV[p + 5];
+        if (((long)sw) != 0) {
+            t = sw;
+        } else {
+            t = *(int*)((byte*)gs + 164788);
+        }
+        return t;
+    }
+    
+    internal static unsafe int ik(MainCanvas* gs,int pNo) {
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        t = im(gs, pNo) +
+        gs_AV[pNo + 8] * getWidth() / 240;
+        return t;
+    }
+    
+    internal static unsafe int il(MainCanvas* gs,int pNo) {
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        t = io(gs, pNo) +
+        gs_AV[pNo + 7] * getHeight() / 240;
+        return t;
+    }
+    
+    internal static unsafe int im(MainCanvas* gs,int iNo) {
+        int iRes = 0;
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        iRes = gs_AV[iNo + 2];
+        if (iRes >= 0) {
+            t = iRes * getWidth() / 120;
+        } else {
+            int iW = getWidth() - iq(gs, iNo);
+            if (iRes == -127) {
+                t = iW;
+            } else if (iRes == -128) {
+                t = iW / 2;
+            } else {
+                t = iW + iRes * getWidth() / 120;
+            }
+        }
+        return t;
+    }
+    
+    internal static unsafe int io(MainCanvas* gs,int iNo) {
+        int iHeight = 0;
+        int iA = 0;
+        int iRes = 0;
+        int iB = 0;
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        iA = ij(gs, iNo);
+        iB = ig(gs, iNo);
+        iRes = gs_AV[iNo + 1];
+        iHeight = getHeight() - ir(gs, iNo);
+        if (iRes == -128) {
+            t = iHeight / 2;
+        } else if (iRes == -127) {
+            t = iHeight;
+        } else {
+            if (iRes < 0) {
+                iRes = (iA + iB) * -(iRes);
+            } else {
+                iRes = iRes * getHeight() / 120;
+            }
+            t = iRes;
+        }
+        return t;
+    }
+    
+    internal static unsafe int iq(MainCanvas* gs,int iNo) {
+        int iRes = 0;
+        int t = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        iRes = gs_AV[iNo + 4] * ij(gs, iNo) / 2 + gs_AV[iNo +
+        8] * getWidth() / 120;
+        t = iRes;
+        return t;
+    }
+    
+    internal static unsafe int ir(MainCanvas* gs,int iNo) {
+        int iRes = 0;
+        int t = 0;
+        int sw = 0;
+        sbyte* gs_AV = (sbyte*)gs + 32;
+        sw = ig(gs, iNo);
+        iRes = gs_AV[iNo + 3] * ij(gs, iNo) + gs_AV[iNo + 7] * getHeight() / 120
+        + sw * (gs_AV[iNo + 3] - 1);
+        t = iRes;
+        return t;
+    }
+}
