@@ -31,7 +31,7 @@ unsafe partial class Module1
         int limit;
         if (func == 0)
         {
-            canvas->ah = index; clan = index; my(canvas, 0); index = ny(canvas, clan); multiplier = 2 - canvas->T; if (multiplier <= 0) { multiplier = multiplier + 4; }
+            canvas->ah = index; clan = index; my(canvas, 0); index = ls(canvas, clan); multiplier = 2 - canvas->T; if (multiplier <= 0) { multiplier = multiplier + 4; }
             hostileCount = lr(canvas, clan); for (idx = 0; idx < 48; idx++) { if (canvas->aj[clan * 48 + 2380 + idx] == 5) { if (hostileCount > gp(canvas, 2) + 1) { canvas->aj[clan * 48 + 2380 + idx] = 7; } else { canvas->aj[clan * 48 + 2380 + idx] = 4; } } }
             for (province = 0; province < 66; province++)
             {
@@ -83,7 +83,7 @@ unsafe partial class Module1
                 if (canvas->aj[clan + 28] > 100 && mb(canvas, index) > 2) { canvas->aj[index + 5212] = 5; } } }
         if (func == 1)
         {
-            owner = canvas->aj[index * 7 + 4688]; part = ka(canvas, 1, 0, owner); if (ny(canvas, owner) == index) { part = gr(canvas, part); }
+            owner = canvas->aj[index * 7 + 4688]; part = ka(canvas, 1, 0, owner); if (ls(canvas, owner) == index) { part = gr(canvas, part); }
             part = part + 3; if (canvas->T >= 2) { part = part + 2; }
             budget = canvas->aj[owner + 28] * 4 / part; rival = ka(canvas, 8, 1, index); secondRival = ka(canvas, 8, 2, index); if (rival == index)
             {
@@ -94,7 +94,7 @@ unsafe partial class Module1
             }
             else { if (canvas->aj[index * 7 + 4689] == 4) { canvas->aj[index + 5212] = 4; } else { ratio = ka(canvas, 4, rival, 0) * 16 / (ka(canvas, 4, index, 0) * (canvas->aj[index * 7 + 4685] + 32) / 32 + 1);
                     if (canvas->aj[index * 7 + 4689] == 0 || canvas->aj[index * 7 + 4689] == 2 || canvas->aj[index * 7 + 4689] == 3) { if (ratio > 16) {
-                            if ((canvas->aj[index * 7 + 4689] == 3 || ny(canvas, owner) == index && ratio > canvas->aj[index * 7 + 4685] / 10 + 18 && (ratio > 22 || canvas->aj[index * 7 + 4685] != 0)) && nt(canvas, index, 0, 999) == 1) { return; }
+                            if ((canvas->aj[index * 7 + 4689] == 3 || ls(canvas, owner) == index && ratio > canvas->aj[index * 7 + 4685] / 10 + 18 && (ratio > 22 || canvas->aj[index * 7 + 4685] != 0)) && nt(canvas, index, 0, 999) == 1) { return; }
                             if (canvas->aj[index * 7 + 4685] == 0) { canvas->aj[index + 5212] = 6; return; }
                             if (canvas->aj[index * 7 + 4689] == 3) { if (nu(canvas, index, ln(canvas, index), canvas->aj[owner + 8285] - 50) == 1 && ln(canvas, index) < budget) { canvas->aj[index + 5344] = 1; return; } canvas->aj[index + 5212] = 4; return; }
                             if (canvas->aj[index * 7 + 4685] < 80 && ka(canvas, 3, 6, index) < budget && canvas->aj[index * 7 + 4685] * 100 < ln(canvas, index) * mk(canvas, index)) { canvas->aj[index + 5212] = 6; return; }
@@ -104,7 +104,7 @@ unsafe partial class Module1
                             limit = Math.Min(budget * 6 / ln(canvas, index), ka(canvas, 2, 3, index)); maxAmount = limit; if (maxAmount > 10) { canvas->aj[index + 5212] = 3; canvas->aj[index + 5410] = maxAmount; return; }
                             canvas->aj[index + 5212] = 4; return; } }
                     force = ka(canvas, 4, index, 0) * (canvas->aj[index * 7 + 4685] + 32) / 32; force = ln(canvas, index) * (force - ka(canvas, 4, rival, 0)) / (force + 1); if (ln(canvas, index) < force * 2) { force = ln(canvas, index) / 2; }
-                    force = ln(canvas, index); if (ny(canvas, owner) == index) { canvas->aj[index + 5344] = 1; } if (ka(canvas, 8, 0, index) > 1 && canvas->aj[index * 7 + 4689] != 3) { force = force * 3 / 5; canvas->aj[index + 5344] = 0; }
+                    force = ln(canvas, index); if (ls(canvas, owner) == index) { canvas->aj[index + 5344] = 1; } if (ka(canvas, 8, 0, index) > 1 && canvas->aj[index * 7 + 4689] != 3) { force = force * 3 / 5; canvas->aj[index + 5344] = 0; }
                     candidate = -1; for (part = 0; part < 6; part++) { neighbor = canvas->aj[index * 6 + 5585 + part]; if (neighbor == -1) { continue; }
                         if (lz(canvas, neighbor) == 0) { continue; }
                         neighborClan = canvas->aj[neighbor * 7 + 4688]; if (canvas->aj[owner * 48 + 2380 + neighborClan] >= 8 || canvas->aj[owner * 48 + 76 + neighborClan] >= 128) { continue; }

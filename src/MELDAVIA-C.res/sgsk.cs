@@ -328,7 +328,7 @@ internal partial class Module1
 	}
 	internal static unsafe void kj(MainCanvas* a, int iPos, TUJ_byte_a* sbp, int iIdx)
 	{
-		kj(a, iPos, (sbyte*)sbp, iIdx);
+		kj(a, iPos, *(sbyte**)sbp, iIdx);
 	}
 	internal static unsafe void kk(MainCanvas* a, int iIdx, int iIn)
 	{
@@ -346,7 +346,7 @@ internal partial class Module1
 	}
 	internal static unsafe void kl(MainCanvas* a, int iPos, TUJ_byte_a* sbp, int iIdx)
 	{
-		kl(a, iPos, (sbyte*)sbp, iIdx);
+		kl(a, iPos, *(sbyte**)sbp, iIdx);
 	}
 	internal static unsafe void km(MainCanvas* a)
 	{
@@ -361,7 +361,7 @@ internal partial class Module1
 		int g = 0;
 		int h = c->TUJ_mbr[a*7+4688];
 		int i = c->TUJ_mbr[b*7+4688];
-		if (ny(c, h) == a)
+		if (ls(c, h) == a)
 		{
 			nc(c, c->TUJ_bugun_zik[h+2944], 136, -1);
 			for (g = 0; g < 66; g = g + 1)
@@ -391,7 +391,7 @@ internal partial class Module1
 			km(a);
 			if (mu(a) == 1)
 			{
-				jy(a, 8);
+				ld(a, 8);
 			}
 		}
 	}

@@ -465,7 +465,7 @@ internal partial class Module1
         for (int slot = 0; slot < 256; slot += 1)
         {
             int wnd = WindowTable(a)[slot];
-            if (Memory(a)[wnd + WndDirty] == 1)
+            if (wnd != 0 && Memory(a)[wnd + WndDirty] == 1)
             {
                 Memory(a)[wnd + WndDirty] = 0;
                 iv(a, wnd);
