@@ -96,17 +96,16 @@ internal partial class Module1
 
     internal static unsafe void qh(DJ_Graphics* g, int x, int y, int w, int h)
     {
-        int* r = stackalloc int[4];
-        r[0] = x;
-        r[1] = y;
-        r[2] = x + w;
-        r[3] = y + h;
-        HBRUSH__* b = CreateSolidBrush((uint)g->colour);
-        FillRect(g->prog, r, b);
-        DeleteObject(b);
+        qi(g, x, y, w, h, 0);
     }
 
     internal static unsafe void qe(DJ_Graphics* g, int x, int y, int w, int h)
+    {
+        qi(g, x, y, w, h, 1);
+    }
+
+    // Fill (frame 0) or frame a rectangle in the colour
+    internal static unsafe void qi(DJ_Graphics* g, int x, int y, int w, int h, int frame)
     {
         int* r = stackalloc int[4];
         r[0] = x;
@@ -114,7 +113,10 @@ internal partial class Module1
         r[2] = x + w;
         r[3] = y + h;
         HBRUSH__* b = CreateSolidBrush((uint)g->colour);
-        FrameRect(g->prog, r, b);
+        if (frame == 0)
+            FillRect(g->prog, r, b);
+        else
+            FrameRect(g->prog, r, b);
         DeleteObject(b);
     }
 
