@@ -136,9 +136,10 @@ internal partial class Module1
         for (int g = 0; g < 6 && c->aj[p * 6 + 5585 + g] != -1; g++)
         {
             int q = c->aj[p * 6 + 5585 + g];
-            if (c->aj[q * 7 + 4688] == c->aj[p * 7 + 4688] && ka(c, 8, 0, q) > most)
+            int foreign = ka(c, 8, 0, q);
+            if (c->aj[q * 7 + 4688] == c->aj[p * 7 + 4688] && foreign > most)
             {
-                most = ka(c, 8, 0, q);
+                most = foreign;
                 best = q;
             }
         }
@@ -175,9 +176,10 @@ internal partial class Module1
         {
             int q = c->aj[p * 6 + 5585 + g];
             int x = c->aj[q * 7 + 4688];
-            if (x == w || c->aj[w * 48 + 2380 + x] >= 8 || c->aj[w * 48 + 76 + x] >= level || ka(c, 4, q, 0) >= weak)
+            int strength = ka(c, 4, q, 0);
+            if (x == w || c->aj[w * 48 + 2380 + x] >= 8 || c->aj[w * 48 + 76 + x] >= level || strength >= weak)
                 continue;
-            weak = ka(c, 4, q, 0);
+            weak = strength;
             best = q;
         }
         if (nq(c, p, 1, best, amount) == 0)
