@@ -20,7 +20,7 @@ internal unsafe struct MainCanvas
     [FieldOffset(153356)] internal int TUJ_wbSELECT;
     // Window handles: msn[38350..38365]
     [FieldOffset(153408)] internal int TUJ_hBITS_ZOKUSEI;
-    [FieldOffset(153412)] internal int TUJ_hFI_KOUBUN;
+    [FieldOffset(153436)] internal int TUJ_hFI_KOUBUN;
     [FieldOffset(153420)] internal int TUJ_hMAX_TEIZEI;
     [FieldOffset(153424)] internal int TUJ_hTYPE_SEL;
     [FieldOffset(153428)] internal int TUJ_hAI_TURIKANE;

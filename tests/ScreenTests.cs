@@ -19,12 +19,17 @@ public unsafe class ScreenTests
         Assert.Equal("Meldavia", Kit.Row(c, w, 1));
         Assert.Equal("Farm 220", Kit.Row(c, w, 2));
         Assert.Equal("Army 105", Kit.Row(c, w, 4));
-        Assert.Equal("Lead   8", Kit.Row(c, c->msn[38353], 0));
+        // The money window shows the clicked province's clan's gold
+        Assert.Equal("Gold   200", Kit.Row(c, c->msn[38359], 0));
         Assert.Equal(1, c->ss[32 + c->msn[38364]]);
         // Another province, of another clan: its own values
         Assert.Equal(3, Nf(c, 12, 44));
         Assert.Equal("Sarnak clan", Kit.Row(c, w, 0));
         Assert.Equal("Town  60", Kit.Row(c, w, 3));
+        Assert.Equal("Gold   300", Kit.Row(c, c->msn[38359], 0));
+        // Ending the turn shows the player's gold again
+        Module1.ne(c);
+        Assert.Equal("Gold   200", Kit.Row(c, c->msn[38359], 0));
     }
 
     [Fact]
