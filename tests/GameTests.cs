@@ -165,6 +165,17 @@ public unsafe class GameTests
         c->aj[4684] = 100;
         c->aj[4690] = 0;
         Assert.Equal(0, Module1.mb(c, 0));
+        // Karesh's growth follows its own commanders (Kael), not Sarn's (Sarnak), which bears its clan's number 3
+        int* seeds = (int*)((byte*)c + 164780);
+        int seed1 = seeds[0], seed2 = seeds[1];
+        c->aj[6 * 7 + 4690] = 60;
+        int growth = Module1.mb(c, 6);
+        Module1.nc(c, 4, 96, 15);
+        seeds[0] = seed1; seeds[1] = seed2;
+        Assert.Equal(growth, Module1.mb(c, 6));
+        Module1.nc(c, 8, 96, 15);
+        seeds[0] = seed1; seeds[1] = seed2;
+        Assert.True(Module1.mb(c, 6) > growth);
     }
 
     [Fact]
