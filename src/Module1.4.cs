@@ -18,7 +18,7 @@ internal partial class Module1
 
     // Heap tables: t[0] = end of the table (bytes for unit 4, ints for unit 1), entries (start, end) from t[2],
     // room for 256 entries; blocks from t[514] up to limit
-    internal static unsafe int hi(int* t, int unit, int limit, int size)
+    internal static unsafe int AllocBlock(int* t, int unit, int limit, int size)
     {
         int end = t[0] / unit;
         int start = 514 * unit;
@@ -45,7 +45,7 @@ internal partial class Module1
         return start;
     }
 
-    internal static unsafe void ho(int* t, int unit, int p)
+    internal static unsafe void FreeBlock(int* t, int unit, int p)
     {
         int end = t[0] / unit;
         for (int i = 2; i < end; i += 2)
@@ -61,51 +61,51 @@ internal partial class Module1
     }
 
     // Take and give back a block of the byte heap
-    internal static unsafe int hf(MainCanvas* gs, int size)
+    internal static unsafe int AllocBytes(MainCanvas* canvas, int size)
     {
-        int p = hi((int*)Memory(gs), 4, 98304, size);
+        int p = AllocBlock((int*)Memory(canvas), 4, 98304, size);
         if (p != 0)
-            gj(gs, Memory(gs), p, (sbyte)0, hd(gs, p));
+            Fill(canvas, Memory(canvas), p, (sbyte)0, ByteBlockSize(canvas, p));
         return p;
     }
 
-    internal static unsafe void hb(MainCanvas* gs, int p)
+    internal static unsafe void FreeBytes(MainCanvas* canvas, int p)
     {
-        ho((int*)Memory(gs), 4, p);
+        FreeBlock((int*)Memory(canvas), 4, p);
     }
 
     // Take and give back a block of the int heap
-    internal static unsafe int hg(MainCanvas* gs, int n)
+    internal static unsafe int AllocInts(MainCanvas* canvas, int n)
     {
-        int p = hi(WorkArea(gs), 1, 8195, n);
+        int p = AllocBlock(WorkArea(canvas), 1, 8195, n);
         if (p != 0)
-            gj(gs, p, 0, he(gs, p));
+            Fill(canvas, p, 0, IntBlockSize(canvas, p));
         return p;
     }
 
-    internal static unsafe void hc(MainCanvas* gs, int p)
+    internal static unsafe void FreeInts(MainCanvas* canvas, int p)
     {
-        ho(WorkArea(gs), 1, p);
+        FreeBlock(WorkArea(canvas), 1, p);
     }
 
     // Drawing on the DC that the host paints with
-    internal static unsafe void qj(DJ_Graphics* g, int colour)
+    internal static unsafe void setColor(DJ_Graphics* g, int colour)
     {
         g->colour = colour;
     }
 
-    internal static unsafe void qh(DJ_Graphics* g, int x, int y, int w, int h)
+    internal static unsafe void fillRect(DJ_Graphics* g, int x, int y, int w, int h)
     {
-        qi(g, x, y, w, h, 0);
+        paintRect(g, x, y, w, h, 0);
     }
 
-    internal static unsafe void qe(DJ_Graphics* g, int x, int y, int w, int h)
+    internal static unsafe void drawRect(DJ_Graphics* g, int x, int y, int w, int h)
     {
-        qi(g, x, y, w, h, 1);
+        paintRect(g, x, y, w, h, 1);
     }
 
     // Fill (frame 0) or frame a rectangle in the colour
-    internal static unsafe void qi(DJ_Graphics* g, int x, int y, int w, int h, int frame)
+    internal static unsafe void paintRect(DJ_Graphics* g, int x, int y, int w, int h, int frame)
     {
         int* r = stackalloc int[4];
         r[0] = x;
@@ -121,26 +121,26 @@ internal partial class Module1
     }
 
     // Font ids 273, 274, 275: lines of 10, 12 and 14 pixels, characters half as wide
-    internal static unsafe void qx(TUJ_Font* f, int id)
+    internal static unsafe void getFont(TUJ_Font* f, int id)
     {
         f->height = (id - 268) * 2;
         f->handle = CreateFontA(f->height, f->height / 2, 0, 0, 400, 0, 0, 0, 0, 0, 0, 0, 1, null);
     }
 
-    internal static unsafe void hy(MainCanvas* gs, int n)
+    internal static unsafe void UseFont(MainCanvas* canvas, int n)
     {
-        TUJ_Font* f = (TUJ_Font*)((byte*)gs + 131116) + n;
-        ((DJ_Graphics*)gs)->font = f->handle;
-        gs->aj[8410] = f->height;
+        TUJ_Font* f = (TUJ_Font*)((byte*)canvas + 131116) + n;
+        ((DJ_Graphics*)canvas)->font = f->handle;
+        canvas->aj[8410] = f->height;
     }
 
     // Draw len bytes at (x, y) in the colours of 164796 and 164800
-    internal static unsafe void hs(MainCanvas* a, int y, int x, sbyte* str, int idx, int len)
+    internal static unsafe void DrawText(MainCanvas* canvas, int y, int x, sbyte* str, int idx, int len)
     {
-        int hdc = ((DJ_Graphics*)a)->prog;
-        SelectObject(hdc, ((DJ_Graphics*)a)->font);
-        SetTextColor(hdc, (uint)hk(a, *IntField(a, DrawForeColorOffset)));
-        SetBkColor(hdc, (uint)hk(a, *IntField(a, DrawBackColorOffset)));
+        int hdc = ((DJ_Graphics*)canvas)->prog;
+        SelectObject(hdc, ((DJ_Graphics*)canvas)->font);
+        SetTextColor(hdc, (uint)RgbToColourRef(canvas, *IntField(canvas, DrawForeColorOffset)));
+        SetBkColor(hdc, (uint)RgbToColourRef(canvas, *IntField(canvas, DrawBackColorOffset)));
         TextOutA(hdc, x, y, str + idx, len);
     }
 
@@ -155,26 +155,26 @@ internal partial class Module1
     }
 
     // Paint: clear, the map cells in their clans' colours, then the visible windows
-    internal static unsafe void jv(MainCanvas* canvas, DJ_Graphics g)
+    internal static unsafe void paint(MainCanvas* canvas, DJ_Graphics g)
     {
-        hm(canvas);
-        int s = lb(canvas);
+        ClearScreen(canvas);
+        int s = CellSize(canvas);
         for (int y = 0; y < getHeight() / s; y++)
         {
             for (int x = 0; x < getWidth() / s; x++)
             {
-                int p = lq(canvas, y, x);
+                int p = ProvinceAt(canvas, y, x);
                 if (p < 0)
                     continue;
-                qj(&g, hk(canvas, ha(canvas, (byte)lo(canvas, p))));
-                qh(&g, x * s, y * s, s, s);
+                setColor(&g, RgbToColourRef(canvas, ByteColourRgb(canvas, (byte)ProvinceColour(canvas, p))));
+                fillRect(&g, x * s, y * s, s, s);
             }
         }
-        jm(canvas);
+        RedrawWindows(canvas);
     }
 
     // The keypad bits held now or pressed since the last call
-    internal static unsafe int hp(MainCanvas* gs)
+    internal static unsafe int getKeypadState(MainCanvas* canvas)
     {
         int t = keysHeld | keysSeen;
         keysSeen = 0;
@@ -182,9 +182,9 @@ internal partial class Module1
     }
 
     // Text: position and colours (-1 keeps one)
-    internal static unsafe void oa(MainCanvas* a, int y, int x, int fc, int bc)
+    internal static unsafe void SetTextPosition(MainCanvas* canvas, int y, int x, int fc, int bc)
     {
-        int* state = TextState(a);
+        int* state = TextState(canvas);
         if (y != -1)
             state[TextRow] = y;
         if (x != -1)
@@ -196,44 +196,44 @@ internal partial class Module1
     }
 
     // A number in iKeta columns (0 or less: as many as it needs)
-    internal static unsafe void ja(MainCanvas* a, int iVal, int iKeta)
+    internal static unsafe void WriteNumber(MainCanvas* canvas, int iVal, int iKeta)
     {
         sbyte* sbp = stackalloc sbyte[16];
-        gg(a, sbp, iVal, iKeta < 0 ? 0 : iKeta, (sbyte)32);
-        iz(a, sbp, 0, 0);
+        NumberText(canvas, sbp, iVal, iKeta < 0 ? 0 : iKeta, (sbyte)32);
+        WriteString(canvas, sbp, 0, 0);
     }
 
     // n strings from (y, x), stepping w rows and v columns; returns the index after the last
-    internal static unsafe int ji(MainCanvas* a, sbyte* sbp, int pStr, int n, int w, int v, int y, int x)
+    internal static unsafe int WriteStrings(MainCanvas* canvas, sbyte* sbp, int pStr, int n, int w, int v, int y, int x)
     {
         for (int i = 0; i < n; i += 1)
         {
-            TextState(a)[TextRow] = y + w * i;
-            TextState(a)[TextColumn] = x + v * i;
-            pStr += iz(a, sbp, pStr) + 1;
+            TextState(canvas)[TextRow] = y + w * i;
+            TextState(canvas)[TextColumn] = x + v * i;
+            pStr += WriteString(canvas, sbp, pStr) + 1;
         }
         return pStr;
     }
 
     // Message n of the message table
-    internal static unsafe void ni(MainCanvas* a, int n)
+    internal static unsafe void WriteMessage(MainCanvas* canvas, int n)
     {
-        iz(a, Memory(a), WorkArea(a)[a->TUJ_msgidx + n]);
+        WriteString(canvas, Memory(canvas), WorkArea(canvas)[canvas->TUJ_msgidx + n]);
     }
 
-    internal static unsafe void ni(MainCanvas* a, int n, int len)
+    internal static unsafe void WriteMessage(MainCanvas* canvas, int n, int len)
     {
-        iz(a, Memory(a), WorkArea(a)[a->TUJ_msgidx + n], len);
+        WriteString(canvas, Memory(canvas), WorkArea(canvas)[canvas->TUJ_msgidx + n], len);
     }
 
-    internal static unsafe void ni(MainCanvas* a, int n, int y, int x, int fc)
+    internal static unsafe void WriteMessage(MainCanvas* canvas, int n, int y, int x, int fc)
     {
-        oa(a, y, x, fc, -1);
-        ni(a, n);
+        SetTextPosition(canvas, y, x, fc, -1);
+        WriteMessage(canvas, n);
     }
 
     // A text file of the resource folder into a byte heap block, lines ended by NUL, then one more NUL
-    internal static unsafe int hn(MainCanvas* a, string name)
+    internal static unsafe int LoadResource(MainCanvas* canvas, string name)
     {
         byte[] text;
         using (Stream s = Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
@@ -241,25 +241,25 @@ internal partial class Module1
             text = new byte[s.Length];
             s.Read(text, 0, text.Length);
         }
-        int p = hf(a, text.Length + 2);
+        int p = AllocBytes(canvas, text.Length + 2);
         int n = 0;
         for (int i = 0; i < text.Length; i++)
         {
             if (text[i] == 13)
                 continue;
-            Memory(a)[p + n] = (sbyte)(text[i] == 10 ? 0 : text[i]);
+            Memory(canvas)[p + n] = (sbyte)(text[i] == 10 ? 0 : text[i]);
             n++;
         }
         return p;
     }
 
     // Scratchpad: size 0 reads the file into p, else writes size bytes of p
-    internal static unsafe void hx(MainCanvas* gs, sbyte* p, int size)
+    internal static unsafe void Scratchpad(MainCanvas* canvas, sbyte* p, int size)
     {
         uint n = 0;
         fixed (byte* s = Encoding.ASCII.GetBytes("MELDAVIA-C.sp\0"))
         {
-            void* h = gk(gs, (sbyte*)s, size == 0 ? 0x80000000 : 0x40000000, 0);
+            void* h = OpenFile(canvas, (sbyte*)s, size == 0 ? 0x80000000 : 0x40000000, 0);
             if ((long)h == -1)
                 return;
             if (size == 0)

@@ -24,95 +24,95 @@ internal partial class Module1
         38365, -128, -128, 1, 10 };
 
     // Create the canvas: heaps, windows, messages, scenario and saved data
-    internal static unsafe MainCanvas* nh(int width, int height)
+    internal static unsafe MainCanvas* NewCanvas(int width, int height)
     {
-        MainCanvas* c = (MainCanvas*)Marshal.AllocHGlobal(sizeof(MainCanvas));
-        gj(c, (sbyte*)c, 0, (sbyte)0, sizeof(MainCanvas));
-        mc = c;
-        ((DJ_Graphics*)c)->width = width;
-        ((DJ_Graphics*)c)->height = height;
-        *(int*)Memory(c) = 8;
-        WorkArea(c)[0] = 2;
-        jb(c);
-        hv(c);
-        hr(c, 0);
-        int p = hn(c, "messages.txt");
-        c->TUJ_msgidx = hg(c, 130);
-        gy(c, WorkArea(c), c->TUJ_msgidx, Memory(c), p, 130);
-        nd(c, 0);
+        MainCanvas* canvas = (MainCanvas*)Marshal.AllocHGlobal(sizeof(MainCanvas));
+        Fill(canvas, (sbyte*)canvas, 0, (sbyte)0, sizeof(MainCanvas));
+        mc = canvas;
+        ((DJ_Graphics*)canvas)->width = width;
+        ((DJ_Graphics*)canvas)->height = height;
+        *(int*)Memory(canvas) = 8;
+        WorkArea(canvas)[0] = 2;
+        MakeWindowTable(canvas);
+        SetKeyMasks(canvas);
+        MakeFonts(canvas, 0);
+        int p = LoadResource(canvas, "messages.txt");
+        canvas->TUJ_msgidx = AllocInts(canvas, 130);
+        IndexMessages(canvas, WorkArea(canvas), canvas->TUJ_msgidx, Memory(canvas), p, 130);
+        ReadScenario(canvas, 0);
         for (int i = 0; i < Windows.Length; i += 5)
-            c->msn[Windows[i]] = lf(c, Windows[i + 1], Windows[i + 2], Windows[i + 3], Windows[i + 4], 1);
-        mg(c);
-        Memory(c)[c->TUJ_wColWhite + WndVisible] = 1;
-        ko(c);
-        nv(c);
-        return c;
+            canvas->msn[Windows[i]] = OpenTextWindow(canvas, Windows[i + 1], Windows[i + 2], Windows[i + 3], Windows[i + 4], 1);
+        OpenUnitWindows(canvas);
+        Memory(canvas)[canvas->TUJ_wColWhite + WndVisible] = 1;
+        LoadData(canvas);
+        ShowPlayerView(canvas);
+        return canvas;
     }
 
     // The player's view: frontier levels, money and date
-    internal static unsafe void nv(MainCanvas* c)
+    internal static unsafe void ShowPlayerView(MainCanvas* canvas)
     {
-        my(c, 0);
-        ms(c, c->msn[38359], c->TUJ_winsel, 0);
-        ms(c, c->msn[38364]);
+        FrontierLevels(canvas, 0);
+        ShowWindow(canvas, canvas->msn[38359], canvas->TUJ_winsel, 0);
+        ShowWindow(canvas, canvas->msn[38364]);
     }
 
     // End of the player's turn: relations, then each computer clan's orders
-    internal static unsafe void ne(MainCanvas* c)
+    internal static unsafe void EndTurn(MainCanvas* canvas)
     {
-        kp(c);
+        GrowRelations(canvas);
         for (int clan = 0; clan < 48; clan++)
         {
-            if (clan == c->TUJ_winsel || ka(c, 1, 0, clan) == 0)
+            if (clan == canvas->TUJ_winsel || ProvinceInfo(canvas, 1, 0, clan) == 0)
                 continue;
-            jz(c, 0, clan);
+            ComputerOrders(canvas, 0, clan);
             for (int p = 0; p < 66; p++)
             {
-                if (c->aj[p * 7 + 4688] == clan && p != ls(c, clan))
-                    jz(c, 1, p);
+                if (canvas->aj[p * 7 + 4688] == clan && p != Capital(canvas, clan))
+                    ComputerOrders(canvas, 1, p);
             }
         }
-        c->ah = c->TUJ_winsel;
-        nv(c);
-        c->TUJ_NewData = 1;
+        canvas->ah = canvas->TUJ_winsel;
+        ShowPlayerView(canvas);
+        canvas->TUJ_NewData = 1;
     }
 
     // Select the province under the pointer, unless a window is there; its number, or -1
-    internal static unsafe int nf(MainCanvas* c, int y, int x)
+    internal static unsafe int SelectProvinceAt(MainCanvas* canvas, int y, int x)
     {
         for (int slot = 0; slot < 256; slot++)
         {
-            int w = WindowTable(c)[slot];
-            if (w != 0 && Memory(c)[w + WndVisible] == 1 && iu(c, w, y, x, y, x) == 1)
+            int w = WindowTable(canvas)[slot];
+            if (w != 0 && Memory(canvas)[w + WndVisible] == 1 && WindowOverlaps(canvas, w, y, x, y, x) == 1)
                 return -1;
         }
-        int p = lq(c, y / lb(c), x / lb(c));
+        int p = ProvinceAt(canvas, y / CellSize(canvas), x / CellSize(canvas));
         if (p < 0)
             return -1;
-        ka(c, 5, p, 0);
-        c->msn[114822] = -1;
-        ms(c, c->msn[38360], p, 8);
+        ProvinceInfo(canvas, 5, p, 0);
+        canvas->msn[114822] = -1;
+        ShowWindow(canvas, canvas->msn[38360], p, 8);
         return p;
     }
 
     // One frame: keys, soft key 1 ends the turn, events; 1 when the screen must be painted again
-    internal static unsafe int nw(MainCanvas* c)
+    internal static unsafe int Frame(MainCanvas* canvas)
     {
-        hw(c);
-        if (c->aj[8415 + 7] == 1)
-            ne(c);
-        jw(c);
-        if (c->TUJ_wbSELECT == 0 && c->aj[5] == 0 && c->TUJ_NewData == 0 && *IntField(c, InputChangedOffset) == 0)
+        ReadKeys(canvas);
+        if (canvas->aj[8415 + 7] == 1)
+            EndTurn(canvas);
+        CheckEvents(canvas);
+        if (canvas->TUJ_wbSELECT == 0 && canvas->aj[5] == 0 && canvas->TUJ_NewData == 0 && *IntField(canvas, InputChangedOffset) == 0)
             return 0;
-        *IntField(c, InputChangedOffset) = 0;
-        c->TUJ_wbSELECT = 0;
-        c->aj[5] = 0;
-        c->TUJ_NewData = 0;
+        *IntField(canvas, InputChangedOffset) = 0;
+        canvas->TUJ_wbSELECT = 0;
+        canvas->aj[5] = 0;
+        canvas->TUJ_NewData = 0;
         return 1;
     }
 
     // The keypad bit of a key
-    internal static int nx(Keys k)
+    internal static int KeypadBit(Keys k)
     {
         if (k >= Keys.D0 && k <= Keys.D9)
             return 1 << (k - Keys.D0);
@@ -141,31 +141,31 @@ internal partial class Module1
         PictureBox box = new PictureBox { Dock = DockStyle.Fill, Image = bitmap };
         form.Controls.Add(box);
         mainWindow = form;
-        nh(240, 240);
+        NewCanvas(240, 240);
         *__imp_TUW_hDC = TUW_BitmapDC(bitmap);
         wm_paint();
         Timer timer = new Timer { Interval = 100 };
         timer.Tick += (s, e) =>
         {
             timer.Stop();
-            if (nw(mc) == 1)
+            if (Frame(mc) == 1)
             {
                 wm_paint();
                 box.Invalidate();
             }
             timer.Start();
         };
-        form.KeyDown += (s, e) => { keysHeld |= nx(e.KeyCode); keysSeen |= nx(e.KeyCode); };
-        form.KeyUp += (s, e) => keysHeld &= ~nx(e.KeyCode);
+        form.KeyDown += (s, e) => { keysHeld |= KeypadBit(e.KeyCode); keysSeen |= KeypadBit(e.KeyCode); };
+        form.KeyUp += (s, e) => keysHeld &= ~KeypadBit(e.KeyCode);
         box.MouseDown += (s, e) =>
         {
-            if (nf(mc, e.Y, e.X) >= 0)
+            if (SelectProvinceAt(mc, e.Y, e.X) >= 0)
             {
                 wm_paint();
                 box.Invalidate();
             }
         };
-        form.FormClosing += (s, e) => kt(mc);
+        form.FormClosing += (s, e) => SaveData(mc);
         timer.Start();
         Application.Run(form);
     }

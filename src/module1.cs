@@ -23,23 +23,23 @@ internal partial class Module1 {
             *hdc = *prog;
         }
         MainCanvas* canvas = mc;
-        jv(canvas, *(DJ_Graphics*)canvas);
+        paint(canvas, *(DJ_Graphics*)canvas);
     }
     
-    internal static unsafe uint fy(MainCanvas* gs,byte sw) {
+    internal static unsafe uint ByteColourRef(MainCanvas* canvas,byte sw) {
         uint t = 0;
         t = (uint)(byte)(((sw >> 2) & 7) * 255 / 7) | (uint)(byte)((sw >>
         5) * 255 / 7) << 8 | (uint)(byte)((sw & 3) * 255 / 3) << 16;
         return t;
     }
     
-    internal static unsafe HBRUSH__* fz(MainCanvas* gs,byte sw) {
+    internal static unsafe HBRUSH__* ColourBrush(MainCanvas* canvas,byte sw) {
         HBRUSH__* t = null;
-        t = CreateSolidBrush(gd(gs, sw));
+        t = CreateSolidBrush(ColourRef(canvas, sw));
         return t;
     }
     
-    internal static unsafe int ga(MainCanvas* gs,int n) {
+    internal static unsafe int Abs(MainCanvas* canvas,int n) {
         int t = 0;
         if (n >= 0) {
             t = n;
@@ -49,7 +49,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int gb(MainCanvas* gs,int i) {
+    internal static unsafe int IsNonZero(MainCanvas* canvas,int i) {
         int t = 0;
         if (i == 0) {
             t = 0;
@@ -59,14 +59,14 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe uint gd(MainCanvas* gs,int bt) {
+    internal static unsafe uint ColourRef(MainCanvas* canvas,int bt) {
         uint t = 0;
         t = (uint)(byte)(((bt >> 2) & 7) * 255 / 7) | (uint)(byte)((bt >>
         5) * 255 / 7) << 8 | (uint)(byte)((bt & 3) * 255 / 3) << 16;
         return t;
     }
     
-    internal static unsafe int ge(MainCanvas* gs,int i) {
+    internal static unsafe int DigitCount(MainCanvas* canvas,int i) {
         int t = 0;
         if (i > 9999) {
             t = 5;
@@ -82,7 +82,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int gf(MainCanvas* gs,
+    internal static unsafe int RectsOverlap(MainCanvas* canvas,
     int iFY1,
     int iFX1,
     int iTY1,
@@ -106,7 +106,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe sbyte* gg(MainCanvas* gs,
+    internal static unsafe sbyte* NumberText(MainCanvas* canvas,
     sbyte* sbp,
     int iVal,
     int iKeta,
@@ -120,7 +120,7 @@ internal partial class Module1 {
             sw = 1;
         }
         if (iKeta == 0) {
-            iKeta = ge(gs, iVal) + sw;
+            iKeta = DigitCount(canvas, iVal) + sw;
         }
         sbp[iKeta] = 0;
         sbp[iKeta - 1] = 48;
@@ -144,7 +144,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe sbyte* gh(MainCanvas* gs,
+    internal static unsafe sbyte* CopyBytes(MainCanvas* canvas,
     sbyte* sbpDest,
     int iDest,
     sbyte* sbpSrc,
@@ -160,23 +160,23 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe sbyte* gh(MainCanvas* gs,
+    internal static unsafe sbyte* CopyBytes(MainCanvas* canvas,
     sbyte* sbpDest,
     int iDest,
     TUJ_byte_a* sbpSrc,
     int iSrc,
     int count) {
         sbyte* t = null;
-        t = gh(gs, sbpDest, iDest, *(sbyte**)sbpSrc, iSrc, count);
+        t = CopyBytes(canvas, sbpDest, iDest, *(sbyte**)sbpSrc, iSrc, count);
         return t;
     }
     
-    internal static unsafe int gi(MainCanvas* gs,
+    internal static unsafe int CopyInts(MainCanvas* canvas,
     int pDest,
     int pSrc,
     int count) {
         int t = 0;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
         while (count-- > 0) {
             TUJ__a[pDest] = TUJ__a[pSrc];
             ++pDest;
@@ -186,7 +186,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe sbyte* gj(MainCanvas* gs,
+    internal static unsafe sbyte* Fill(MainCanvas* canvas,
     sbyte* sbpDest,
     int iDest,
     sbyte c,
@@ -200,9 +200,9 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int gj(MainCanvas* gs,int dest,int c,int count) {
+    internal static unsafe int Fill(MainCanvas* canvas,int dest,int c,int count) {
         int t = 0;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
         while (count-- > 0) {
             TUJ__a[dest + count] = c;
         }
@@ -210,7 +210,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int* gj(MainCanvas* gs,
+    internal static unsafe int* Fill(MainCanvas* canvas,
     int* sdwpDest,
     int iDest,
     int c,
@@ -224,7 +224,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe void* gk(MainCanvas* gs,
+    internal static unsafe void* OpenFile(MainCanvas* canvas,
     sbyte* s,
     uint dw,
     int pos) {
@@ -243,13 +243,13 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int gl(MainCanvas* gs,sbyte* sp) {
+    internal static unsafe int StringLength(MainCanvas* canvas,sbyte* sp) {
         int t = 0;
         t = lstrlenA(sp);
         return t;
     }
     
-    internal static unsafe int gl(MainCanvas* gs,
+    internal static unsafe int StringLength(MainCanvas* canvas,
     sbyte* sbp,
     int iIdx) {
         int t = 0;
@@ -257,7 +257,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe sbyte* gm(MainCanvas* gs,
+    internal static unsafe sbyte* CopyString(MainCanvas* canvas,
     sbyte* string1,
     sbyte* string2) {
         sbyte* t = null;
@@ -269,7 +269,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe sbyte* gn(MainCanvas* gs,
+    internal static unsafe sbyte* CopyStringUpTo(MainCanvas* canvas,
     sbyte* string1,
     sbyte* string2,
     int count) {
@@ -287,26 +287,26 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe sbyte* go(MainCanvas* gs,
+    internal static unsafe sbyte* CopyStringPart(MainCanvas* canvas,
     sbyte* string1,
     sbyte* string2,
     int count) {
         sbyte* t = null;
-        gn(gs, string1, string2, count);
+        CopyStringUpTo(canvas, string1, string2, count);
         string1[count] = 0;
         t = string1;
         return t;
     }
     
-    internal static unsafe int gp(MainCanvas* gs) {
+    internal static unsafe int RandomNumber(MainCanvas* canvas) {
         int t = 0;
-        t = gp(gs, 256);
+        t = RandomNumber(canvas, 256);
         return t;
     }
     
-    internal static unsafe int gp(MainCanvas* gs,int n) {
-        int* gs_seed1 = (int*)((byte*)gs + 164784);
-        int* gs_seed2 = (int*)((byte*)gs + 164780);
+    internal static unsafe int RandomNumber(MainCanvas* canvas,int n) {
+        int* gs_seed1 = (int*)((byte*)canvas + 164784);
+        int* gs_seed2 = (int*)((byte*)canvas + 164780);
         if (*gs_seed1 < 1 || *gs_seed1 > 4095) {
             *gs_seed1 = 1;
             *gs_seed2 = *gs_seed2 + 1;
@@ -324,7 +324,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe void gq(MainCanvas* gs,
+    internal static unsafe void PutInt(MainCanvas* canvas,
     sbyte* sbp,
     int iIdx,
     int sdw) {
@@ -337,7 +337,7 @@ internal partial class Module1 {
         sbp[iIdx + 3] = (sbyte)sdw;
     }
     
-    internal static unsafe int gr(MainCanvas* gs,int i) {
+    internal static unsafe int IntSqrt(MainCanvas* canvas,int i) {
         int sdw = 0;
         int t = 0;
         sdw = 0;
@@ -348,7 +348,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe uint gs(MainCanvas* gs,long l) {
+    internal static unsafe uint LongSqrt(MainCanvas* canvas,long l) {
         uint dw = 0;
         uint t = 0;
         dw = 0;
@@ -359,7 +359,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe void gt(MainCanvas* gs,
+    internal static unsafe void IntsToBytes(MainCanvas* canvas,
     sbyte* sbp,
     int iIdx,
     int* ip,
@@ -373,14 +373,14 @@ internal partial class Module1 {
         }
     }
     
-    internal static unsafe void gt(MainCanvas* gs,
+    internal static unsafe void IntsToBytes(MainCanvas* canvas,
     sbyte* sbp,
     int* ip,
     int iSize) {
-        gt(gs, sbp, 0, ip, iSize);
+        IntsToBytes(canvas, sbp, 0, ip, iSize);
     }
     
-    internal static unsafe void gu(MainCanvas* gs,
+    internal static unsafe void BytesToInts(MainCanvas* canvas,
     int* ip,
     sbyte* sbp,
     int iIdx,
@@ -388,30 +388,30 @@ internal partial class Module1 {
         int i = 0;
         i = 0;
         for (; i < iSize; ++i) {
-            ip[i] = gw(gs, sbp[iIdx + i * 2]) + sbp[iIdx + i * 2 + 1] * 256;
+            ip[i] = UnsignedByte(canvas, sbp[iIdx + i * 2]) + sbp[iIdx + i * 2 + 1] * 256;
         }
     }
     
-    internal static unsafe void gu(MainCanvas* gs,
+    internal static unsafe void BytesToInts(MainCanvas* canvas,
     int* ip,
     sbyte* sbp,
     int iSize) {
-        gu(gs, ip, sbp, 0, iSize);
+        BytesToInts(canvas, ip, sbp, 0, iSize);
     }
     
-    internal static unsafe int gv(MainCanvas* gs,
+    internal static unsafe int GetInt(MainCanvas* canvas,
     sbyte* sbp,
     int iIdx) {
         int iSt = 0;
         int t = 0;
         uint sw = 0;
-        sw = (uint)(gw(gs, sbp[iIdx]) + gw(gs, sbp[iIdx + 1]) * 256 + gw(gs, sbp[iIdx + 2]) * 65536 + gw(gs, sbp[iIdx + 3]) * 16777216);
+        sw = (uint)(UnsignedByte(canvas, sbp[iIdx]) + UnsignedByte(canvas, sbp[iIdx + 1]) * 256 + UnsignedByte(canvas, sbp[iIdx + 2]) * 65536 + UnsignedByte(canvas, sbp[iIdx + 3]) * 16777216);
         iSt = (int)sw;
         t = iSt;
         return t;
     }
     
-    internal static unsafe int gw(MainCanvas* gs,sbyte sb) {
+    internal static unsafe int UnsignedByte(MainCanvas* canvas,sbyte sb) {
         int t = 0;
         if (((long)sb) < 0) {
             t = sb + 256;
@@ -421,7 +421,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int gx(MainCanvas* gs,sbyte* @string,int idx) {
+    internal static unsafe int ParseNumber(MainCanvas* canvas,sbyte* @string,int idx) {
         int iIdx = 0;
         int iVal = 0;
         int t = 0;
@@ -439,7 +439,7 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe void gy(MainCanvas* gs,
+    internal static unsafe void IndexMessages(MainCanvas* canvas,
     int* ipIdx,
     int iIdx,
     sbyte* ipDat,
@@ -457,7 +457,7 @@ internal partial class Module1 {
         }
     }
     
-    internal static unsafe int gz(MainCanvas* gs,
+    internal static unsafe int NextToken(MainCanvas* canvas,
     sbyte* strToken,
     int iIndex,
     sbyte cDelimit) {
@@ -473,16 +473,16 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int gz(MainCanvas* gs,
+    internal static unsafe int NextToken(MainCanvas* canvas,
     TUJ_byte_a* strToken,
     int iIndex,
     sbyte cDelimit) {
         int t = 0;
-        t = gz(gs, *(sbyte**)strToken, iIndex, cDelimit);
+        t = NextToken(canvas, *(sbyte**)strToken, iIndex, cDelimit);
         return t;
     }
     
-    internal static unsafe int gz(MainCanvas* gs,
+    internal static unsafe int NextToken(MainCanvas* canvas,
     sbyte* strToken,
     int iIndex,
     sbyte* strDelimit) {
@@ -504,30 +504,30 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int ha(MainCanvas* gs,byte sb) {
+    internal static unsafe int ByteColourRgb(MainCanvas* canvas,byte sb) {
         int t = 0;
         t = (sb >> 5) * 255 / 7 * 65536 + ((sb >> 2) & 7) * 255 / 7 * 256 + (sb & 3) * 255 / 3;
         return t;
     }
     
-    internal static unsafe int hd(MainCanvas* gs,int ptr) {
+    internal static unsafe int ByteBlockSize(MainCanvas* canvas,int ptr) {
         int iIdx = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
+        sbyte* gs_AV = (sbyte*)canvas + 32;
         iIdx = 8;
-        while (iIdx < gv(gs,
+        while (iIdx < GetInt(canvas,
         gs_AV, 0)) {
-            if (gv(gs,
+            if (GetInt(canvas,
             gs_AV, iIdx) == ptr) {
-                return gv(gs, gs_AV, iIdx + 4) - ptr + 1;
+                return GetInt(canvas, gs_AV, iIdx + 4) - ptr + 1;
             }
             iIdx += 8;
         }
         return 0;
     }
     
-    internal static unsafe int he(MainCanvas* gs,int ptr) {
+    internal static unsafe int IntBlockSize(MainCanvas* canvas,int ptr) {
         int iIdx = 0;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
         iIdx = 2;
         while (iIdx < TUJ__a[0]) {
             if (TUJ__a[iIdx] == ptr) {
@@ -538,7 +538,7 @@ internal partial class Module1 {
         return 0;
     }
     
-    internal static unsafe int hh(MainCanvas* gs,
+    internal static unsafe int Ranks(MainCanvas* canvas,
     int p,
     int n,
     int b) {
@@ -550,9 +550,9 @@ internal partial class Module1 {
         int k = 0;
         int l = 0;
         int iIdx = 0;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
-        iIdx = hg(gs, n);
-        gj(gs, iIdx, 0, n);
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        iIdx = AllocInts(canvas, n);
+        Fill(canvas, iIdx, 0, n);
         if (b == 0) {
             sw = int.MaxValue;
             i = 0;
@@ -580,14 +580,14 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int hj(MainCanvas* gs,int p,int n) {
+    internal static unsafe int RankOrder(MainCanvas* canvas,int p,int n) {
         int sdw = 0;
         int i = 0;
         int j = 0;
         int t = 0;
         int k = 0;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
-        sdw = hg(gs, n);
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        sdw = AllocInts(canvas, n);
         j = 0;
         for (i = 0; i < n; ++i) {
             for (k = 0; k < n; ++k) {
@@ -601,40 +601,40 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int hk(MainCanvas* gs,int clr) {
+    internal static unsafe int RgbToColourRef(MainCanvas* canvas,int clr) {
         int t = 0;
         t = (clr / 65536 * 256 + (clr & 0xff00) / 256 + (clr & 255) *
         65536);
         return t;
     }
     
-    internal static unsafe int hl(MainCanvas* gs,int g,int r,int b) {
+    internal static unsafe int ColourRefOf(MainCanvas* canvas,int g,int r,int b) {
         int t = 0;
         t = g + r * 256 + b * 65536;
         return t;
     }
     
-    internal static unsafe void hm(MainCanvas* gs) {
-        qj((DJ_Graphics*)gs, hk(gs,
-        *(int*)((byte*)gs + 164800)));
-        qh((DJ_Graphics*)gs, 0, 0, getWidth(),
+    internal static unsafe void ClearScreen(MainCanvas* canvas) {
+        setColor((DJ_Graphics*)canvas, RgbToColourRef(canvas,
+        *(int*)((byte*)canvas + 164800)));
+        fillRect((DJ_Graphics*)canvas, 0, 0, getWidth(),
         getHeight());
     }
     
-    internal static unsafe int hq(MainCanvas* gs,int r,int g,int b) {
+    internal static unsafe int PackRgb(MainCanvas* canvas,int r,int g,int b) {
         int t = 0;
         t = r * 256 + g * 65536 + b;
         return t;
     }
     
-    internal static unsafe void hr(MainCanvas* gs,int sw) {
-        qx((TUJ_Font*)((byte*)gs + 131116), 273);
-        qx((TUJ_Font*)((byte*)gs + 131124), 274);
-        qx((TUJ_Font*)((byte*)gs + 131132), 275);
-        hy(gs, sw);
+    internal static unsafe void MakeFonts(MainCanvas* canvas,int sw) {
+        getFont((TUJ_Font*)((byte*)canvas + 131116), 273);
+        getFont((TUJ_Font*)((byte*)canvas + 131124), 274);
+        getFont((TUJ_Font*)((byte*)canvas + 131132), 275);
+        UseFont(canvas, sw);
     }
     
-    internal static unsafe int ht(MainCanvas* gs) {
+    internal static unsafe int ReadClock(MainCanvas* canvas) {
         int rtc = 0;
         int t = 0;
         rtc = 0;
@@ -642,17 +642,17 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe void hu(MainCanvas* gs,sbyte* sbp) {
-        hx(gs, sbp, 0);
+    internal static unsafe void LoadScratchpad(MainCanvas* canvas,sbyte* sbp) {
+        Scratchpad(canvas, sbp, 0);
     }
     
-    internal static unsafe void hv(MainCanvas* gs) {
-        int* keyMask = (int*)((byte*)gs + 164884);
+    internal static unsafe void SetKeyMasks(MainCanvas* canvas) {
+        int* keyMask = (int*)((byte*)canvas + 164884);
         keyMask[4] = 1048576;
         keyMask[6] = 1024;
         keyMask[7] = 2097152;
         keyMask[8] = 4194304;
-        if (*(int*)((byte*)gs + 164804) == 0) {
+        if (*(int*)((byte*)canvas + 164804) == 0) {
             keyMask[0] = 131086;
             keyMask[1] = 525216;
             keyMask[2] = 65682;
@@ -677,11 +677,11 @@ internal partial class Module1 {
         keyMask[18] = 512;
     }
     
-    internal static unsafe void hw(MainCanvas* gs) {
+    internal static unsafe void ReadKeys(MainCanvas* canvas) {
         int iIdx = 0;
         int sdw = 0;
-        int* JOYPAD = (int*)((byte*)gs + 131148);
-        sdw = hp(gs);
+        int* JOYPAD = (int*)((byte*)canvas + 131148);
+        sdw = getKeypadState(canvas);
         for (iIdx = 0; iIdx < 19; ++iIdx) {
             if ((sdw &
             JOYPAD[iIdx + 8434]) == 0) {
@@ -703,28 +703,28 @@ internal partial class Module1 {
         }
     }
     
-    internal static unsafe void hz(MainCanvas* gs,sbyte* sbp,int iSize) {
-        hx(gs, sbp, iSize);
+    internal static unsafe void SaveScratchpad(MainCanvas* canvas,sbyte* sbp,int iSize) {
+        Scratchpad(canvas, sbp, iSize);
     }
     
-    internal static unsafe void ib(MainCanvas* gs) {
-        int* TUJ__a = (int*)((byte*)gs + 98336);
-        int* ___ts_handle = (int*)((byte*)gs + 131140);
-        *___ts_handle = hg(gs, 5);
-        gj(gs,
+    internal static unsafe void MakeTextState(MainCanvas* canvas) {
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int* ___ts_handle = (int*)((byte*)canvas + 131140);
+        *___ts_handle = AllocInts(canvas, 5);
+        Fill(canvas,
         TUJ__a,
         *___ts_handle, 0, 5);
         TUJ__a[*___ts_handle + 2] = 255;
         TUJ__a[*___ts_handle + 3] = 0;
     }
     
-    internal static unsafe int ic(MainCanvas* gs,
+    internal static unsafe int MakeWindowRecord(MainCanvas* canvas,
     int* ip,
     int iIdx) {
         int iImage = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        iImage = hf(gs, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
         gs_AV[iImage + 1] = (sbyte)ip[iIdx];
         gs_AV[iImage + 2] = (sbyte)ip[iIdx + 1];
         gs_AV[iImage + 3] = (sbyte)ip[iIdx + 2];
@@ -738,19 +738,19 @@ internal partial class Module1 {
         gs_AV[iImage + 9] = (sbyte)(ip[iIdx + 8] >> 16);
         gs_AV[iImage + 12] = -1;
         gs_AV[iImage + 16] = 32;
-        id(gs,
+        ClearWindow(canvas,
         iImage);
         t = iImage;
         return t;
     }
     
-    internal static unsafe int ic(MainCanvas* gs,
+    internal static unsafe int MakeWindowRecord(MainCanvas* canvas,
     sbyte* ip,
     int iIdx) {
         int iImage = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        iImage = hf(gs, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
         gs_AV[iImage + 1] = ip[iIdx];
         gs_AV[iImage + 2] = ip[iIdx + 1];
         gs_AV[iImage + 3] = ip[iIdx + 2];
@@ -767,29 +767,29 @@ internal partial class Module1 {
         gs_AV[iImage + 14] = ip[iIdx + 13];
         gs_AV[iImage + 13] = ip[iIdx + 14];
         gs_AV[iImage + 16] = 32;
-        id(gs,
+        ClearWindow(canvas,
         iImage);
         t = iImage;
         return t;
     }
     
-    internal static unsafe void id(MainCanvas* gs,
+    internal static unsafe void ClearWindow(MainCanvas* canvas,
     int iNo) {
-        id(gs, iNo,
+        ClearWindow(canvas, iNo,
         (sbyte)0);
     }
     
-    internal static unsafe void id(MainCanvas* gs,
+    internal static unsafe void ClearWindow(MainCanvas* canvas,
     int iNo,
     sbyte sb) {
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
-        int* ___ts_handle = (int*)((byte*)gs + 131140);
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int* ___ts_handle = (int*)((byte*)canvas + 131140);
         int iW = gs_AV[iNo + 3] * gs_AV[iNo + 4];
-        gj(gs,
+        Fill(canvas,
         gs_AV,
         iNo + 18, sb, iW);
-        gj(gs,
+        Fill(canvas,
         gs_AV,
         iNo + 18 + iW, (sbyte)0, iW * 2);
         TUJ__a[*___ts_handle + 4] = iNo;
@@ -797,17 +797,17 @@ internal partial class Module1 {
         TUJ__a[*___ts_handle + 1] = 0;
     }
     
-    internal static unsafe void ie(MainCanvas* gs,int p) {
-        hc(gs, p);
+    internal static unsafe void ReleaseInts(MainCanvas* canvas,int p) {
+        FreeInts(canvas, p);
     }
     
-    internal static unsafe int ig(MainCanvas* gs,int iNo) {
+    internal static unsafe int LineGap(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
+        sbyte* gs_AV = (sbyte*)canvas + 32;
         iRes = gs_AV[iNo + 6];
         if (((long)iRes) < 0) {
-            iRes = ij(gs, iNo) / -iRes;
+            iRes = LineHeight(canvas, iNo) / -iRes;
         } else {
             iRes = iRes * getHeight() / 120;
         }
@@ -815,12 +815,12 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int ih(MainCanvas* gs,
+    internal static unsafe int CellFore(MainCanvas* canvas,
     int iY,
     int iX) {
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
-        int iImage = TUJ__a[*(int*)((byte*)gs + 131140) + 4];
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int iImage = TUJ__a[*(int*)((byte*)canvas + 131140) + 4];
         int iWidth = gs_AV[iImage + 4];
         int iPlane = gs_AV[iImage + 3] * iWidth;
         int iPos = iImage + 18 + iY * iWidth + iX;
@@ -828,12 +828,12 @@ internal partial class Module1 {
         return iRes;
     }
     
-    internal static unsafe int ii(MainCanvas* gs,
+    internal static unsafe int CellBack(MainCanvas* canvas,
     int iY,
     int iX) {
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        int* TUJ__a = (int*)((byte*)gs + 98336);
-        int iImage = TUJ__a[*(int*)((byte*)gs + 131140) + 4];
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int iImage = TUJ__a[*(int*)((byte*)canvas + 131140) + 4];
         int iWidth = gs_AV[iImage + 4];
         int iPlane = gs_AV[iImage + 3] * iWidth;
         int iPos = iImage + 18 + iY * iWidth + iX;
@@ -841,44 +841,44 @@ internal partial class Module1 {
         return iRes;
     }
     
-    internal static unsafe int ij(MainCanvas* gs,int p) {
+    internal static unsafe int LineHeight(MainCanvas* canvas,int p) {
         int sw = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
+        sbyte* gs_AV = (sbyte*)canvas + 32;
         sw = gs_AV[p + 5];
         if (((long)sw) != 0) {
             t = sw;
         } else {
-            t = *(int*)((byte*)gs + 164788);
+            t = *(int*)((byte*)canvas + 164788);
         }
         return t;
     }
     
-    internal static unsafe int ik(MainCanvas* gs,int pNo) {
+    internal static unsafe int TextLeft(MainCanvas* canvas,int pNo) {
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        t = im(gs, pNo) +
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        t = WindowLeft(canvas, pNo) +
         gs_AV[pNo + 8] * getWidth() / 240;
         return t;
     }
     
-    internal static unsafe int il(MainCanvas* gs,int pNo) {
+    internal static unsafe int TextTop(MainCanvas* canvas,int pNo) {
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        t = io(gs, pNo) +
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        t = WindowTop(canvas, pNo) +
         gs_AV[pNo + 7] * getHeight() / 240;
         return t;
     }
     
-    internal static unsafe int im(MainCanvas* gs,int iNo) {
+    internal static unsafe int WindowLeft(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
+        sbyte* gs_AV = (sbyte*)canvas + 32;
         iRes = gs_AV[iNo + 2];
         if (iRes >= 0) {
             t = iRes * getWidth() / 120;
         } else {
-            int iW = getWidth() - iq(gs, iNo);
+            int iW = getWidth() - WindowWidth(canvas, iNo);
             if (iRes == -127) {
                 t = iW;
             } else if (iRes == -128) {
@@ -890,17 +890,17 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int io(MainCanvas* gs,int iNo) {
+    internal static unsafe int WindowTop(MainCanvas* canvas,int iNo) {
         int iHeight = 0;
         int iA = 0;
         int iRes = 0;
         int iB = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        iA = ij(gs, iNo);
-        iB = ig(gs, iNo);
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        iA = LineHeight(canvas, iNo);
+        iB = LineGap(canvas, iNo);
         iRes = gs_AV[iNo + 1];
-        iHeight = getHeight() - ir(gs, iNo);
+        iHeight = getHeight() - WindowHeight(canvas, iNo);
         if (iRes == -128) {
             t = iHeight / 2;
         } else if (iRes == -127) {
@@ -916,23 +916,23 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int iq(MainCanvas* gs,int iNo) {
+    internal static unsafe int WindowWidth(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        iRes = gs_AV[iNo + 4] * ij(gs, iNo) / 2 + gs_AV[iNo +
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        iRes = gs_AV[iNo + 4] * LineHeight(canvas, iNo) / 2 + gs_AV[iNo +
         8] * getWidth() / 120;
         t = iRes;
         return t;
     }
     
-    internal static unsafe int ir(MainCanvas* gs,int iNo) {
+    internal static unsafe int WindowHeight(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
         int sw = 0;
-        sbyte* gs_AV = (sbyte*)gs + 32;
-        sw = ig(gs, iNo);
-        iRes = gs_AV[iNo + 3] * ij(gs, iNo) + gs_AV[iNo + 7] * getHeight() / 120
+        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sw = LineGap(canvas, iNo);
+        iRes = gs_AV[iNo + 3] * LineHeight(canvas, iNo) + gs_AV[iNo + 7] * getHeight() / 120
         + sw * (gs_AV[iNo + 3] - 1);
         t = iRes;
         return t;

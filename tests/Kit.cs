@@ -11,7 +11,7 @@ internal static unsafe class Kit
     internal static MainCanvas* Start(Bitmap bitmap = null)
     {
         File.Delete("MELDAVIA-C.sp");
-        MainCanvas* c = Module1.nh(240, 240);
+        MainCanvas* c = Module1.NewCanvas(240, 240);
         *Module1.__imp_TUW_hDC = Module1.TUW_BitmapDC(bitmap ?? new Bitmap(240, 240));
         return c;
     }

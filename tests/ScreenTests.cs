@@ -5,7 +5,7 @@ public unsafe class ScreenTests
     // A point of the map cell (row, column)
     static int Nf(MainCanvas* c, int row, int col)
     {
-        return Module1.nf(c, row * 4 + 1, col * 4 + 1);
+        return Module1.SelectProvinceAt(c, row * 4 + 1, col * 4 + 1);
     }
 
     [Fact]
@@ -28,7 +28,7 @@ public unsafe class ScreenTests
         Assert.Equal("Town  60", Kit.Row(c, w, 3));
         Assert.Equal("Gold   300", Kit.Row(c, c->msn[38359], 0));
         // Ending the turn shows the player's gold again
-        Module1.ne(c);
+        Module1.EndTurn(c);
         Assert.Equal("Gold   200", Kit.Row(c, c->msn[38359], 0));
     }
 
@@ -40,7 +40,7 @@ public unsafe class ScreenTests
         Assert.Equal(0, c->ss[32 + c->msn[38352]]);
         Assert.Equal(0, Nf(c, 20, 20));
         // On the province window, over Lelia's cells
-        Assert.Equal(-1, Module1.nf(c, 30, 30));
+        Assert.Equal(-1, Module1.SelectProvinceAt(c, 30, 30));
         Assert.Equal("Meldavia", Kit.Row(c, c->msn[38352], 1));
     }
 
@@ -57,14 +57,14 @@ public unsafe class ScreenTests
         Assert.Equal("Meldavia Army45", Kit.Row(c, stats, 0));
         Assert.Equal("24y  Le7  Mi12 Wi6", Kit.Row(c, stats, 1));
         // Four commanders with soldiers: three rows, then the next page
-        Module1.nc(c, 2, 136, 0);
-        Module1.nc(c, 3, 136, 0);
+        Module1.SetUnitField(c, 2, 136, 0);
+        Module1.SetUnitField(c, 3, 136, 0);
         Assert.Equal(0, Nf(c, 20, 20));
         Assert.Equal("   Name v   At: De:", Kit.Row(c, list, 0));
         Assert.Equal("Dava  Capt   9   6", Kit.Row(c, list, 2));
         Assert.Equal("AldricLord   8   7", Kit.Row(c, list, 3));
         c->msn[114822 + 4 + 2] = 2;
-        Module1.ms(c, list, 0, 8);
+        Module1.ShowWindow(c, list, 0, 8);
         Assert.Equal("^  Name     At: De:", Kit.Row(c, list, 0));
         Assert.Equal("AldricLord   8   7", Kit.Row(c, list, 1));
         Assert.Equal("Corin Capt   7   8", Kit.Row(c, list, 2));
@@ -78,26 +78,26 @@ public unsafe class ScreenTests
         int line = c->msn[38358];
         int* state = &c->aj[2380 + 48];
         state[2] = 1;
-        Assert.Equal(1, Module1.jw(c));
+        Assert.Equal(1, Module1.CheckEvents(c));
         Assert.Equal(0, state[2]);
         Assert.Equal("Sarnak sent us a gift.", Kit.Row(c, line, 0));
         Assert.Equal(1, c->aj[5]);
         state[2] = 3;
-        Module1.jw(c);
+        Module1.CheckEvents(c);
         Assert.Equal("Sarnak broke off talks.", Kit.Row(c, line, 0));
         Assert.Equal(0, state[2]);
         state[2] = 8;
-        Module1.jw(c);
+        Module1.CheckEvents(c);
         Assert.Equal("Sarnak is now our ally.", Kit.Row(c, line, 0));
         Assert.Equal(9, state[2]);
         // Clan 3's proposal: no (mode 2), yes (mode 3)
         Assert.Equal(5, state[3]);
         c->msn[38341] = 2;
-        Assert.Equal(0, Module1.jw(c));
+        Assert.Equal(0, Module1.CheckEvents(c));
         Assert.Equal(7, state[3]);
         state[3] = 5;
         c->msn[38341] = 3;
-        Module1.jw(c);
+        Module1.CheckEvents(c);
         Assert.Equal(4, state[3]);
         Assert.Equal(0, c->ss[32 + c->msn[38354]]);
         Assert.Equal(1, c->msn[38337]);
@@ -108,19 +108,19 @@ public unsafe class ScreenTests
     {
         MainCanvas* c = Kit.Start();
         int line = c->msn[38358];
-        Module1.mt(c, 3);
+        Module1.ShowProvince(c, 3);
         Assert.Equal("Sarn", Kit.Row(c, c->msn[38351], 1));
         Assert.Equal("To 60", Kit.Row(c, c->msn[38351], 3));
-        Module1.mt(c, -1);
+        Module1.ShowProvince(c, -1);
         Assert.Equal("", Kit.Row(c, c->msn[38351], 1));
-        Module1.mp(c, 58);
+        Module1.ShowMessageLine(c, 58);
         Assert.Equal("Gold", Kit.Row(c, line, 0));
-        Module1.mq(c, 3);
+        Module1.ShowClanName(c, 3);
         Assert.Equal("Kael", Kit.Row(c, line, 0));
-        Module1.kd(c, Kit.Text(c, 34), 9, Kit.Text(c, 37));
+        Module1.ShowNews(c, Kit.Text(c, 34), 9, Kit.Text(c, 37));
         Assert.Equal("SpringWinter", Kit.Row(c, line, 0));
         Assert.Equal(9, c->TUJ_messagenum);
-        Module1.ke(c, Kit.Text(c, 58), 50, 10);
+        Module1.ShowBattleTitle(c, Kit.Text(c, 58), 50, 10);
         Assert.Equal("Gold (10-50)?", Kit.Row(c, line, 0));
         Assert.Equal("        10", Kit.Row(c, c->TUJ_batitleno, 0));
         Assert.Equal(-2, c->TUJ_winmo);

@@ -42,39 +42,39 @@ internal partial class Module1
     private const int WndDirty = 17;
     private const int WndText = 18;
 
-    private static unsafe int* IntField(MainCanvas* a, int offset)
+    private static unsafe int* IntField(MainCanvas* canvas, int offset)
     {
-        return (int*)((byte*)a + offset);
+        return (int*)((byte*)canvas + offset);
     }
 
-    private static unsafe sbyte* Memory(MainCanvas* a)
+    private static unsafe sbyte* Memory(MainCanvas* canvas)
     {
-        return (sbyte*)((byte*)a + MemoryOffset);
+        return (sbyte*)((byte*)canvas + MemoryOffset);
     }
 
-    private static unsafe int* WorkArea(MainCanvas* a)
+    private static unsafe int* WorkArea(MainCanvas* canvas)
     {
-        return IntField(a, WorkOffset);
+        return IntField(canvas, WorkOffset);
     }
 
-    private static unsafe int* TextState(MainCanvas* a)
+    private static unsafe int* TextState(MainCanvas* canvas)
     {
-        return WorkArea(a) + *IntField(a, TextStateOffset);
+        return WorkArea(canvas) + *IntField(canvas, TextStateOffset);
     }
 
-    private static unsafe int* WindowTable(MainCanvas* a)
+    private static unsafe int* WindowTable(MainCanvas* canvas)
     {
-        return WorkArea(a) + *IntField(a, WindowTableOffset);
+        return WorkArea(canvas) + *IntField(canvas, WindowTableOffset);
     }
 
-    private static unsafe int* ButtonState(MainCanvas* a, int button)
+    private static unsafe int* ButtonState(MainCanvas* canvas, int button)
     {
-        return IntField(a, ButtonStateOffset) + *IntField(a, ButtonPageOffset) * 48 + 2380 + button;
+        return IntField(canvas, ButtonStateOffset) + *IntField(canvas, ButtonPageOffset) * 48 + 2380 + button;
     }
 
-    private static unsafe void SetTextState(MainCanvas* a, int iY, int iX, int iFC, int iBC, int iNo)
+    private static unsafe void SetTextState(MainCanvas* canvas, int iY, int iX, int iFC, int iBC, int iNo)
     {
-        int* state = TextState(a);
+        int* state = TextState(canvas);
         state[TextRow] = iY;
         state[TextColumn] = iX;
         state[TextFore] = iFC;
@@ -82,34 +82,34 @@ internal partial class Module1
         state[TextWindow] = iNo;
     }
 
-    private static unsafe void SelectLine(MainCanvas* a, int pWnd, int iPos)
+    private static unsafe void SelectLine(MainCanvas* canvas, int pWnd, int iPos)
     {
-        jq(a, pWnd, iPos);
-        jn(a, pWnd);
-        Memory(a)[pWnd + WndDirty] = 1;
-        *IntField(a, WindowChangedOffset) = 1;
+        SetCursor(canvas, pWnd, iPos);
+        ColourLines(canvas, pWnd);
+        Memory(canvas)[pWnd + WndDirty] = 1;
+        *IntField(canvas, WindowChangedOffset) = 1;
     }
 
     // Line of a window at a screen point (-1 if outside)
-    internal static unsafe int it(MainCanvas* a, int iNo, int y, int x)
+    internal static unsafe int WindowLineAt(MainCanvas* canvas, int iNo, int y, int x)
     {
         int line;
-        int left = im(a, iNo);
-        if (x < left || left + iq(a, iNo) < x)
+        int left = WindowLeft(canvas, iNo);
+        if (x < left || left + WindowWidth(canvas, iNo) < x)
         {
             line = -1;
         }
         else
         {
-            y = y - (io(a, iNo) + Memory(a)[iNo + WndTopMargin] * getHeight() / 240);
+            y = y - (WindowTop(canvas, iNo) + Memory(canvas)[iNo + WndTopMargin] * getHeight() / 240);
             if (y < 0)
             {
                 line = -1;
             }
             else
             {
-                y = y / (ij(a, iNo) + ig(a, iNo));
-                if (y >= Memory(a)[iNo + WndLines])
+                y = y / (LineHeight(canvas, iNo) + LineGap(canvas, iNo));
+                if (y >= Memory(canvas)[iNo + WndLines])
                     line = -1;
                 else
                     line = y;
@@ -119,53 +119,53 @@ internal partial class Module1
     }
 
     // Window area check
-    internal static unsafe int iu(MainCanvas* a, int p, int iFY, int iFX, int iTY, int iTX)
+    internal static unsafe int WindowOverlaps(MainCanvas* canvas, int p, int iFY, int iFX, int iTY, int iTX)
     {
-        int top = io(a, p);
-        int left = im(a, p);
-        return gf(a, top, left, top + ir(a, p) - 1, left + iq(a, p) - 1, iFY, iFX, iTY, iTX);
+        int top = WindowTop(canvas, p);
+        int left = WindowLeft(canvas, p);
+        return RectsOverlap(canvas, top, left, top + WindowHeight(canvas, p) - 1, left + WindowWidth(canvas, p) - 1, iFY, iFX, iTY, iTX);
     }
 
     // Draw a window
-    internal static unsafe void iv(MainCanvas* a, int iNo)
+    internal static unsafe void DrawWindow(MainCanvas* canvas, int iNo)
     {
-        sbyte* mem = Memory(a);
-        int top = io(a, iNo);
-        int left = im(a, iNo);
-        int height = ir(a, iNo);
-        int width = iq(a, iNo);
-        qj((DJ_Graphics*)a, hl(a, gw(a, mem[iNo + WndBackRed]), gw(a, mem[iNo + WndBackGreen]), gw(a, mem[iNo + WndBackBlue])));
-        qh((DJ_Graphics*)a, left, top, width, height);
+        sbyte* mem = Memory(canvas);
+        int top = WindowTop(canvas, iNo);
+        int left = WindowLeft(canvas, iNo);
+        int height = WindowHeight(canvas, iNo);
+        int width = WindowWidth(canvas, iNo);
+        setColor((DJ_Graphics*)canvas, ColourRefOf(canvas, UnsignedByte(canvas, mem[iNo + WndBackRed]), UnsignedByte(canvas, mem[iNo + WndBackGreen]), UnsignedByte(canvas, mem[iNo + WndBackBlue])));
+        fillRect((DJ_Graphics*)canvas, left, top, width, height);
         if (mem[iNo + WndBorder] != -1)
         {
-            qj((DJ_Graphics*)a, hl(a, gw(a, mem[iNo + WndBorderRed]), gw(a, mem[iNo + WndBorderGreen]), gw(a, mem[iNo + WndBorderBlue])));
+            setColor((DJ_Graphics*)canvas, ColourRefOf(canvas, UnsignedByte(canvas, mem[iNo + WndBorderRed]), UnsignedByte(canvas, mem[iNo + WndBorderGreen]), UnsignedByte(canvas, mem[iNo + WndBorderBlue])));
             int border = mem[iNo + WndBorder];
-            qe((DJ_Graphics*)a, left + border, top + border, width - border * 2, height - border * 2);
+            drawRect((DJ_Graphics*)canvas, left + border, top + border, width - border * 2, height - border * 2);
         }
         for (int line = 0; line < mem[iNo + WndLines]; line += 1)
-            iw(a, iNo, line);
+            DrawWindowLine(canvas, iNo, line);
     }
 
     // Draw one line of a window in runs of the same colours
-    internal static unsafe void iw(MainCanvas* a, int pNo, int iY)
+    internal static unsafe void DrawWindowLine(MainCanvas* canvas, int pNo, int iY)
     {
-        sbyte* mem = Memory(a);
-        int savedBack = *IntField(a, DrawBackColorOffset);
+        sbyte* mem = Memory(canvas);
+        int savedBack = *IntField(canvas, DrawBackColorOffset);
         int lineStart = pNo + WndText + mem[pNo + WndColumns] * iY;
         int area = mem[pNo + WndLines] * mem[pNo + WndColumns];
-        iY = il(a, pNo) + (ij(a, pNo) + ig(a, pNo)) * iY;
-        int left = ik(a, pNo);
+        iY = TextTop(canvas, pNo) + (LineHeight(canvas, pNo) + LineGap(canvas, pNo)) * iY;
+        int left = TextLeft(canvas, pNo);
         int col = 0;
         while (col < mem[pNo + WndColumns])
         {
-            *IntField(a, DrawForeColorOffset) = ha(a, (byte)gw(a, mem[lineStart + col + area]));
-            *IntField(a, DrawBackColorOffset) = ha(a, (byte)gw(a, mem[lineStart + col + area * 2]));
+            *IntField(canvas, DrawForeColorOffset) = ByteColourRgb(canvas, (byte)UnsignedByte(canvas, mem[lineStart + col + area]));
+            *IntField(canvas, DrawBackColorOffset) = ByteColourRgb(canvas, (byte)UnsignedByte(canvas, mem[lineStart + col + area * 2]));
             int run = 0;
             while (run + col < mem[pNo + WndColumns])
             {
                 if (mem[lineStart + col + run] == 0
-                    || *IntField(a, DrawBackColorOffset) != ha(a, (byte)gw(a, mem[lineStart + col + run + area * 2]))
-                    || *IntField(a, DrawForeColorOffset) != ha(a, (byte)gw(a, mem[lineStart + col + run + area])) && mem[lineStart + col + run] != 32)
+                    || *IntField(canvas, DrawBackColorOffset) != ByteColourRgb(canvas, (byte)UnsignedByte(canvas, mem[lineStart + col + run + area * 2]))
+                    || *IntField(canvas, DrawForeColorOffset) != ByteColourRgb(canvas, (byte)UnsignedByte(canvas, mem[lineStart + col + run + area])) && mem[lineStart + col + run] != 32)
                     break;
                 run += 1;
             }
@@ -175,90 +175,90 @@ internal partial class Module1
             }
             else
             {
-                hs(a, iY, left + ij(a, pNo) / 2 * col, mem, lineStart + col, run);
+                DrawText(canvas, iY, left + LineHeight(canvas, pNo) / 2 * col, mem, lineStart + col, run);
                 col += run;
             }
         }
-        *IntField(a, DrawBackColorOffset) = savedBack;
+        *IntField(canvas, DrawBackColorOffset) = savedBack;
     }
 
     // Set colours of a line part
-    internal static unsafe void iy(MainCanvas* a, int iFC, int iBC, int iY, int iX, int iLen)
+    internal static unsafe void SetLineColours(MainCanvas* canvas, int iFC, int iBC, int iY, int iX, int iLen)
     {
-        sbyte* mem = Memory(a);
-        int wnd = TextState(a)[TextWindow];
+        sbyte* mem = Memory(canvas);
+        int wnd = TextState(canvas)[TextWindow];
         int columns = mem[wnd + WndColumns];
         int area = mem[wnd + WndLines] * columns;
         int pos = wnd + WndText + iY * columns + iX;
         if (iLen == 0)
             iLen = columns;
-        gj(a, mem, pos + area, (sbyte)iFC, iLen);
-        gj(a, mem, pos + area * 2, (sbyte)iBC, iLen);
+        Fill(canvas, mem, pos + area, (sbyte)iFC, iLen);
+        Fill(canvas, mem, pos + area * 2, (sbyte)iBC, iLen);
     }
 
     // Character string placement
-    internal static unsafe void iz(MainCanvas* a, sbyte* str, int iY, int iX, int iFC, int iBC, int iNo)
+    internal static unsafe void WriteString(MainCanvas* canvas, sbyte* str, int iY, int iX, int iFC, int iBC, int iNo)
     {
-        SetTextState(a, iY, iX, iFC, iBC, iNo);
-        iz(a, str, 0, 0);
+        SetTextState(canvas, iY, iX, iFC, iBC, iNo);
+        WriteString(canvas, str, 0, 0);
     }
 
-    internal static unsafe void iz(MainCanvas* a, sbyte* str, int iY, int iX, int iFC, int iBC, int iNo, int iIdx)
+    internal static unsafe void WriteString(MainCanvas* canvas, sbyte* str, int iY, int iX, int iFC, int iBC, int iNo, int iIdx)
     {
-        SetTextState(a, iY, iX, iFC, iBC, iNo);
-        iz(a, str, iIdx, 0);
+        SetTextState(canvas, iY, iX, iFC, iBC, iNo);
+        WriteString(canvas, str, iIdx, 0);
     }
 
-    internal static unsafe void iz(MainCanvas* a, sbyte* str, int iY, int iX, int iFC, int iBC, int iNo, int iIdx, int iLen)
+    internal static unsafe void WriteString(MainCanvas* canvas, sbyte* str, int iY, int iX, int iFC, int iBC, int iNo, int iIdx, int iLen)
     {
-        SetTextState(a, iY, iX, iFC, iBC, iNo);
-        iz(a, str, iIdx, iLen);
+        SetTextState(canvas, iY, iX, iFC, iBC, iNo);
+        WriteString(canvas, str, iIdx, iLen);
     }
 
-    internal static unsafe void iz(MainCanvas* a, sbyte* str)
+    internal static unsafe void WriteString(MainCanvas* canvas, sbyte* str)
     {
-        iz(a, str, 0, 0);
+        WriteString(canvas, str, 0, 0);
     }
 
-    internal static unsafe void iz(MainCanvas* a, sbyte* str, int* ia)
+    internal static unsafe void WriteString(MainCanvas* canvas, sbyte* str, int* ia)
     {
-        iz(a, str, ia, 0);
+        WriteString(canvas, str, ia, 0);
     }
 
     // Placement from an information array (-1 keeps the current value)
-    internal static unsafe void iz(MainCanvas* a, sbyte* str, int* ia, int iIdx)
+    internal static unsafe void WriteString(MainCanvas* canvas, sbyte* str, int* ia, int iIdx)
     {
         for (int k = 0; k < 5; k += 1)
         {
             if (ia[iIdx + 2 + k] != -1)
-                TextState(a)[k] = ia[iIdx + 2 + k];
+                TextState(canvas)[k] = ia[iIdx + 2 + k];
         }
-        iz(a, str, ia[iIdx], ia[iIdx + 1]);
+        WriteString(canvas, str, ia[iIdx], ia[iIdx + 1]);
     }
 
     // Placement from byte data
-    internal static unsafe void iz(MainCanvas* a, sbyte* str, sbyte* sbp, int iIdx)
+    internal static unsafe void WriteString(MainCanvas* canvas, sbyte* str, sbyte* sbp, int iIdx)
     {
         for (int k = 0; k < 5; k += 1)
-            TextState(a)[k] = gw(a, sbp[iIdx + 3 + k]);
-        iz(a, str, gw(a, sbp[iIdx]) + gw(a, sbp[iIdx + 1]) * 256, gw(a, sbp[iIdx + 2]));
+            TextState(canvas)[k] = UnsignedByte(canvas, sbp[iIdx + 3 + k]);
+        WriteString(canvas, str, UnsignedByte(canvas, sbp[iIdx]) + UnsignedByte(canvas, sbp[iIdx + 1]) * 256, UnsignedByte(canvas, sbp[iIdx + 2]));
     }
 
-    internal static unsafe int iz(MainCanvas* a, sbyte* str, int iIdx)
+    internal static unsafe int WriteString(MainCanvas* canvas, sbyte* str, int iIdx)
     {
-        return iz(a, str, iIdx, 0);
+        return WriteString(canvas, str, iIdx, 0);
     }
 
     // Write a string at the current position, wrapping to the next line
-    internal static unsafe int iz(MainCanvas* a, sbyte* str, int iIdx, int iLen)
+    internal static unsafe int WriteString(MainCanvas* canvas, sbyte* str, int iIdx, int iLen)
     {
-        sbyte* mem = Memory(a);
-        int* state = TextState(a);
+        sbyte* mem = Memory(canvas);
+        int* state = TextState(canvas);
         int columns = mem[state[TextWindow] + WndColumns];
         int area = mem[state[TextWindow] + WndLines] * columns;
         int pos = state[TextWindow] + WndText + state[TextRow] * columns + state[TextColumn];
-        if (iLen <= 0 || gl(a, str, iIdx) < iLen)
-            iLen = gl(a, str, iIdx);
+        if (iLen <= 0 || StringLength(canvas, str, iIdx) < iLen)
+            iLen = StringLength(canvas, str, iIdx);
         int room = columns - state[TextColumn];
         int c = 0;
         while (c < room && c < iLen)
@@ -277,336 +277,322 @@ internal partial class Module1
             state[TextColumn] = 0;
             state[TextRow] += 1;
         }
-        gh(a, mem, pos, str, iIdx, count);
-        gj(a, mem, pos + area, (sbyte)state[TextFore], count);
-        gj(a, mem, pos + area * 2, (sbyte)state[TextBack], count);
+        CopyBytes(canvas, mem, pos, str, iIdx, count);
+        Fill(canvas, mem, pos + area, (sbyte)state[TextFore], count);
+        Fill(canvas, mem, pos + area * 2, (sbyte)state[TextBack], count);
         if (count != iLen)
-            iz(a, str, iIdx + count, iLen - count);
+            WriteString(canvas, str, iIdx + count, iLen - count);
         return iLen;
     }
 
     // Integer output
-    internal static unsafe void ja(MainCanvas* a, int iVal, int iKeta, int iY, int iX, int iFC, int iBC, int iNo)
+    internal static unsafe void WriteNumber(MainCanvas* canvas, int iVal, int iKeta, int iY, int iX, int iFC, int iBC, int iNo)
     {
-        SetTextState(a, iY, iX, iFC, iBC, iNo);
-        ja(a, iVal, iKeta);
+        SetTextState(canvas, iY, iX, iFC, iBC, iNo);
+        WriteNumber(canvas, iVal, iKeta);
     }
 
     // Window table initialization
-    internal static unsafe void jb(MainCanvas* a)
+    internal static unsafe void MakeWindowTable(MainCanvas* canvas)
     {
-        *IntField(a, WindowTableOffset) = hg(a, 512);
-        gj(a, WorkArea(a), *IntField(a, WindowTableOffset), 0, 512);
-        ib(a);
+        *IntField(canvas, WindowTableOffset) = AllocInts(canvas, 512);
+        Fill(canvas, WorkArea(canvas), *IntField(canvas, WindowTableOffset), 0, 512);
+        MakeTextState(canvas);
     }
 
     // Open a window in a free slot
-    internal static unsafe int jc(MainCanvas* a, int* ip, int iIdx)
+    internal static unsafe int OpenWindow(MainCanvas* canvas, int* ip, int iIdx)
     {
         int slot = 0;
-        while (slot < 256 && WindowTable(a)[slot] != 0)
+        while (slot < 256 && WindowTable(canvas)[slot] != 0)
             slot += 1;
         if (slot == 256)
             return 0;
-        WindowTable(a)[256 + slot] = 0;
-        WindowTable(a)[slot] = ic(a, ip, iIdx);
-        return WindowTable(a)[slot];
+        WindowTable(canvas)[256 + slot] = 0;
+        WindowTable(canvas)[slot] = MakeWindowRecord(canvas, ip, iIdx);
+        return WindowTable(canvas)[slot];
     }
 
-    internal static unsafe int jc(MainCanvas* a, sbyte* ip, int iIdx)
+    internal static unsafe int OpenWindow(MainCanvas* canvas, sbyte* ip, int iIdx)
     {
         int slot = 0;
-        while (slot < 256 && WindowTable(a)[slot] != 0)
+        while (slot < 256 && WindowTable(canvas)[slot] != 0)
             slot += 1;
         if (slot == 256)
             return 0;
-        WindowTable(a)[256 + slot] = 0;
-        WindowTable(a)[slot] = ic(a, ip, iIdx);
-        return WindowTable(a)[slot];
+        WindowTable(canvas)[256 + slot] = 0;
+        WindowTable(canvas)[slot] = MakeWindowRecord(canvas, ip, iIdx);
+        return WindowTable(canvas)[slot];
     }
 
     // Move the selection by key
-    internal static unsafe int jd(MainCanvas* a, int pWnd)
+    internal static unsafe int MoveCursorByKey(MainCanvas* canvas, int pWnd)
     {
-        int pos = jh(a, pWnd);
-        if (*IntField(a, KeyUpOffset) == 1)
+        int pos = CursorLine(canvas, pWnd);
+        if (*IntField(canvas, KeyUpOffset) == 1)
         {
             int previous = pos;
             pos = pos - 1;
             if (previous == 0)
-                pos = Memory(a)[pWnd + WndLines] - 1;
-            SelectLine(a, pWnd, pos);
+                pos = Memory(canvas)[pWnd + WndLines] - 1;
+            SelectLine(canvas, pWnd, pos);
         }
-        if (*IntField(a, KeyDownOffset) == 1)
+        if (*IntField(canvas, KeyDownOffset) == 1)
         {
             pos = pos + 1;
-            if (pos == Memory(a)[pWnd + WndLines])
+            if (pos == Memory(canvas)[pWnd + WndLines])
                 pos = 0;
-            SelectLine(a, pWnd, pos);
+            SelectLine(canvas, pWnd, pos);
         }
         return pos;
     }
 
     // Select the line under the pointer (255 if none)
-    internal static unsafe int je(MainCanvas* a, int pWnd, int iY, int iX)
+    internal static unsafe int SelectLineAt(MainCanvas* canvas, int pWnd, int iY, int iX)
     {
         if (pWnd == 0)
             return -1;
-        int current = jh(a, pWnd);
-        int left = ik(a, pWnd);
-        int lineHeight = ij(a, pWnd);
-        int width = lineHeight * Memory(a)[pWnd + WndColumns] / 2;
-        for (int line = 0; line < Memory(a)[pWnd + WndLines]; line += 1)
+        int current = CursorLine(canvas, pWnd);
+        int left = TextLeft(canvas, pWnd);
+        int lineHeight = LineHeight(canvas, pWnd);
+        int width = lineHeight * Memory(canvas)[pWnd + WndColumns] / 2;
+        for (int line = 0; line < Memory(canvas)[pWnd + WndLines]; line += 1)
         {
-            int top = il(a, pWnd) + (lineHeight + ig(a, pWnd)) * line;
+            int top = TextTop(canvas, pWnd) + (lineHeight + LineGap(canvas, pWnd)) * line;
             if (top < iY && iY < top + lineHeight && left < iX && iX < left + width)
             {
                 if (current != line)
-                    SelectLine(a, pWnd, line);
+                    SelectLine(canvas, pWnd, line);
                 return line;
             }
         }
         if (current != 255)
-            SelectLine(a, pWnd, 255);
+            SelectLine(canvas, pWnd, 255);
         return 255;
     }
 
     // Close a window
-    internal static unsafe int jf(MainCanvas* a, int p)
+    internal static unsafe int CloseWindow(MainCanvas* canvas, int p)
     {
-        int slot = jg(a, p);
+        int slot = WindowSlot(canvas, p);
         if (slot == -1)
             return 0;
-        WindowTable(a)[slot] = 0;
-        hb(a, p);
+        WindowTable(canvas)[slot] = 0;
+        FreeBytes(canvas, p);
         return 1;
     }
 
     // Slot of a window (-1 if not found)
-    internal static unsafe int jg(MainCanvas* a, int p)
+    internal static unsafe int WindowSlot(MainCanvas* canvas, int p)
     {
         for (int slot = 0; slot < 256; slot += 1)
         {
-            if (WindowTable(a)[slot] == p)
+            if (WindowTable(canvas)[slot] == p)
                 return slot;
         }
         return -1;
     }
 
     // Cursor position of a window
-    internal static unsafe int jh(MainCanvas* a, int pWnd)
+    internal static unsafe int CursorLine(MainCanvas* canvas, int pWnd)
     {
         if (pWnd == 0)
             return 256;
-        return WindowTable(a)[256 + jg(a, pWnd)] >> 16;
+        return WindowTable(canvas)[256 + WindowSlot(canvas, pWnd)] >> 16;
     }
 
-    internal static unsafe int ji(MainCanvas* a, int pStr, int n, int w, int v, int y, int x)
+    internal static unsafe int WriteStrings(MainCanvas* canvas, int pStr, int n, int w, int v, int y, int x)
     {
-        return ji(a, Memory(a), pStr, n, w, v, y, x);
+        return WriteStrings(canvas, Memory(canvas), pStr, n, w, v, y, x);
     }
 
     // Write a string and redraw
-    internal static unsafe void jk(MainCanvas* a, int pStr)
+    internal static unsafe void WriteAndRedraw(MainCanvas* canvas, int pStr)
     {
-        iz(a, Memory(a), pStr);
-        jm(a);
+        WriteString(canvas, Memory(canvas), pStr);
+        RedrawWindows(canvas);
     }
 
     // Write a string, go to the next line and redraw
-    internal static unsafe void jl(MainCanvas* a, int pStr)
+    internal static unsafe void WriteLineAndRedraw(MainCanvas* canvas, int pStr)
     {
-        iz(a, Memory(a), pStr);
-        TextState(a)[TextColumn] = 0;
-        TextState(a)[TextRow] += 1;
-        jm(a);
+        WriteString(canvas, Memory(canvas), pStr);
+        TextState(canvas)[TextColumn] = 0;
+        TextState(canvas)[TextRow] += 1;
+        RedrawWindows(canvas);
     }
 
     // Redraw all visible windows
-    internal static unsafe void jm(MainCanvas* a)
+    internal static unsafe void RedrawWindows(MainCanvas* canvas)
     {
         for (int slot = 0; slot < 256; slot += 1)
         {
-            int wnd = WindowTable(a)[slot];
-            if (wnd != 0 && Memory(a)[wnd + WndVisible] == 1)
-                iv(a, wnd);
+            int wnd = WindowTable(canvas)[slot];
+            if (wnd != 0 && Memory(canvas)[wnd + WndVisible] == 1)
+                DrawWindow(canvas, wnd);
         }
     }
 
     // Set line colours, highlighting the cursor line
-    internal static unsafe void jn(MainCanvas* a, int pWnd)
+    internal static unsafe void ColourLines(MainCanvas* canvas, int pWnd)
     {
-        int info = WindowTable(a)[256 + jg(a, pWnd)];
+        int info = WindowTable(canvas)[256 + WindowSlot(canvas, pWnd)];
         int fore = info & 255;
         int back = info >> 8 & 255;
         int cursor = info >> 16;
-        TextState(a)[TextWindow] = pWnd;
-        for (int line = 0; line < Memory(a)[pWnd + WndLines]; line += 1)
+        TextState(canvas)[TextWindow] = pWnd;
+        for (int line = 0; line < Memory(canvas)[pWnd + WndLines]; line += 1)
         {
             int lineFore = fore;
             int lineBack = back;
             if (fore == back)
             {
-                lineFore = ih(a, line, 0);
+                lineFore = CellFore(canvas, line, 0);
                 lineBack = 0;
                 if (lineFore == 0)
-                    lineFore = ii(a, line, 0);
+                    lineFore = CellBack(canvas, line, 0);
             }
             if (line == cursor)
-                iy(a, lineBack, lineFore, line, 0, 0);
+                SetLineColours(canvas, lineBack, lineFore, line, 0, 0);
             else
-                iy(a, lineFore, lineBack, line, 0, 0);
+                SetLineColours(canvas, lineFore, lineBack, line, 0, 0);
         }
     }
 
     // Redraw changed windows
-    internal static unsafe void jo(MainCanvas* a)
+    internal static unsafe void RedrawChanged(MainCanvas* canvas)
     {
         for (int slot = 0; slot < 256; slot += 1)
         {
-            int wnd = WindowTable(a)[slot];
-            if (wnd != 0 && Memory(a)[wnd + WndDirty] == 1)
+            int wnd = WindowTable(canvas)[slot];
+            if (wnd != 0 && Memory(canvas)[wnd + WndDirty] == 1)
             {
-                Memory(a)[wnd + WndDirty] = 0;
-                iv(a, wnd);
+                Memory(canvas)[wnd + WndDirty] = 0;
+                DrawWindow(canvas, wnd);
             }
         }
     }
 
-    // Subroutine jp
-    internal static unsafe void jp(MainCanvas* a, int pWnd, int pInf, int pSTr)
+    internal static unsafe void jp(MainCanvas* canvas, int pWnd, int pInf, int pSTr)
     {
     }
 
-    // Subroutine jq
     // Set Position
-    internal static unsafe void jq(MainCanvas* a, int pWnd, int iPos)
+    internal static unsafe void SetCursor(MainCanvas* canvas, int pWnd, int iPos)
     {
-        int wkPos = WindowTable(a)[256 + jg(a, pWnd)];
-        WindowTable(a)[256 + jg(a, pWnd)] = (wkPos & 65535) + iPos * 65536;         // Cursor Position
+        int wkPos = WindowTable(canvas)[256 + WindowSlot(canvas, pWnd)];
+        WindowTable(canvas)[256 + WindowSlot(canvas, pWnd)] = (wkPos & 65535) + iPos * 65536;         // Cursor Position
     }
 
-    // Subroutine jr
     // Draw a line ( x : if -1 , use current position , if -128 Center )
-    internal static unsafe void jr(MainCanvas* a, int pStr, int y, int x)
+    internal static unsafe void WriteLine(MainCanvas* canvas, int pStr, int y, int x)
     {
-        TextState(a)[TextRow] = y;
+        TextState(canvas)[TextRow] = y;
         if (x == -128)
-            TextState(a)[TextColumn] = (Memory(a)[TextState(a)[TextWindow] + WndColumns] - gl(a, Memory(a), pStr)) / 2;     // mc_charsPerLine
+            TextState(canvas)[TextColumn] = (Memory(canvas)[TextState(canvas)[TextWindow] + WndColumns] - StringLength(canvas, Memory(canvas), pStr)) / 2;     // mc_charsPerLine
         else if (x != -1)
-            TextState(a)[TextColumn] = x;
-        iz(a, Memory(a), pStr);
+            TextState(canvas)[TextColumn] = x;
+        WriteString(canvas, Memory(canvas), pStr);
     }
 
-    // Subroutine js
     // Draw an array
-    internal static unsafe void js(MainCanvas* a, int pWnd, int pIdx)
+    internal static unsafe void WriteArray(MainCanvas* canvas, int pWnd, int pIdx)
     {
-        js(a, pWnd, Memory(a), pIdx);
+        WriteArray(canvas, pWnd, Memory(canvas), pIdx);
     }
 
-    // Subroutine js
     // Draw an array held in the work area
-    internal static unsafe void js(MainCanvas* a, int pWnd, sbyte* sbp, int pIdx)
+    internal static unsafe void WriteArray(MainCanvas* canvas, int pWnd, sbyte* sbp, int pIdx)
     {
-        id(a, pWnd, (sbyte)32);                                   // Clear
-        for (int i = 0; i < WorkArea(a)[pIdx + 2]; i += 1)
+        ClearWindow(canvas, pWnd, (sbyte)32);                                   // Clear
+        for (int i = 0; i < WorkArea(canvas)[pIdx + 2]; i += 1)
         {
-            TextState(a)[TextRow] = WorkArea(a)[pIdx] * i;
-            TextState(a)[TextColumn] = WorkArea(a)[pIdx + 1] * i;
-            iz(a, sbp, WorkArea(a)[pIdx + i + 3]);
+            TextState(canvas)[TextRow] = WorkArea(canvas)[pIdx] * i;
+            TextState(canvas)[TextColumn] = WorkArea(canvas)[pIdx + 1] * i;
+            WriteString(canvas, sbp, WorkArea(canvas)[pIdx + i + 3]);
         }
     }
 
-    // Subroutine js
     // Draw an array ( pWnd = Window No, sbp = pointer to characters, ai = an array of information )
-    internal static unsafe void js(MainCanvas* a, int pWnd, sbyte* sbp, int[] ai)
+    internal static unsafe void WriteArray(MainCanvas* canvas, int pWnd, sbyte* sbp, int[] ai)
     {
-        id(a, pWnd, (sbyte)32);                                   // Clear
+        ClearWindow(canvas, pWnd, (sbyte)32);                                   // Clear
         for (int i = 0; i < ai[2]; i += 1)
         {
-            TextState(a)[TextRow] = ai[0] * i;
-            TextState(a)[TextColumn] = ai[1] * i;
-            iz(a, sbp, ai[i + 3]);
+            TextState(canvas)[TextRow] = ai[0] * i;
+            TextState(canvas)[TextColumn] = ai[1] * i;
+            WriteString(canvas, sbp, ai[i + 3]);
         }
     }
 
-    // Subroutine jt
     // Draw an array ( pWnd = Window No, pStr = pointer to character, n = number of data, w=Y increase, v= X increase )
-    internal static unsafe void jt(MainCanvas* a, int pWnd, int pStr, int n, int w, int v)
+    internal static unsafe void WriteLines(MainCanvas* canvas, int pWnd, int pStr, int n, int w, int v)
     {
-        jt(a, pWnd, Memory(a), pStr, n, w, v);
+        WriteLines(canvas, pWnd, Memory(canvas), pStr, n, w, v);
     }
     // Function   : Draw Lines
-    internal static unsafe void jt(MainCanvas* a, int pWnd, sbyte* sbp, int pStr, int n, int w, int v)
+    internal static unsafe void WriteLines(MainCanvas* canvas, int pWnd, sbyte* sbp, int pStr, int n, int w, int v)
     {
-        id(a, pWnd, (sbyte)32);
+        ClearWindow(canvas, pWnd, (sbyte)32);
         for (int i = 0; i < n; i += 1)
         {
-            TextState(a)[TextRow] = w * i;
-            TextState(a)[TextColumn] = v * i;
-            pStr += iz(a, sbp, pStr) + 1;
+            TextState(canvas)[TextRow] = w * i;
+            TextState(canvas)[TextColumn] = v * i;
+            pStr += WriteString(canvas, sbp, pStr) + 1;
         }
     }
 
-    // Subroutine BGT_cls
     // Clear black board
     internal static unsafe void BGT_cls()
     {
         if (mc == null) return;
-        MainCanvas* a = mc;
-        id(a, *IntField(a, ScreenWindowOffset));
+        MainCanvas* canvas = mc;
+        ClearWindow(canvas, *IntField(canvas, ScreenWindowOffset));
     }
 
-    // Subroutine BGT_setString
     // Character string placement
     internal static unsafe void BGT_setString(sbyte* s, int y, int x, int fc, int bc, int len)
     {
         // ..Position and colours
-        oa(mc, y, x, fc, bc);
+        SetTextPosition(mc, y, x, fc, bc);
         if (len != 32767)
         {
             // Partial output
-            iz(mc, s, 0, len);
+            WriteString(mc, s, 0, len);
         }
         else
         {
             // As it is
-            iz(mc, s);
+            WriteString(mc, s);
         }
     }
 
-    // Subroutine BGT_setString
     // Character string placement
     internal static unsafe void BGT_setString(sbyte* s, int y, int x, int fc, int bc)
     {
         BGT_setString(s, y, x, fc, bc, 32767);
     }
 
-    // Subroutine BGT_setString
     // Character string placement
     internal static unsafe void BGT_setString(sbyte* s, int y, int x, int fc)
     {
         BGT_setString(s, y, x, fc, -1, 32767);
     }
 
-    // Subroutine BGT_setString
     // Character string placement
     internal static unsafe void BGT_setString(sbyte* s)
     {
         BGT_setString(s, -1, -1, -1, -1, 32767);
     }
 
-    // Subroutine BGT_setInteger
     // Integer output
     internal static unsafe void BGT_setInteger(int n, int y, int x, int fc, int bc, int keta)
     {
         // ..Position and colours
-        oa(mc, y, x, fc, bc);
-        ja(mc, n, keta);
+        SetTextPosition(mc, y, x, fc, bc);
+        WriteNumber(mc, n, keta);
     }
 
-    // Subroutine BGT_setInteger
     // Integer output
     internal static void BGT_setInteger(int n, int y, int x, int fc, int bc)
     {
@@ -618,68 +604,67 @@ internal partial class Module1
         BGT_setInteger(n, y, x, fc, 0);
     }
 
-    // Subroutine jw
     // Event check
-    internal static unsafe int jw(MainCanvas* a)
+    internal static unsafe int CheckEvents(MainCanvas* canvas)
     {
         int b;
         for (b = 0; b < 48; b += 1)
         {
-            if (*ButtonState(a, b) == 1)
+            if (*ButtonState(canvas, b) == 1)
             {
-                *ButtonState(a, b) = 0;
-                mq(a, b);
-                ni(a, 126);
-                *IntField(a, RefreshRequestOffset) = 1;
+                *ButtonState(canvas, b) = 0;
+                ShowClanName(canvas, b);
+                WriteMessage(canvas, 126);
+                *IntField(canvas, RefreshRequestOffset) = 1;
                 return 1;
             }
         }
         for (b = 0; b < 48; b += 1)
         {
-            if (*ButtonState(a, b) == 3)
+            if (*ButtonState(canvas, b) == 3)
             {
-                *ButtonState(a, b) = 0;
-                mq(a, b);
-                ni(a, 129);
-                *IntField(a, RefreshRequestOffset) = 1;
+                *ButtonState(canvas, b) = 0;
+                ShowClanName(canvas, b);
+                WriteMessage(canvas, 129);
+                *IntField(canvas, RefreshRequestOffset) = 1;
                 return 1;
             }
-            else if (*ButtonState(a, b) == 8)
+            else if (*ButtonState(canvas, b) == 8)
             {
-                *ButtonState(a, b) = 9;
-                mq(a, b);
-                ni(a, 128);
-                *IntField(a, RefreshRequestOffset) = 1;
+                *ButtonState(canvas, b) = 9;
+                ShowClanName(canvas, b);
+                WriteMessage(canvas, 128);
+                *IntField(canvas, RefreshRequestOffset) = 1;
                 return 1;
             }
         }
         // Input buttons
         for (b = 0; b < 48; b += 1)
         {
-            if (*ButtonState(a, b) == 5)
+            if (*ButtonState(canvas, b) == 5)
             {
-                if (*IntField(a, InputModeOffset) == 2)
+                if (*IntField(canvas, InputModeOffset) == 2)
                 {
-                    *IntField(a, InputModeOffset) = 0;
-                    Memory(a)[*IntField(a, InputFlagOffset)] = 0;
-                    *IntField(a, InputChangedOffset) = 1;
-                    *ButtonState(a, b) = 7;
+                    *IntField(canvas, InputModeOffset) = 0;
+                    Memory(canvas)[*IntField(canvas, InputFlagOffset)] = 0;
+                    *IntField(canvas, InputChangedOffset) = 1;
+                    *ButtonState(canvas, b) = 7;
                 }
-                else if (*IntField(a, InputModeOffset) >= 3)
+                else if (*IntField(canvas, InputModeOffset) >= 3)
                 {
-                    *IntField(a, InputModeOffset) = 0;
-                    Memory(a)[*IntField(a, InputFlagOffset)] = 0;
-                    *IntField(a, InputChangedOffset) = 1;
-                    *ButtonState(a, b) = 4;
+                    *IntField(canvas, InputModeOffset) = 0;
+                    Memory(canvas)[*IntField(canvas, InputFlagOffset)] = 0;
+                    *IntField(canvas, InputChangedOffset) = 1;
+                    *ButtonState(canvas, b) = 4;
                 }
                 else
                 {
-                    mq(a, b);
-                    ni(a, 127);
-                    Memory(a)[*IntField(a, InputFlagOffset)] = 1;
-                    *IntField(a, InputChangedOffset) = 1;
-                    *IntField(a, InputModeOffset) = 2;
-                    nj(a);
+                    ShowClanName(canvas, b);
+                    WriteMessage(canvas, 127);
+                    Memory(canvas)[*IntField(canvas, InputFlagOffset)] = 1;
+                    *IntField(canvas, InputChangedOffset) = 1;
+                    *IntField(canvas, InputModeOffset) = 2;
+                    AskPlayer(canvas);
                     return 1;
                 }
             }
