@@ -35,7 +35,7 @@ unsafe internal partial class Module1
         int s = 0;
         for (n = 0; n < 6; n++)
         {
-            s = canvas->msn[32787 + (iArea * 6 + 5585 + n)];
+            s = canvas->ints[32787 + (iArea * 6 + 5585 + n)];
             if (s == iOther)
             {
                 break;
@@ -58,7 +58,7 @@ unsafe internal partial class Module1
         int n;
         for (n = 0; n < 48; n++)
         {
-            if (canvas->msn[32787 + (iArea * 48 + 2380 + n)] == 6)
+            if (canvas->ints[32787 + (iArea * 48 + 2380 + n)] == 6)
             {
                 break;
             }
@@ -78,7 +78,7 @@ unsafe internal partial class Module1
     internal static byte IsCapital(MainCanvas *canvas, int i)
     {
         byte result;
-        if (Capital(canvas, canvas->msn[32787 + (i * 7 + 4688)]) == i)
+        if (Capital(canvas, canvas->ints[32787 + (i * 7 + 4688)]) == i)
         {
             result = 1;
         }
@@ -91,15 +91,15 @@ unsafe internal partial class Module1
 
     internal static int Growth(MainCanvas* canvas, int iArea)
     {
-        int n = (EconomyStrength(canvas, iArea) * canvas->msn[32787 + (iArea * 7 + 4690)] * (RandomNumber(canvas, 32) + 32) / (canvas->msn[32787 + (iArea * 7 + 4684)] + 8) + 96) / 128;
+        int n = (EconomyStrength(canvas, iArea) * canvas->ints[32787 + (iArea * 7 + 4690)] * (RandomNumber(canvas, 32) + 32) / (canvas->ints[32787 + (iArea * 7 + 4684)] + 8) + 96) / 128;
         int result;
-        if (n < 999 - canvas->msn[32787 + (iArea * 7 + 4684)])
+        if (n < 999 - canvas->ints[32787 + (iArea * 7 + 4684)])
         {
             result = n;
         }
         else
         {
-            result = 999 - canvas->msn[32787 + (iArea * 7 + 4684)];
+            result = 999 - canvas->ints[32787 + (iArea * 7 + 4684)];
         }
         return result;
     }
@@ -114,7 +114,7 @@ unsafe internal partial class Module1
         TUS.memset(dist, 66, 66);
         dist[iOrigin] = 0;
         int n;
-        int r = canvas->msn[32787 + (iOrigin * 7 + 4688)];
+        int r = canvas->ints[32787 + (iOrigin * 7 + 4688)];
         for (n = 0; n < 66; n++)
         {
             int changed = 0;
@@ -126,10 +126,10 @@ unsafe internal partial class Module1
                 }
                 for (int j = 0; j < 6; j++)
                 {
-                    int d = canvas->msn[32787 + (i * 6 + 5585 + j)];
+                    int d = canvas->ints[32787 + (i * 6 + 5585 + j)];
                     if (d != -1)
                     {
-                        if ((canvas->msn[32787 + (d * 7 + 4688)] == r) && (dist[d] > n+1))
+                        if ((canvas->ints[32787 + (d * 7 + 4688)] == r) && (dist[d] > n+1))
                         {
                             dist[d] = n + 1;
                             changed = 1;
@@ -151,39 +151,39 @@ unsafe internal partial class Module1
 
     internal static void OpenUnitWindows(MainCanvas *canvas)
     {
-        canvas->ss[441989] = 1;
-        canvas->ss[441990] = -128;
-        canvas->ss[441991] = (sbyte)(canvas->msn[32804] * 2 + 4);
-        canvas->ss[441992] = 19;
-        canvas->ss[441993] = 0;
-        canvas->ss[441994] = 1;
-        canvas->ss[441995] = 6;
-        canvas->ss[441996] = 4;
-        canvas->ss[441997] = 0;
-        canvas->ss[441998] = 0;
-        canvas->ss[441999] = 0;
-        canvas->ss[442000] = 1;
-        canvas->ss[442001] = -1;
-        canvas->ss[442002] = -1;
-        canvas->ss[442003] = -1;
-        canvas->msn[38360] = OpenWindow(canvas, &canvas->ss[441989], 0);
+        canvas->bytes[441989] = 1;
+        canvas->bytes[441990] = -128;
+        canvas->bytes[441991] = (sbyte)(canvas->ints[32804] * 2 + 4);
+        canvas->bytes[441992] = 19;
+        canvas->bytes[441993] = 0;
+        canvas->bytes[441994] = 1;
+        canvas->bytes[441995] = 6;
+        canvas->bytes[441996] = 4;
+        canvas->bytes[441997] = 0;
+        canvas->bytes[441998] = 0;
+        canvas->bytes[441999] = 0;
+        canvas->bytes[442000] = 1;
+        canvas->bytes[442001] = -1;
+        canvas->bytes[442002] = -1;
+        canvas->bytes[442003] = -1;
+        canvas->ints[38360] = OpenWindow(canvas, &canvas->bytes[441989], 0);
 
-        canvas->ss[441989] = (sbyte)(canvas->msn[32804] * 7 + 58);
-        canvas->ss[441990] = -128;
-        canvas->ss[441991] = 3;
-        canvas->ss[441992] = 19;
-        canvas->ss[441993] = 0;
-        canvas->ss[441994] = 1;
-        canvas->ss[441995] = 6;
-        canvas->ss[441996] = 4;
-        canvas->ss[441997] = 0;
-        canvas->ss[441998] = 0;
-        canvas->ss[441999] = 0;
-        canvas->ss[442000] = 1;
-        canvas->ss[442001] = -1;
-        canvas->ss[442002] = -1;
-        canvas->ss[442003] = -1;
-        canvas->msn[38361] = OpenWindow(canvas, &canvas->ss[441989], 0);
+        canvas->bytes[441989] = (sbyte)(canvas->ints[32804] * 7 + 58);
+        canvas->bytes[441990] = -128;
+        canvas->bytes[441991] = 3;
+        canvas->bytes[441992] = 19;
+        canvas->bytes[441993] = 0;
+        canvas->bytes[441994] = 1;
+        canvas->bytes[441995] = 6;
+        canvas->bytes[441996] = 4;
+        canvas->bytes[441997] = 0;
+        canvas->bytes[441998] = 0;
+        canvas->bytes[441999] = 0;
+        canvas->bytes[442000] = 1;
+        canvas->bytes[442001] = -1;
+        canvas->bytes[442002] = -1;
+        canvas->bytes[442003] = -1;
+        canvas->ints[38361] = OpenWindow(canvas, &canvas->bytes[441989], 0);
     }
 
     internal static int MixColours(MainCanvas *canvas, int col1, int col2)
@@ -237,194 +237,194 @@ unsafe internal partial class Module1
 
     internal static void ShowMessageLine(MainCanvas *canvas, int iMsg)
     {
-        canvas->msn[24584 + (canvas->msn[32785] + 4)] = canvas->msn[38358];
-        canvas->msn[24584 + canvas->msn[32785]] = 0;
-        canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
-        canvas->msn[24584 + (canvas->msn[32785] + 2)] = 255;
-        canvas->msn[24584 + (canvas->msn[32785] + 3)] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 4)] = canvas->ints[38358];
+        canvas->ints[24584 + canvas->ints[32785]] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 2)] = 255;
+        canvas->ints[24584 + (canvas->ints[32785] + 3)] = 0;
         WriteMessage(canvas, 30);
-        canvas->msn[24584 + canvas->msn[32785]] = 0;
-        canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+        canvas->ints[24584 + canvas->ints[32785]] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
         WriteMessage(canvas, iMsg);
-        canvas->ss[32 + (canvas->msn[24584 + (canvas->msn[32785] + 4)] + 17)] = 1;
-        canvas->msn[38339] = 1;
+        canvas->bytes[32 + (canvas->ints[24584 + (canvas->ints[32785] + 4)] + 17)] = 1;
+        canvas->ints[38339] = 1;
     }
 
     internal static void ShowClanName(MainCanvas *canvas, int n)
     {
-        canvas->msn[24584 + (canvas->msn[32785] + 4)] = canvas->msn[38358];
-        canvas->msn[24584 + canvas->msn[32785]] = 0;
-        canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
-        canvas->msn[24584 + (canvas->msn[32785] + 2)] = 255;
-        canvas->msn[24584 + (canvas->msn[32785] + 3)] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 4)] = canvas->ints[38358];
+        canvas->ints[24584 + canvas->ints[32785]] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 2)] = 255;
+        canvas->ints[24584 + (canvas->ints[32785] + 3)] = 0;
         WriteMessage(canvas, 30);
-        canvas->msn[24584 + canvas->msn[32785]] = 0;
-        canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+        canvas->ints[24584 + canvas->ints[32785]] = 0;
+        canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
         WriteClanName(canvas, n, 6);
-        canvas->ss[32 + (canvas->msn[24584 + (canvas->msn[32785] + 4)] + 17)] = 1;
-        canvas->msn[38339] = 1;
+        canvas->bytes[32 + (canvas->ints[24584 + (canvas->ints[32785] + 4)] + 17)] = 1;
+        canvas->ints[38339] = 1;
     }
 
     internal static void WriteClanName(MainCanvas *canvas, int iNat, int iLen)
     {
-        WriteString(canvas, &canvas->ss[399352], ClanLeader(canvas, iNat, 0) * 19, iLen);
+        WriteString(canvas, &canvas->bytes[399352], ClanLeader(canvas, iNat, 0) * 19, iLen);
     }
 
     internal static void ShowWindow(MainCanvas *canvas, int iNo)
     {
-        canvas->ss[32 + iNo] = 1;
-        canvas->ss[32 + iNo + 17] = 1;
-        canvas->msn[38339] = 1;
+        canvas->bytes[32 + iNo] = 1;
+        canvas->bytes[32 + iNo + 17] = 1;
+        canvas->ints[38339] = 1;
 
-        if (iNo == canvas->msn[38364])
+        if (iNo == canvas->ints[38364])
         {
-            WriteNumber(canvas, canvas->msn[32813], 4, 0, 0, 255, 0, canvas->msn[38364]);
+            WriteNumber(canvas, canvas->ints[32813], 4, 0, 0, 255, 0, canvas->ints[38364]);
             WriteMessage(canvas, 33);
-            WriteMessage(canvas, canvas->msn[32800] + 34, 0, 7, 255);
+            WriteMessage(canvas, canvas->ints[32800] + 34, 0, 7, 255);
         }
     }
 
     internal static void ShowWindow(MainCanvas *canvas, int iNo, int iTarget, int iMode)
     {
-        canvas->ss[32 + iNo] = 1;
-        canvas->ss[32 + iNo + 17] = 1;
+        canvas->bytes[32 + iNo] = 1;
+        canvas->bytes[32 + iNo + 17] = 1;
 
-        canvas->msn[38339] = 1;
+        canvas->ints[38339] = 1;
 
-        if (iNo == canvas->msn[38351] || iNo == canvas->msn[38352])
+        if (iNo == canvas->ints[38351] || iNo == canvas->ints[38352])
         {
 
             ClearWindow(canvas, iNo);
             int iWidth = 4;
-            if (iNo == canvas->msn[38352])
+            if (iNo == canvas->ints[38352])
             {
                 iWidth = 6;
             }
-            canvas->msn[24584 + canvas->msn[32785]] = 0;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 242;
-            canvas->msn[24584 + (canvas->msn[32785] + 3)] = 0;
+            canvas->ints[24584 + canvas->ints[32785]] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 242;
+            canvas->ints[24584 + (canvas->ints[32785] + 3)] = 0;
 
-            WriteString(canvas, &canvas->ss[399352], ClanLeader(canvas, canvas->msn[32787 + (iTarget * 7 + 4688)], 0) * 19, iWidth);
+            WriteString(canvas, &canvas->bytes[399352], ClanLeader(canvas, canvas->ints[32787 + (iTarget * 7 + 4688)], 0) * 19, iWidth);
 
-            if (iNo == canvas->msn[38352])
+            if (iNo == canvas->ints[38352])
             {
                 WriteMessage(canvas, 66);
             }
             iWidth = 4;
-            if (iNo == canvas->msn[38352])
+            if (iNo == canvas->ints[38352])
             {
                 iWidth = 8;
             }
 
-            canvas->msn[24584 + canvas->msn[32785]] = 1;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 255;
-            WriteString(canvas, &canvas->ss[402344], iTarget * 8, iWidth);
+            canvas->ints[24584 + canvas->ints[32785]] = 1;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 255;
+            WriteString(canvas, &canvas->bytes[402344], iTarget * 8, iWidth);
 
             iWidth = 2;
-            if (iNo == canvas->msn[38352])
+            if (iNo == canvas->ints[38352])
             {
                 iWidth = 4;
             }
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 243;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 243;
 
-            canvas->msn[24584 + canvas->msn[32785]] = 2;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+            canvas->ints[24584 + canvas->ints[32785]] = 2;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
             WriteMessage(canvas, 62, iWidth);
 
-            canvas->msn[24584 + canvas->msn[32785]] = 3;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+            canvas->ints[24584 + canvas->ints[32785]] = 3;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
             WriteMessage(canvas, 63, iWidth);
 
-            canvas->msn[24584 + canvas->msn[32785]] = 4;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+            canvas->ints[24584 + canvas->ints[32785]] = 4;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
             WriteMessage(canvas, 64, iWidth);
 
-            canvas->msn[24584 + canvas->msn[32785]] = 5;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+            canvas->ints[24584 + canvas->ints[32785]] = 5;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
             WriteMessage(canvas, 65, iWidth);
 
             iWidth = 3;
             int iCol = 2;
-            if (iNo == canvas->msn[38352])
+            if (iNo == canvas->ints[38352])
             {
                 iWidth = 4;
                 iCol = 4;
             }
 
-            if (canvas->msn[32787 + (iTarget + 64680)] == 0)
+            if (canvas->ints[32787 + (iTarget + 64680)] == 0)
             {
                 return;
             }
 
-            canvas->msn[24584 + canvas->msn[32785]] = 2;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = iCol;
-            WriteNumber(canvas, canvas->msn[32787 + (iTarget * 7 + 4684)], iWidth);
+            canvas->ints[24584 + canvas->ints[32785]] = 2;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = iCol;
+            WriteNumber(canvas, canvas->ints[32787 + (iTarget * 7 + 4684)], iWidth);
 
-            canvas->msn[24584 + canvas->msn[32785]] = 3;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = iCol;
-            WriteNumber(canvas, canvas->msn[32787 + (iTarget * 7 + 4685)], iWidth);
+            canvas->ints[24584 + canvas->ints[32785]] = 3;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = iCol;
+            WriteNumber(canvas, canvas->ints[32787 + (iTarget * 7 + 4685)], iWidth);
 
-            canvas->msn[24584 + canvas->msn[32785]] = 4;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = iCol;
+            canvas->ints[24584 + canvas->ints[32785]] = 4;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = iCol;
             WriteNumber(canvas, ProvinceSoldiers(canvas, iTarget), iWidth);
 
-            canvas->msn[24584 + canvas->msn[32785]] = 5;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = iCol;
-            WriteNumber(canvas, canvas->msn[32787 + (iTarget * 7 + 4687)], iWidth);
+            canvas->ints[24584 + canvas->ints[32785]] = 5;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = iCol;
+            WriteNumber(canvas, canvas->ints[32787 + (iTarget * 7 + 4687)], iWidth);
 
         }
 
-        if (iNo == canvas->msn[38353])
+        if (iNo == canvas->ints[38353])
         {
-            ClearWindow(canvas, canvas->msn[38353]);
-            canvas->msn[24584 + (canvas->msn[32785] + 3)] = 0;
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 252;
+            ClearWindow(canvas, canvas->ints[38353]);
+            canvas->ints[24584 + (canvas->ints[32785] + 3)] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 252;
             for (int n4 = 0; n4 < 3; n4++)
             {
-                canvas->msn[24584 + canvas->msn[32785]] = n4;
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+                canvas->ints[24584 + canvas->ints[32785]] = n4;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
                 WriteMessage(canvas, n4 + 59);
 
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 6;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 6;
                 WriteNumber(canvas, ProvinceBest(canvas, iTarget, n4 * 4 + 92), 2);
             }
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 254;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 254;
 
             for (int k4 = 0; k4 < 4; k4++)
             {
-                canvas->msn[24584 + canvas->msn[32785]] = k4 + 3;
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+                canvas->ints[24584 + canvas->ints[32785]] = k4 + 3;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
                 WriteMessage(canvas, k4 + 115);
                 WriteMessage(canvas, 76);
 
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 6;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 6;
                 WriteNumber(canvas, ProvinceBest(canvas, iTarget, k4 * 4 + 104), 2);
             }
 
 
         }
 
-        if (iNo == canvas->msn[38359])
+        if (iNo == canvas->ints[38359])
         {
             ClearWindow(canvas, iNo);
             WriteMessage(canvas, 58, 0, 0, 242);
 
-            WriteNumber(canvas, canvas->msn[32787 + (iTarget + 28)], 6);
+            WriteNumber(canvas, canvas->ints[32787 + (iTarget + 28)], 6);
         }
 
-        if (iNo == canvas->msn[38360])
+        if (iNo == canvas->ints[38360])
         {
             ClearWindow(canvas, iNo, (sbyte)32);
-            *(short*)&canvas->ss[442260 + iTarget * 258] = 0;
+            *(short*)&canvas->bytes[442260 + iTarget * 258] = 0;
 
             int iCount;
             int iHasNext;
             int iTop;
             int iSel;
             int iKind;
-            if (canvas->msn[114822] == -1)
+            if (canvas->ints[114822] == -1)
             {
                 short* bi = SortUnitList(canvas, SortUnitList(canvas, UnitList(canvas, iMode & 1, iTarget, -1), 108), 104);
                 if (iMode == 8)
@@ -435,81 +435,81 @@ unsafe internal partial class Module1
 
                 for (int s = 0; s <= 128; s++)
                 {
-                    canvas->msn[114822 + s] = bi[s];
+                    canvas->ints[114822 + s] = bi[s];
                 }
 
-                int iBase = canvas->msn[114822];
+                int iBase = canvas->ints[114822];
                 if ((iMode & 4) != 0)
                 {
-                    canvas->msn[114822 + (iBase + 1)] = 1;
+                    canvas->ints[114822 + (iBase + 1)] = 1;
                 }
                 else
                 {
-                    canvas->msn[114822 + (iBase + 1)] = 0;
+                    canvas->ints[114822 + (iBase + 1)] = 0;
                 }
-                canvas->msn[114822 + (iBase + 2)] = 0;
-                if (iMode != 0 && canvas->msn[114822] > 0 || (iMode & 4) != 0)
+                canvas->ints[114822 + (iBase + 2)] = 0;
+                if (iMode != 0 && canvas->ints[114822] > 0 || (iMode & 4) != 0)
                 {
-                    canvas->msn[114822 + (iBase + 3)] = 1;
+                    canvas->ints[114822 + (iBase + 3)] = 1;
                 }
                 else
                 {
-                    canvas->msn[114822 + (iBase + 3)] = 0;
+                    canvas->ints[114822 + (iBase + 3)] = 0;
                 }
-                canvas->msn[114822 + (iBase + 4)] = iMode;
+                canvas->ints[114822 + (iBase + 4)] = iMode;
             }
 
-            iCount = canvas->msn[114822];
-            iHasNext = canvas->msn[114822 + (iCount + 1)];
-            iTop = canvas->msn[114822 + (iCount + 2)];
-            iSel = canvas->msn[114822 + (iCount + 3)];
-            iKind = canvas->msn[114822 + (iCount + 4)];
+            iCount = canvas->ints[114822];
+            iHasNext = canvas->ints[114822 + (iCount + 1)];
+            iTop = canvas->ints[114822 + (iCount + 2)];
+            iSel = canvas->ints[114822 + (iCount + 3)];
+            iKind = canvas->ints[114822 + (iCount + 4)];
 
-            canvas->msn[24584 + (canvas->msn[32785] + 3)] = 0;
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 249;
-            canvas->msn[24584 + canvas->msn[32785]] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 3)] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 249;
+            canvas->ints[24584 + canvas->ints[32785]] = 0;
             if (iTop > 0)
             {
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
                 WriteMessage(canvas, 105);
             }
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 3;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 3;
             WriteMessage(canvas, 104);
             if (iCount - iTop + iHasNext > 3)
             {
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 8;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 8;
                 WriteMessage(canvas, 106);
             }
             if (iKind == 5)
             {
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 13;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 13;
                 WriteMessage(canvas, 107);
             }
             else
             {
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 12;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 12;
                 WriteMessage(canvas, 115, 2);
                 WriteMessage(canvas, 76, 1);
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 16;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 16;
                 WriteMessage(canvas, 116, 2);
                 WriteMessage(canvas, 76, 1);
             }
 
-            for (int n = 0; n < canvas->ss[32 + (canvas->msn[38360] + 3)] - 1; n++)
+            for (int n = 0; n < canvas->bytes[32 + (canvas->ints[38360] + 3)] - 1; n++)
             {
                 int iRow = n + iTop + 1;
-                int iUnit = canvas->msn[114822 + iRow] & 32767;
-                if ((canvas->msn[114822 + iRow] & 32768) != 0)
+                int iUnit = canvas->ints[114822 + iRow] & 32767;
+                if ((canvas->ints[114822 + iRow] & 32768) != 0)
                 {
-                    canvas->msn[24584 + (canvas->msn[32785] + 2)] = 216;
+                    canvas->ints[24584 + (canvas->ints[32785] + 2)] = 216;
                 }
                 else
                 {
-                    canvas->msn[24584 + (canvas->msn[32785] + 2)] = (iRow & 1) * 4 + 251;
+                    canvas->ints[24584 + (canvas->ints[32785] + 2)] = (iRow & 1) * 4 + 251;
                 }
-                canvas->msn[24584 + (canvas->msn[32785] + 3)] = 0;
-                canvas->msn[24584 + canvas->msn[32785]] = n + 1;
-                canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+                canvas->ints[24584 + (canvas->ints[32785] + 3)] = 0;
+                canvas->ints[24584 + canvas->ints[32785]] = n + 1;
+                canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
 
                 if (iCount < iRow)
                 {
@@ -517,92 +517,92 @@ unsafe internal partial class Module1
                     {
                         if (iSel == iRow)
                         {
-                            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 0;
-                            canvas->msn[24584 + (canvas->msn[32785] + 3)] = 255;
+                            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 0;
+                            canvas->ints[24584 + (canvas->ints[32785] + 3)] = 255;
                         }
                         WriteMessage(canvas, 89);
                     }
                     break;
                 }
 
-                WriteString(canvas, &canvas->ss[399352], iUnit * 19, 6);
-                WriteString(canvas, &canvas->ss[399352], iUnit * 19 + 6, 4);
+                WriteString(canvas, &canvas->bytes[399352], iUnit * 19, 6);
+                WriteString(canvas, &canvas->bytes[399352], iUnit * 19 + 6, 4);
                 if (iKind == 5)
                 {
-                    canvas->msn[24584 + (canvas->msn[32785] + 1)] = 11;
-                    WriteString(canvas, &canvas->ss[402344], UnitField(canvas, iUnit, 136) * 8, 8);
+                    canvas->ints[24584 + (canvas->ints[32785] + 1)] = 11;
+                    WriteString(canvas, &canvas->bytes[402344], UnitField(canvas, iUnit, 136) * 8, 8);
                 }
                 else
                 {
-                    canvas->msn[24584 + (canvas->msn[32785] + 1)] = 12;
+                    canvas->ints[24584 + (canvas->ints[32785] + 1)] = 12;
                     WriteNumber(canvas, UnitField(canvas, iUnit, 104), 2);
-                    canvas->msn[24584 + (canvas->msn[32785] + 1)] = 16;
+                    canvas->ints[24584 + (canvas->ints[32785] + 1)] = 16;
                     WriteNumber(canvas, UnitField(canvas, iUnit, 108), 2);
                 }
                 if (iSel == iRow)
                 {
-                    if (canvas->msn[24584 + (canvas->msn[32785] + 2)] != 216)
+                    if (canvas->ints[24584 + (canvas->ints[32785] + 2)] != 216)
                     {
-                        canvas->msn[24584 + (canvas->msn[32785] + 2)] = 0;
+                        canvas->ints[24584 + (canvas->ints[32785] + 2)] = 0;
                     }
-                    SetLineColours(canvas, canvas->msn[24584 + (canvas->msn[32785] + 2)], 255, n + 1, 0, 0);
-                    ShowWindow(canvas, canvas->msn[38361], iUnit, 0);
-                    canvas->msn[24584 + (canvas->msn[32785] + 4)] = iNo;
+                    SetLineColours(canvas, canvas->ints[24584 + (canvas->ints[32785] + 2)], 255, n + 1, 0, 0);
+                    ShowWindow(canvas, canvas->ints[38361], iUnit, 0);
+                    canvas->ints[24584 + (canvas->ints[32785] + 4)] = iNo;
                 }
             }
         }
 
         // 兵士数値
-        if (iNo == canvas->msn[38361])
+        if (iNo == canvas->ints[38361])
         {
             ClearWindow(canvas, iNo, (sbyte)32);
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 255;
-            canvas->msn[24584 + (canvas->msn[32785] + 3)] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 255;
+            canvas->ints[24584 + (canvas->ints[32785] + 3)] = 0;
 
-            canvas->msn[24584 + canvas->msn[32785]] = 0;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+            canvas->ints[24584 + canvas->ints[32785]] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
 
-            WriteString(canvas, &canvas->ss[402344], UnitField(canvas, iTarget, 136) * 8, 8);
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 9;
+            WriteString(canvas, &canvas->bytes[402344], UnitField(canvas, iTarget, 136) * 8, 8);
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 9;
 
             WriteMessage(canvas, 64, 4);
             WriteNumber(canvas, UnitField(canvas, iTarget, 144), 2);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 252;
-            canvas->msn[24584 + canvas->msn[32785]] = 1;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 252;
+            canvas->ints[24584 + canvas->ints[32785]] = 1;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
 
-            WriteNumber(canvas, canvas->msn[32813] - UnitField(canvas, iTarget, 80), 0);
+            WriteNumber(canvas, canvas->ints[32813] - UnitField(canvas, iTarget, 80), 0);
             WriteMessage(canvas, 124);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 5;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 5;
             WriteMessage(canvas, 59, 2);
             WriteNumber(canvas, UnitField(canvas, iTarget, 92), 0);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 10;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 10;
             WriteMessage(canvas, 60, 2);
             WriteNumber(canvas, UnitField(canvas, iTarget, 96), 0);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 15;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 15;
             WriteMessage(canvas, 61, 2);
             WriteNumber(canvas, UnitField(canvas, iTarget, 100), 0);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 2)] = 254;
-            canvas->msn[24584 + canvas->msn[32785]] = 2;
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 0;
+            canvas->ints[24584 + (canvas->ints[32785] + 2)] = 254;
+            canvas->ints[24584 + canvas->ints[32785]] = 2;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
 
             WriteMessage(canvas, 115, 2);
             WriteNumber(canvas, UnitField(canvas, iTarget, 104), 0);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 5;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 5;
             WriteMessage(canvas, 116, 2);
             WriteNumber(canvas, UnitField(canvas, iTarget, 108), 0);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 10;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 10;
             WriteMessage(canvas, 117, 2);
             WriteNumber(canvas, UnitField(canvas, iTarget, 112), 0);
 
-            canvas->msn[24584 + (canvas->msn[32785] + 1)] = 15;
+            canvas->ints[24584 + (canvas->ints[32785] + 1)] = 15;
             WriteMessage(canvas, 118, 2);
             WriteNumber(canvas, UnitField(canvas, iTarget, 116), 0);
         }
@@ -612,12 +612,12 @@ unsafe internal partial class Module1
     {
         if (iCou < 0)
         {
-            ClearWindow(canvas, canvas->msn[38353]);
-            ClearWindow(canvas, canvas->msn[38351]);
+            ClearWindow(canvas, canvas->ints[38353]);
+            ClearWindow(canvas, canvas->ints[38351]);
         }
         else
         {
-            ShowWindow(canvas, canvas->msn[38351], iCou, 0);
+            ShowWindow(canvas, canvas->ints[38351], iCou, 0);
         }
     }
 
@@ -656,9 +656,9 @@ unsafe internal partial class Module1
     {
         if ((y != 0) && (x != 0))
         {
-            canvas->msn[38331] = canvas->msn[38331] * getHeight() / y;
-            canvas->msn[38332] = canvas->msn[38332] * getWidth() / x;
-            canvas->msn[38337] = 1;
+            canvas->ints[38331] = canvas->ints[38331] * getHeight() / y;
+            canvas->ints[38332] = canvas->ints[38332] * getWidth() / x;
+            canvas->ints[38337] = 1;
         }
     }
     internal static void MarkBorders(MainCanvas *canvas)
@@ -667,25 +667,25 @@ unsafe internal partial class Module1
         {
             for (int k = 0; k < 140; k++)
             {
-                if ((canvas->ss[402873 + j * 140 + 26492 + k] != -3) && (canvas->ss[402873 + j * 140 + 26492 + k] != -5))
+                if ((canvas->bytes[402873 + j * 140 + 26492 + k] != -3) && (canvas->bytes[402873 + j * 140 + 26492 + k] != -5))
                 {
                     continue;
                 }
                 int l = 1;
                 for (; l < 4; l++)
                 {
-                    if (canvas->msn[32787 + (canvas->msn[32787 + ((j * 140 * 4) + 8584 + (k * 4))] * 7 + 4688)] != canvas->msn[32787 + (canvas->msn[32787 + ((j * 140 * 4) + 8584 + (k * 4) + l)] * 7 + 4688)])
+                    if (canvas->ints[32787 + (canvas->ints[32787 + ((j * 140 * 4) + 8584 + (k * 4))] * 7 + 4688)] != canvas->ints[32787 + (canvas->ints[32787 + ((j * 140 * 4) + 8584 + (k * 4) + l)] * 7 + 4688)])
                     {
                         break;
                     }
                 }
-                if (l == 4 || canvas->msn[32787 + ((j * 140 * 4) + 8584 + (k * 4) + l)] < 0)
+                if (l == 4 || canvas->ints[32787 + ((j * 140 * 4) + 8584 + (k * 4) + l)] < 0)
                 {
-                    canvas->msn[32787 + ((j * 140) + 53384 + k)] = 0;
+                    canvas->ints[32787 + ((j * 140) + 53384 + k)] = 0;
                 }
                 else
                 {
-                    canvas->msn[32787 + ((j * 140) + 53384 + k)] = 2;
+                    canvas->ints[32787 + ((j * 140) + 53384 + k)] = 2;
                 }
             }
         }
@@ -694,7 +694,7 @@ unsafe internal partial class Module1
         {
             for (int k = 0; k < 140; k++)
             {
-                if ((canvas->msn[32787 + ((j * 140) + 53384 + k)] & 1) == 0)
+                if ((canvas->ints[32787 + ((j * 140) + 53384 + k)] & 1) == 0)
                 {
                     continue;
                 }
@@ -712,7 +712,7 @@ unsafe internal partial class Module1
                         {
                             continue;
                         }
-                        if (canvas->msn[32787 + ((ci * 140) + 53384 + o)] == 2)
+                        if (canvas->ints[32787 + ((ci * 140) + 53384 + o)] == 2)
                         {
                             break;
                         }
@@ -724,11 +724,11 @@ unsafe internal partial class Module1
                 }
                 if (n == 2 && l == 2)
                 {
-                    canvas->msn[32787 + ((j * 140) + 53384 + k)] = 3;
+                    canvas->ints[32787 + ((j * 140) + 53384 + k)] = 3;
                 }
                 else
                 {
-                    canvas->msn[32787 + ((j * 140) + 53384 + k)] = 1;
+                    canvas->ints[32787 + ((j * 140) + 53384 + k)] = 1;
                 }
             }
         }
@@ -739,13 +739,13 @@ unsafe internal partial class Module1
         int j;
         for (j = 0; j < 66; j++)
         {
-            if (canvas->msn[32787 + (j * 7 + 4688)] == canvas->msn[32794])
+            if (canvas->ints[32787 + (j * 7 + 4688)] == canvas->ints[32794])
             {
-                canvas->msn[32787 + (j + 64680)] = 3;
+                canvas->ints[32787 + (j + 64680)] = 3;
             }
             else
             {
-                canvas->msn[32787 + (j + 64680)] = iLevel;
+                canvas->ints[32787 + (j + 64680)] = iLevel;
             }
         }
 
@@ -753,19 +753,19 @@ unsafe internal partial class Module1
         {
             for (j = 0; j < 66; j++)
             {
-                if (canvas->msn[32787 + (j + 64680)] != i + 1)
+                if (canvas->ints[32787 + (j + 64680)] != i + 1)
                 {
                     continue;
                 }
                 int n;
                 for (n = 0; n < 6; n++)
                 {
-                    int d = canvas->msn[32787 + (j * 6 + 5585 + n)];
+                    int d = canvas->ints[32787 + (j * 6 + 5585 + n)];
                     if (d != -1)
                     {
-                        if (canvas->msn[32787 + (d + 64680)] == 0)
+                        if (canvas->ints[32787 + (d + 64680)] == 0)
                         {
-                            canvas->msn[32787 + (d + 64680)] = i;
+                            canvas->ints[32787 + (d + 64680)] = i;
                         }
                         continue;
                     }

@@ -131,7 +131,7 @@ internal partial class Module1
     {
         TUJ_Font* f = (TUJ_Font*)((byte*)canvas + 131116) + n;
         ((DJ_Graphics*)canvas)->font = f->handle;
-        canvas->aj[8410] = f->height;
+        canvas->data[8410] = f->height;
     }
 
     // Draw len bytes at (x, y) in the colours of 164796 and 164800
@@ -218,12 +218,12 @@ internal partial class Module1
     // Message n of the message table
     internal static unsafe void WriteMessage(MainCanvas* canvas, int n)
     {
-        WriteString(canvas, Memory(canvas), WorkArea(canvas)[canvas->TUJ_msgidx + n]);
+        WriteString(canvas, Memory(canvas), WorkArea(canvas)[canvas->messageIndex + n]);
     }
 
     internal static unsafe void WriteMessage(MainCanvas* canvas, int n, int len)
     {
-        WriteString(canvas, Memory(canvas), WorkArea(canvas)[canvas->TUJ_msgidx + n], len);
+        WriteString(canvas, Memory(canvas), WorkArea(canvas)[canvas->messageIndex + n], len);
     }
 
     internal static unsafe void WriteMessage(MainCanvas* canvas, int n, int y, int x, int fc)

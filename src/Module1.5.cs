@@ -8,7 +8,7 @@ internal partial class Module1
     {
         if (a < 0 || a >= 128)
             return;
-        sbyte* u = &canvas->TUJ_bugun_zik[a * 19];
+        sbyte* u = &canvas->units[a * 19];
         if (b == 80)
         {
             u[10] = (sbyte)(v & 255);
@@ -72,7 +72,7 @@ internal partial class Module1
         int n = 0;
         for (int o = 0; o < 48; o++)
         {
-            if (o != clan && canvas->aj[clan * 48 + 5981 + o] != 0 && canvas->aj[clan * 48 + 2380 + o] < 8)
+            if (o != clan && canvas->data[clan * 48 + 5981 + o] != 0 && canvas->data[clan * 48 + 2380 + o] < 8)
                 n++;
         }
         return n;
@@ -81,16 +81,16 @@ internal partial class Module1
     // The neighbour of p of another, unallied clan that p's clan likes least (-1 if none)
     internal static unsafe int LeastLikedNeighbour(MainCanvas* canvas, int p)
     {
-        int w = canvas->aj[p * 7 + 4688];
+        int w = canvas->data[p * 7 + 4688];
         int r = -1;
         int low = 256;
-        for (int g = 0; g < 6 && canvas->aj[p * 6 + 5585 + g] != -1; g++)
+        for (int g = 0; g < 6 && canvas->data[p * 6 + 5585 + g] != -1; g++)
         {
-            int s = canvas->aj[p * 6 + 5585 + g];
-            int x = canvas->aj[s * 7 + 4688];
-            if (x == w || canvas->aj[w * 48 + 2380 + x] >= 8 || canvas->aj[w * 48 + 76 + x] >= low)
+            int s = canvas->data[p * 6 + 5585 + g];
+            int x = canvas->data[s * 7 + 4688];
+            if (x == w || canvas->data[w * 48 + 2380 + x] >= 8 || canvas->data[w * 48 + 76 + x] >= low)
                 continue;
-            low = canvas->aj[w * 48 + 76 + x];
+            low = canvas->data[w * 48 + 76 + x];
             r = s;
         }
         return r;
@@ -106,8 +106,8 @@ internal partial class Module1
     internal static unsafe int MarchSoldiers(MainCanvas* canvas, int p)
     {
         int n = 0;
-        for (int h = 1; h <= canvas->ak[p * 129]; h++)
-            n += UnitField(canvas, canvas->ak[p * 129 + h], 144);
+        for (int h = 1; h <= canvas->marchLists[p * 129]; h++)
+            n += UnitField(canvas, canvas->marchLists[p * 129 + h], 144);
         return n;
     }
 
@@ -115,7 +115,7 @@ internal partial class Module1
     internal static unsafe void MaybeDefend(MainCanvas* canvas, int p, int percent)
     {
         if (RandomNumber(canvas, 100) < percent)
-            canvas->aj[p + 5212] = 4;
+            canvas->data[p + 5212] = 4;
     }
 
     // Give p the order to march on q with the best units up to limit soldiers; 1 if given
@@ -123,8 +123,8 @@ internal partial class Module1
     {
         if (q == -1 || ChooseMarchers(canvas, 0, p, limit)[0] == 0)
             return 0;
-        canvas->aj[p + 5212] = order;
-        canvas->aj[p + 5278] = q;
+        canvas->data[p + 5212] = order;
+        canvas->data[p + 5278] = q;
         return 1;
     }
 
@@ -133,11 +133,11 @@ internal partial class Module1
     {
         int best = -1;
         int most = 0;
-        for (int g = 0; g < 6 && canvas->aj[p * 6 + 5585 + g] != -1; g++)
+        for (int g = 0; g < 6 && canvas->data[p * 6 + 5585 + g] != -1; g++)
         {
-            int q = canvas->aj[p * 6 + 5585 + g];
+            int q = canvas->data[p * 6 + 5585 + g];
             int foreign = ProvinceInfo(canvas, 8, 0, q);
-            if (canvas->aj[q * 7 + 4688] == canvas->aj[p * 7 + 4688] && foreign > most)
+            if (canvas->data[q * 7 + 4688] == canvas->data[p * 7 + 4688] && foreign > most)
             {
                 most = foreign;
                 best = q;
@@ -145,7 +145,7 @@ internal partial class Module1
         }
         if (OrderMarch(canvas, p, 7, best, 65535) == 0)
             return 0;
-        canvas->aj[p + 5410] = MarchSoldiers(canvas, p);
+        canvas->data[p + 5410] = MarchSoldiers(canvas, p);
         return 1;
     }
 
@@ -154,12 +154,12 @@ internal partial class Module1
     {
         int best = -1;
         int rich = -1;
-        for (int g = 0; g < 6 && canvas->aj[p * 6 + 5585 + g] != -1; g++)
+        for (int g = 0; g < 6 && canvas->data[p * 6 + 5585 + g] != -1; g++)
         {
-            int q = canvas->aj[p * 6 + 5585 + g];
-            if (canvas->aj[q * 7 + 4688] == canvas->aj[p * 7 + 4688] && canvas->aj[q * 7 + 4684] >= a && ProvinceSoldiers(canvas, q) < b && canvas->aj[q * 7 + 4684] > rich)
+            int q = canvas->data[p * 6 + 5585 + g];
+            if (canvas->data[q * 7 + 4688] == canvas->data[p * 7 + 4688] && canvas->data[q * 7 + 4684] >= a && ProvinceSoldiers(canvas, q) < b && canvas->data[q * 7 + 4684] > rich)
             {
-                rich = canvas->aj[q * 7 + 4684];
+                rich = canvas->data[q * 7 + 4684];
                 best = q;
             }
         }
@@ -169,29 +169,29 @@ internal partial class Module1
     // Attack with amount soldiers the weakest neighbour of an unallied clan liked less than level
     internal static unsafe int AttackWeakest(MainCanvas* canvas, int p, int amount, int level)
     {
-        int w = canvas->aj[p * 7 + 4688];
+        int w = canvas->data[p * 7 + 4688];
         int best = -1;
         int weak = int.MaxValue;
-        for (int g = 0; g < 6 && canvas->aj[p * 6 + 5585 + g] != -1; g++)
+        for (int g = 0; g < 6 && canvas->data[p * 6 + 5585 + g] != -1; g++)
         {
-            int q = canvas->aj[p * 6 + 5585 + g];
-            int x = canvas->aj[q * 7 + 4688];
+            int q = canvas->data[p * 6 + 5585 + g];
+            int x = canvas->data[q * 7 + 4688];
             int strength = ProvinceInfo(canvas, 4, q, 0);
-            if (x == w || canvas->aj[w * 48 + 2380 + x] >= 8 || canvas->aj[w * 48 + 76 + x] >= level || strength >= weak)
+            if (x == w || canvas->data[w * 48 + 2380 + x] >= 8 || canvas->data[w * 48 + 76 + x] >= level || strength >= weak)
                 continue;
             weak = strength;
             best = q;
         }
         if (OrderMarch(canvas, p, 1, best, amount) == 0)
             return 0;
-        canvas->aj[p + 5410] = amount;
+        canvas->data[p + 5410] = amount;
         return 1;
     }
 
     // Ask the player the question on the message line: yes sets input mode 3
     internal static unsafe void AskPlayer(MainCanvas* canvas)
     {
-        int w = canvas->TUJ_wColWhite;
+        int w = canvas->messageLine;
         int n = Memory(canvas)[w + WndColumns];
         sbyte* q = stackalloc sbyte[n + 1];
         CopyBytes(canvas, q, 0, Memory(canvas), w + WndText, n);
@@ -206,7 +206,7 @@ internal partial class Module1
     // The map of a fresh data work, from the scenario
     internal static unsafe int FreshMap(MainCanvas* canvas)
     {
-        Fill(canvas, canvas->TUJ_datawork, 26492, (sbyte)-1, 11200);
+        Fill(canvas, canvas->dataWork, 26492, (sbyte)-1, 11200);
         ReadScenario(canvas, 77);
         return 1;
     }
@@ -220,13 +220,13 @@ internal partial class Module1
         if (kind == 0)
         {
             for (i = 0; i < 128; i++)
-                canvas->TUJ_bugun_zik[i * 19 + 17] = -1;
+                canvas->units[i * 19 + 17] = -1;
             for (i = 0; i < 48; i++)
-                canvas->TUJ_bugun_zik[2944 + i] = -1;
+                canvas->units[2944 + i] = -1;
             for (i = 0; i < 66; i++)
             {
-                canvas->aj[i * 7 + 4688] = -1;
-                Fill(canvas, &canvas->aj[i * 6 + 5585], 0, -1, 6);
+                canvas->data[i * 7 + 4688] = -1;
+                Fill(canvas, &canvas->data[i * 6 + 5585], 0, -1, 6);
             }
         }
         int p = LoadResource(canvas, "scenario.txt");
@@ -241,32 +241,32 @@ internal partial class Module1
             int k = ParseNumber(canvas, m, f[1]);
             if (m[i] == 71)
             {
-                canvas->aj[26] = k;
-                canvas->aj[13] = ParseNumber(canvas, m, f[2]);
+                canvas->data[26] = k;
+                canvas->data[13] = ParseNumber(canvas, m, f[2]);
                 canvas->T = ParseNumber(canvas, m, f[3]);
-                canvas->TUJ_winsel = ParseNumber(canvas, m, f[4]);
-                canvas->ah = canvas->TUJ_winsel;
-                canvas->TUJ_sys_a[125] = ParseNumber(canvas, m, f[5]);
+                canvas->playerClan = ParseNumber(canvas, m, f[4]);
+                canvas->turnClan = canvas->playerClan;
+                canvas->sys[125] = ParseNumber(canvas, m, f[5]);
             }
             if (m[i] == 67)
             {
-                canvas->aj[k + 28] = ParseNumber(canvas, m, f[2]);
-                canvas->TUJ_bugun_zik[2944 + k] = (sbyte)ParseNumber(canvas, m, f[3]);
-                canvas->aj[k + 64584] = ParseNumber(canvas, m, f[4]);
-                canvas->aj[k + 64632] = ParseNumber(canvas, m, f[5]);
+                canvas->data[k + 28] = ParseNumber(canvas, m, f[2]);
+                canvas->units[2944 + k] = (sbyte)ParseNumber(canvas, m, f[3]);
+                canvas->data[k + 64584] = ParseNumber(canvas, m, f[4]);
+                canvas->data[k + 64632] = ParseNumber(canvas, m, f[5]);
             }
             if (m[i] == 80)
             {
-                CopyName(canvas, &canvas->TUJ_bugun_zik[2992 + k * 8], m, f[2], 8);
+                CopyName(canvas, &canvas->units[2992 + k * 8], m, f[2], 8);
                 for (int r = 0; r < 7; r++)
-                    canvas->aj[k * 7 + 4684 + r] = ParseNumber(canvas, m, f[3 + r]);
+                    canvas->data[k * 7 + 4684 + r] = ParseNumber(canvas, m, f[3 + r]);
                 for (int g = 10; g < n; g++)
-                    canvas->aj[k * 6 + 5585 + g - 10] = ParseNumber(canvas, m, f[g]);
+                    canvas->data[k * 6 + 5585 + g - 10] = ParseNumber(canvas, m, f[g]);
             }
             if (m[i] == 85)
             {
-                CopyName(canvas, &canvas->TUJ_bugun_zik[k * 19], m, f[2], 6);
-                CopyName(canvas, &canvas->TUJ_bugun_zik[k * 19 + 6], m, f[3], 4);
+                CopyName(canvas, &canvas->units[k * 19], m, f[2], 6);
+                CopyName(canvas, &canvas->units[k * 19 + 6], m, f[3], 4);
                 SetUnitField(canvas, k, 80, ParseNumber(canvas, m, f[4]));
                 for (int s = 0; s < 11; s++)
                     SetUnitField(canvas, k, s * 4 + 92, ParseNumber(canvas, m, f[5 + s]));
@@ -275,13 +275,13 @@ internal partial class Module1
             }
             if (m[i] == 82)
             {
-                canvas->aj[k * 48 + 76 + ParseNumber(canvas, m, f[2])] = ParseNumber(canvas, m, f[3]);
-                canvas->aj[k * 48 + 2380 + ParseNumber(canvas, m, f[2])] = ParseNumber(canvas, m, f[4]);
+                canvas->data[k * 48 + 76 + ParseNumber(canvas, m, f[2])] = ParseNumber(canvas, m, f[3]);
+                canvas->data[k * 48 + 2380 + ParseNumber(canvas, m, f[2])] = ParseNumber(canvas, m, f[4]);
             }
             if (m[i] == 77)
             {
                 for (int x = 0; m[f[2] + x] != 0; x++)
-                    canvas->TUJ_datawork[26492 + k * 140 + x] = (sbyte)(m[f[2] + x] == 46 ? -1 : m[f[2] + x] - 65);
+                    canvas->dataWork[26492 + k * 140 + x] = (sbyte)(m[f[2] + x] == 46 ? -1 : m[f[2] + x] - 65);
             }
         }
         FreeBytes(canvas, p);

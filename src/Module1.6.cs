@@ -6,7 +6,7 @@ using System.Windows.Forms;
 // The start: the canvas, the window, the frame and the player's turn.
 internal partial class Module1
 {
-    // The handle block: msn index, Y, X, lines, columns of each window
+    // The handle block: ints index, Y, X, lines, columns of each window
     private static readonly int[] Windows = {
         38350, -128, -128, 6, 24,
         38351, 0, -127, 6, 5,
@@ -37,13 +37,13 @@ internal partial class Module1
         SetKeyMasks(canvas);
         MakeFonts(canvas, 0);
         int p = LoadResource(canvas, "messages.txt");
-        canvas->TUJ_msgidx = AllocInts(canvas, 130);
-        IndexMessages(canvas, WorkArea(canvas), canvas->TUJ_msgidx, Memory(canvas), p, 130);
+        canvas->messageIndex = AllocInts(canvas, 130);
+        IndexMessages(canvas, WorkArea(canvas), canvas->messageIndex, Memory(canvas), p, 130);
         ReadScenario(canvas, 0);
         for (int i = 0; i < Windows.Length; i += 5)
-            canvas->msn[Windows[i]] = OpenTextWindow(canvas, Windows[i + 1], Windows[i + 2], Windows[i + 3], Windows[i + 4], 1);
+            canvas->ints[Windows[i]] = OpenTextWindow(canvas, Windows[i + 1], Windows[i + 2], Windows[i + 3], Windows[i + 4], 1);
         OpenUnitWindows(canvas);
-        Memory(canvas)[canvas->TUJ_wColWhite + WndVisible] = 1;
+        Memory(canvas)[canvas->messageLine + WndVisible] = 1;
         LoadData(canvas);
         ShowPlayerView(canvas);
         return canvas;
@@ -53,8 +53,8 @@ internal partial class Module1
     internal static unsafe void ShowPlayerView(MainCanvas* canvas)
     {
         FrontierLevels(canvas, 0);
-        ShowWindow(canvas, canvas->msn[38359], canvas->TUJ_winsel, 0);
-        ShowWindow(canvas, canvas->msn[38364]);
+        ShowWindow(canvas, canvas->ints[38359], canvas->playerClan, 0);
+        ShowWindow(canvas, canvas->ints[38364]);
     }
 
     // End of the player's turn: relations, then each computer clan's orders
@@ -63,18 +63,18 @@ internal partial class Module1
         GrowRelations(canvas);
         for (int clan = 0; clan < 48; clan++)
         {
-            if (clan == canvas->TUJ_winsel || ProvinceInfo(canvas, 1, 0, clan) == 0)
+            if (clan == canvas->playerClan || ProvinceInfo(canvas, 1, 0, clan) == 0)
                 continue;
             ComputerOrders(canvas, 0, clan);
             for (int p = 0; p < 66; p++)
             {
-                if (canvas->aj[p * 7 + 4688] == clan && p != Capital(canvas, clan))
+                if (canvas->data[p * 7 + 4688] == clan && p != Capital(canvas, clan))
                     ComputerOrders(canvas, 1, p);
             }
         }
-        canvas->ah = canvas->TUJ_winsel;
+        canvas->turnClan = canvas->playerClan;
         ShowPlayerView(canvas);
-        canvas->TUJ_NewData = 1;
+        canvas->newData = 1;
     }
 
     // Select the province under the pointer, unless a window is there; its number, or -1
@@ -90,8 +90,8 @@ internal partial class Module1
         if (p < 0)
             return -1;
         ProvinceInfo(canvas, 5, p, 0);
-        canvas->msn[114822] = -1;
-        ShowWindow(canvas, canvas->msn[38360], p, 8);
+        canvas->ints[114822] = -1;
+        ShowWindow(canvas, canvas->ints[38360], p, 8);
         return p;
     }
 
@@ -99,15 +99,15 @@ internal partial class Module1
     internal static unsafe int Frame(MainCanvas* canvas)
     {
         ReadKeys(canvas);
-        if (canvas->aj[8415 + 7] == 1)
+        if (canvas->data[8415 + 7] == 1)
             EndTurn(canvas);
         CheckEvents(canvas);
-        if (canvas->TUJ_wbSELECT == 0 && canvas->aj[5] == 0 && canvas->TUJ_NewData == 0 && *IntField(canvas, InputChangedOffset) == 0)
+        if (canvas->windowsChanged == 0 && canvas->data[5] == 0 && canvas->newData == 0 && *IntField(canvas, InputChangedOffset) == 0)
             return 0;
         *IntField(canvas, InputChangedOffset) = 0;
-        canvas->TUJ_wbSELECT = 0;
-        canvas->aj[5] = 0;
-        canvas->TUJ_NewData = 0;
+        canvas->windowsChanged = 0;
+        canvas->data[5] = 0;
+        canvas->newData = 0;
         return 1;
     }
 

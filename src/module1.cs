@@ -176,9 +176,9 @@ internal partial class Module1 {
     int pSrc,
     int count) {
         int t = 0;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + 98336);
         while (count-- > 0) {
-            TUJ__a[pDest] = TUJ__a[pSrc];
+            workArea[pDest] = workArea[pSrc];
             ++pDest;
             ++pSrc;
         }
@@ -202,9 +202,9 @@ internal partial class Module1 {
     
     internal static unsafe int Fill(MainCanvas* canvas,int dest,int c,int count) {
         int t = 0;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + 98336);
         while (count-- > 0) {
-            TUJ__a[dest + count] = c;
+            workArea[dest + count] = c;
         }
         t = dest;
         return t;
@@ -305,21 +305,21 @@ internal partial class Module1 {
     }
     
     internal static unsafe int RandomNumber(MainCanvas* canvas,int n) {
-        int* gs_seed1 = (int*)((byte*)canvas + 164784);
-        int* gs_seed2 = (int*)((byte*)canvas + 164780);
-        if (*gs_seed1 < 1 || *gs_seed1 > 4095) {
-            *gs_seed1 = 1;
-            *gs_seed2 = *gs_seed2 + 1;
+        int* seed1 = (int*)((byte*)canvas + 164784);
+        int* seed2 = (int*)((byte*)canvas + 164780);
+        if (*seed1 < 1 || *seed1 > 4095) {
+            *seed1 = 1;
+            *seed2 = *seed2 + 1;
         }
-        if (*gs_seed2 < 1 || *gs_seed2 > 1048575) {
-            *gs_seed2 = 1;
+        if (*seed2 < 1 || *seed2 > 1048575) {
+            *seed2 = 1;
         }
         int t = 0;
         int iIdx = 0;
         iIdx = 1561650090;
-        iIdx -= *gs_seed2;
-        iIdx /= *gs_seed1;
-        *gs_seed1 = *gs_seed1 + 1;
+        iIdx -= *seed2;
+        iIdx /= *seed1;
+        *seed1 = *seed1 + 1;
         t = iIdx % n;
         return t;
     }
@@ -512,13 +512,13 @@ internal partial class Module1 {
     
     internal static unsafe int ByteBlockSize(MainCanvas* canvas,int ptr) {
         int iIdx = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + 32;
         iIdx = 8;
         while (iIdx < GetInt(canvas,
-        gs_AV, 0)) {
+        heap, 0)) {
             if (GetInt(canvas,
-            gs_AV, iIdx) == ptr) {
-                return GetInt(canvas, gs_AV, iIdx + 4) - ptr + 1;
+            heap, iIdx) == ptr) {
+                return GetInt(canvas, heap, iIdx + 4) - ptr + 1;
             }
             iIdx += 8;
         }
@@ -527,11 +527,11 @@ internal partial class Module1 {
     
     internal static unsafe int IntBlockSize(MainCanvas* canvas,int ptr) {
         int iIdx = 0;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + 98336);
         iIdx = 2;
-        while (iIdx < TUJ__a[0]) {
-            if (TUJ__a[iIdx] == ptr) {
-                return TUJ__a[iIdx + 1] - TUJ__a[iIdx] + 1;
+        while (iIdx < workArea[0]) {
+            if (workArea[iIdx] == ptr) {
+                return workArea[iIdx + 1] - workArea[iIdx] + 1;
             }
             iIdx += 2;
         }
@@ -550,7 +550,7 @@ internal partial class Module1 {
         int k = 0;
         int l = 0;
         int iIdx = 0;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + 98336);
         iIdx = AllocInts(canvas, n);
         Fill(canvas, iIdx, 0, n);
         if (b == 0) {
@@ -560,16 +560,16 @@ internal partial class Module1 {
                 iVal = int.MinValue;
                 j = 0;
                 for (; j < n; ++j) {
-                    if (sw > TUJ__a[p + j] && (iVal < TUJ__a[p + j])) {
-                        iVal = TUJ__a[p + j];
+                    if (sw > workArea[p + j] && (iVal < workArea[p + j])) {
+                        iVal = workArea[p + j];
                     }
                 }
                 sw = iVal;
                 k = 0;
                 l = 0;
                 for (; l < n; ++l) {
-                    if (iVal == TUJ__a[p + l]) {
-                        TUJ__a[iIdx + l] = i;
+                    if (iVal == workArea[p + l]) {
+                        workArea[iIdx + l] = i;
                         ++k;
                     }
                 }
@@ -586,13 +586,13 @@ internal partial class Module1 {
         int j = 0;
         int t = 0;
         int k = 0;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + 98336);
         sdw = AllocInts(canvas, n);
         j = 0;
         for (i = 0; i < n; ++i) {
             for (k = 0; k < n; ++k) {
-                if (TUJ__a[p + k] == i) {
-                    TUJ__a[sdw + j] = k;
+                if (workArea[p + k] == i) {
+                    workArea[sdw + j] = k;
                     ++j;
                 }
             }
@@ -680,24 +680,24 @@ internal partial class Module1 {
     internal static unsafe void ReadKeys(MainCanvas* canvas) {
         int iIdx = 0;
         int sdw = 0;
-        int* JOYPAD = (int*)((byte*)canvas + 131148);
+        int* data = (int*)((byte*)canvas + 131148);
         sdw = getKeypadState(canvas);
         for (iIdx = 0; iIdx < 19; ++iIdx) {
             if ((sdw &
-            JOYPAD[iIdx + 8434]) == 0) {
-                if (JOYPAD[iIdx + 8415] != -128) {
-                    --JOYPAD[iIdx + 8415];
+            data[iIdx + 8434]) == 0) {
+                if (data[iIdx + 8415] != -128) {
+                    --data[iIdx + 8415];
                 }
-                if (JOYPAD[iIdx + 8415] > 0) {
-                    JOYPAD[iIdx + 8415] = 0;
+                if (data[iIdx + 8415] > 0) {
+                    data[iIdx + 8415] = 0;
                 }
             } else {
-                if (JOYPAD[iIdx + 8415] != 127) {
-                    ++JOYPAD[iIdx + 8415];
+                if (data[iIdx + 8415] != 127) {
+                    ++data[iIdx + 8415];
                 }
-                if (JOYPAD[iIdx + 8415] <
+                if (data[iIdx + 8415] <
                 1) {
-                    JOYPAD[iIdx + 8415] = 1;
+                    data[iIdx + 8415] = 1;
                 }
             }
         }
@@ -708,14 +708,14 @@ internal partial class Module1 {
     }
     
     internal static unsafe void MakeTextState(MainCanvas* canvas) {
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
-        int* ___ts_handle = (int*)((byte*)canvas + 131140);
-        *___ts_handle = AllocInts(canvas, 5);
+        int* workArea = (int*)((byte*)canvas + 98336);
+        int* textState = (int*)((byte*)canvas + 131140);
+        *textState = AllocInts(canvas, 5);
         Fill(canvas,
-        TUJ__a,
-        *___ts_handle, 0, 5);
-        TUJ__a[*___ts_handle + 2] = 255;
-        TUJ__a[*___ts_handle + 3] = 0;
+        workArea,
+        *textState, 0, 5);
+        workArea[*textState + 2] = 255;
+        workArea[*textState + 3] = 0;
     }
     
     internal static unsafe int MakeWindowRecord(MainCanvas* canvas,
@@ -723,21 +723,21 @@ internal partial class Module1 {
     int iIdx) {
         int iImage = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + 32;
         iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
-        gs_AV[iImage + 1] = (sbyte)ip[iIdx];
-        gs_AV[iImage + 2] = (sbyte)ip[iIdx + 1];
-        gs_AV[iImage + 3] = (sbyte)ip[iIdx + 2];
-        gs_AV[iImage + 4] = (sbyte)ip[iIdx + 3];
-        gs_AV[iImage + 5] = (sbyte)ip[iIdx + 4];
-        gs_AV[iImage + 6] = (sbyte)ip[iIdx + 5];
-        gs_AV[iImage + 7] = (sbyte)ip[iIdx + 6];
-        gs_AV[iImage + 8] = (sbyte)ip[iIdx + 7];
-        gs_AV[iImage + 11] = (sbyte)(ip[iIdx + 8] & 255);
-        gs_AV[iImage + 10] = (sbyte)((ip[iIdx + 8] >> 8) & 255);
-        gs_AV[iImage + 9] = (sbyte)(ip[iIdx + 8] >> 16);
-        gs_AV[iImage + 12] = -1;
-        gs_AV[iImage + 16] = 32;
+        heap[iImage + 1] = (sbyte)ip[iIdx];
+        heap[iImage + 2] = (sbyte)ip[iIdx + 1];
+        heap[iImage + 3] = (sbyte)ip[iIdx + 2];
+        heap[iImage + 4] = (sbyte)ip[iIdx + 3];
+        heap[iImage + 5] = (sbyte)ip[iIdx + 4];
+        heap[iImage + 6] = (sbyte)ip[iIdx + 5];
+        heap[iImage + 7] = (sbyte)ip[iIdx + 6];
+        heap[iImage + 8] = (sbyte)ip[iIdx + 7];
+        heap[iImage + 11] = (sbyte)(ip[iIdx + 8] & 255);
+        heap[iImage + 10] = (sbyte)((ip[iIdx + 8] >> 8) & 255);
+        heap[iImage + 9] = (sbyte)(ip[iIdx + 8] >> 16);
+        heap[iImage + 12] = -1;
+        heap[iImage + 16] = 32;
         ClearWindow(canvas,
         iImage);
         t = iImage;
@@ -749,24 +749,24 @@ internal partial class Module1 {
     int iIdx) {
         int iImage = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + 32;
         iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
-        gs_AV[iImage + 1] = ip[iIdx];
-        gs_AV[iImage + 2] = ip[iIdx + 1];
-        gs_AV[iImage + 3] = ip[iIdx + 2];
-        gs_AV[iImage + 4] = ip[iIdx + 3];
-        gs_AV[iImage + 5] = ip[iIdx + 4];
-        gs_AV[iImage + 6] = ip[iIdx + 5];
-        gs_AV[iImage + 7] = ip[iIdx + 6];
-        gs_AV[iImage + 8] = ip[iIdx + 7];
-        gs_AV[iImage + 11] = ip[iIdx + 8];
-        gs_AV[iImage + 10] = ip[iIdx + 9];
-        gs_AV[iImage + 9] = ip[iIdx + 10];
-        gs_AV[iImage + 12] = ip[iIdx + 11];
-        gs_AV[iImage + 15] = ip[iIdx + 12];
-        gs_AV[iImage + 14] = ip[iIdx + 13];
-        gs_AV[iImage + 13] = ip[iIdx + 14];
-        gs_AV[iImage + 16] = 32;
+        heap[iImage + 1] = ip[iIdx];
+        heap[iImage + 2] = ip[iIdx + 1];
+        heap[iImage + 3] = ip[iIdx + 2];
+        heap[iImage + 4] = ip[iIdx + 3];
+        heap[iImage + 5] = ip[iIdx + 4];
+        heap[iImage + 6] = ip[iIdx + 5];
+        heap[iImage + 7] = ip[iIdx + 6];
+        heap[iImage + 8] = ip[iIdx + 7];
+        heap[iImage + 11] = ip[iIdx + 8];
+        heap[iImage + 10] = ip[iIdx + 9];
+        heap[iImage + 9] = ip[iIdx + 10];
+        heap[iImage + 12] = ip[iIdx + 11];
+        heap[iImage + 15] = ip[iIdx + 12];
+        heap[iImage + 14] = ip[iIdx + 13];
+        heap[iImage + 13] = ip[iIdx + 14];
+        heap[iImage + 16] = 32;
         ClearWindow(canvas,
         iImage);
         t = iImage;
@@ -782,19 +782,19 @@ internal partial class Module1 {
     internal static unsafe void ClearWindow(MainCanvas* canvas,
     int iNo,
     sbyte sb) {
-        sbyte* gs_AV = (sbyte*)canvas + 32;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
-        int* ___ts_handle = (int*)((byte*)canvas + 131140);
-        int iW = gs_AV[iNo + 3] * gs_AV[iNo + 4];
+        sbyte* heap = (sbyte*)canvas + 32;
+        int* workArea = (int*)((byte*)canvas + 98336);
+        int* textState = (int*)((byte*)canvas + 131140);
+        int iW = heap[iNo + 3] * heap[iNo + 4];
         Fill(canvas,
-        gs_AV,
+        heap,
         iNo + 18, sb, iW);
         Fill(canvas,
-        gs_AV,
+        heap,
         iNo + 18 + iW, (sbyte)0, iW * 2);
-        TUJ__a[*___ts_handle + 4] = iNo;
-        TUJ__a[*___ts_handle] = 0;
-        TUJ__a[*___ts_handle + 1] = 0;
+        workArea[*textState + 4] = iNo;
+        workArea[*textState] = 0;
+        workArea[*textState + 1] = 0;
     }
     
     internal static unsafe void ReleaseInts(MainCanvas* canvas,int p) {
@@ -804,8 +804,8 @@ internal partial class Module1 {
     internal static unsafe int LineGap(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
-        iRes = gs_AV[iNo + 6];
+        sbyte* heap = (sbyte*)canvas + 32;
+        iRes = heap[iNo + 6];
         if (((long)iRes) < 0) {
             iRes = LineHeight(canvas, iNo) / -iRes;
         } else {
@@ -818,34 +818,34 @@ internal partial class Module1 {
     internal static unsafe int CellFore(MainCanvas* canvas,
     int iY,
     int iX) {
-        sbyte* gs_AV = (sbyte*)canvas + 32;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
-        int iImage = TUJ__a[*(int*)((byte*)canvas + 131140) + 4];
-        int iWidth = gs_AV[iImage + 4];
-        int iPlane = gs_AV[iImage + 3] * iWidth;
+        sbyte* heap = (sbyte*)canvas + 32;
+        int* workArea = (int*)((byte*)canvas + 98336);
+        int iImage = workArea[*(int*)((byte*)canvas + 131140) + 4];
+        int iWidth = heap[iImage + 4];
+        int iPlane = heap[iImage + 3] * iWidth;
         int iPos = iImage + 18 + iY * iWidth + iX;
-        int iRes = gs_AV[iPos + iPlane];
+        int iRes = heap[iPos + iPlane];
         return iRes;
     }
     
     internal static unsafe int CellBack(MainCanvas* canvas,
     int iY,
     int iX) {
-        sbyte* gs_AV = (sbyte*)canvas + 32;
-        int* TUJ__a = (int*)((byte*)canvas + 98336);
-        int iImage = TUJ__a[*(int*)((byte*)canvas + 131140) + 4];
-        int iWidth = gs_AV[iImage + 4];
-        int iPlane = gs_AV[iImage + 3] * iWidth;
+        sbyte* heap = (sbyte*)canvas + 32;
+        int* workArea = (int*)((byte*)canvas + 98336);
+        int iImage = workArea[*(int*)((byte*)canvas + 131140) + 4];
+        int iWidth = heap[iImage + 4];
+        int iPlane = heap[iImage + 3] * iWidth;
         int iPos = iImage + 18 + iY * iWidth + iX;
-        int iRes = gs_AV[iPos + iPlane * 2];
+        int iRes = heap[iPos + iPlane * 2];
         return iRes;
     }
     
     internal static unsafe int LineHeight(MainCanvas* canvas,int p) {
         int sw = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
-        sw = gs_AV[p + 5];
+        sbyte* heap = (sbyte*)canvas + 32;
+        sw = heap[p + 5];
         if (((long)sw) != 0) {
             t = sw;
         } else {
@@ -856,25 +856,25 @@ internal partial class Module1 {
     
     internal static unsafe int TextLeft(MainCanvas* canvas,int pNo) {
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + 32;
         t = WindowLeft(canvas, pNo) +
-        gs_AV[pNo + 8] * getWidth() / 240;
+        heap[pNo + 8] * getWidth() / 240;
         return t;
     }
     
     internal static unsafe int TextTop(MainCanvas* canvas,int pNo) {
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + 32;
         t = WindowTop(canvas, pNo) +
-        gs_AV[pNo + 7] * getHeight() / 240;
+        heap[pNo + 7] * getHeight() / 240;
         return t;
     }
     
     internal static unsafe int WindowLeft(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
-        iRes = gs_AV[iNo + 2];
+        sbyte* heap = (sbyte*)canvas + 32;
+        iRes = heap[iNo + 2];
         if (iRes >= 0) {
             t = iRes * getWidth() / 120;
         } else {
@@ -896,10 +896,10 @@ internal partial class Module1 {
         int iRes = 0;
         int iB = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + 32;
         iA = LineHeight(canvas, iNo);
         iB = LineGap(canvas, iNo);
-        iRes = gs_AV[iNo + 1];
+        iRes = heap[iNo + 1];
         iHeight = getHeight() - WindowHeight(canvas, iNo);
         if (iRes == -128) {
             t = iHeight / 2;
@@ -919,8 +919,8 @@ internal partial class Module1 {
     internal static unsafe int WindowWidth(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
-        iRes = gs_AV[iNo + 4] * LineHeight(canvas, iNo) / 2 + gs_AV[iNo +
+        sbyte* heap = (sbyte*)canvas + 32;
+        iRes = heap[iNo + 4] * LineHeight(canvas, iNo) / 2 + heap[iNo +
         8] * getWidth() / 120;
         t = iRes;
         return t;
@@ -930,10 +930,10 @@ internal partial class Module1 {
         int iRes = 0;
         int t = 0;
         int sw = 0;
-        sbyte* gs_AV = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + 32;
         sw = LineGap(canvas, iNo);
-        iRes = gs_AV[iNo + 3] * LineHeight(canvas, iNo) + gs_AV[iNo + 7] * getHeight() / 120
-        + sw * (gs_AV[iNo + 3] - 1);
+        iRes = heap[iNo + 3] * LineHeight(canvas, iNo) + heap[iNo + 7] * getHeight() / 120
+        + sw * (heap[iNo + 3] - 1);
         t = iRes;
         return t;
     }

@@ -19,7 +19,7 @@ internal static unsafe class Kit
     // The text of a window's row, NULs as spaces, trailing spaces cut
     internal static string Row(MainCanvas* c, int wnd, int row)
     {
-        sbyte* m = &c->ss[32 + wnd];
+        sbyte* m = &c->bytes[32 + wnd];
         StringBuilder s = new StringBuilder();
         for (int i = 0; i < m[4]; i++)
             s.Append(m[18 + row * m[4] + i] == 0 ? ' ' : (char)m[18 + row * m[4] + i]);
@@ -29,11 +29,11 @@ internal static unsafe class Kit
     // Byte heap offset of message n
     internal static int Msg(MainCanvas* c, int n)
     {
-        return c->TUJ_win_a[c->TUJ_msgidx + n];
+        return c->workArea[c->messageIndex + n];
     }
 
     internal static sbyte* Text(MainCanvas* c, int n)
     {
-        return &c->ss[32 + Msg(c, n)];
+        return &c->bytes[32 + Msg(c, n)];
     }
 }

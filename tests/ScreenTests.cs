@@ -13,23 +13,23 @@ public unsafe class ScreenTests
     {
         MainCanvas* c = Kit.Start();
         Assert.Equal(0, Nf(c, 20, 20));
-        int w = c->msn[38352];
-        Assert.Equal(1, c->ss[32 + w]);
+        int w = c->ints[38352];
+        Assert.Equal(1, c->bytes[32 + w]);
         Assert.Equal("Aldric clan", Kit.Row(c, w, 0));
         Assert.Equal("Meldavia", Kit.Row(c, w, 1));
         Assert.Equal("Farm 220", Kit.Row(c, w, 2));
         Assert.Equal("Army 105", Kit.Row(c, w, 4));
         // The money window shows the clicked province's clan's gold
-        Assert.Equal("Gold   200", Kit.Row(c, c->msn[38359], 0));
-        Assert.Equal(1, c->ss[32 + c->msn[38364]]);
+        Assert.Equal("Gold   200", Kit.Row(c, c->ints[38359], 0));
+        Assert.Equal(1, c->bytes[32 + c->ints[38364]]);
         // Another province, of another clan: its own values
         Assert.Equal(3, Nf(c, 12, 44));
         Assert.Equal("Sarnak clan", Kit.Row(c, w, 0));
         Assert.Equal("Town  60", Kit.Row(c, w, 3));
-        Assert.Equal("Gold   300", Kit.Row(c, c->msn[38359], 0));
+        Assert.Equal("Gold   300", Kit.Row(c, c->ints[38359], 0));
         // Ending the turn shows the player's gold again
         Module1.EndTurn(c);
-        Assert.Equal("Gold   200", Kit.Row(c, c->msn[38359], 0));
+        Assert.Equal("Gold   200", Kit.Row(c, c->ints[38359], 0));
     }
 
     [Fact]
@@ -37,18 +37,18 @@ public unsafe class ScreenTests
     {
         MainCanvas* c = Kit.Start();
         Assert.Equal(-1, Nf(c, 1, 1));
-        Assert.Equal(0, c->ss[32 + c->msn[38352]]);
+        Assert.Equal(0, c->bytes[32 + c->ints[38352]]);
         Assert.Equal(0, Nf(c, 20, 20));
         // On the province window, over Lelia's cells
         Assert.Equal(-1, Module1.SelectProvinceAt(c, 30, 30));
-        Assert.Equal("Meldavia", Kit.Row(c, c->msn[38352], 1));
+        Assert.Equal("Meldavia", Kit.Row(c, c->ints[38352], 1));
     }
 
     [Fact]
     public void UnitListSortsPagesAndShowsTheSelectedUnit()
     {
         MainCanvas* c = Kit.Start();
-        int list = c->msn[38360], stats = c->msn[38361];
+        int list = c->ints[38360], stats = c->ints[38361];
         Assert.Equal(0, Nf(c, 20, 20));
         Assert.Equal("   Name     At: De:", Kit.Row(c, list, 0));
         Assert.Equal("Bera  Knt   11   9", Kit.Row(c, list, 1));
@@ -63,7 +63,7 @@ public unsafe class ScreenTests
         Assert.Equal("   Name v   At: De:", Kit.Row(c, list, 0));
         Assert.Equal("Dava  Capt   9   6", Kit.Row(c, list, 2));
         Assert.Equal("AldricLord   8   7", Kit.Row(c, list, 3));
-        c->msn[114822 + 4 + 2] = 2;
+        c->ints[114822 + 4 + 2] = 2;
         Module1.ShowWindow(c, list, 0, 8);
         Assert.Equal("^  Name     At: De:", Kit.Row(c, list, 0));
         Assert.Equal("AldricLord   8   7", Kit.Row(c, list, 1));
@@ -75,13 +75,13 @@ public unsafe class ScreenTests
     public void EventsOfOtherClansReachThePlayer()
     {
         MainCanvas* c = Kit.Start();
-        int line = c->msn[38358];
-        int* state = &c->aj[2380 + 48];
+        int line = c->ints[38358];
+        int* state = &c->data[2380 + 48];
         state[2] = 1;
         Assert.Equal(1, Module1.CheckEvents(c));
         Assert.Equal(0, state[2]);
         Assert.Equal("Sarnak sent us a gift.", Kit.Row(c, line, 0));
-        Assert.Equal(1, c->aj[5]);
+        Assert.Equal(1, c->data[5]);
         state[2] = 3;
         Module1.CheckEvents(c);
         Assert.Equal("Sarnak broke off talks.", Kit.Row(c, line, 0));
@@ -92,39 +92,39 @@ public unsafe class ScreenTests
         Assert.Equal(9, state[2]);
         // Clan 3's proposal: no (mode 2), yes (mode 3)
         Assert.Equal(5, state[3]);
-        c->msn[38341] = 2;
+        c->ints[38341] = 2;
         Assert.Equal(0, Module1.CheckEvents(c));
         Assert.Equal(7, state[3]);
         state[3] = 5;
-        c->msn[38341] = 3;
+        c->ints[38341] = 3;
         Module1.CheckEvents(c);
         Assert.Equal(4, state[3]);
-        Assert.Equal(0, c->ss[32 + c->msn[38354]]);
-        Assert.Equal(1, c->msn[38337]);
+        Assert.Equal(0, c->bytes[32 + c->ints[38354]]);
+        Assert.Equal(1, c->ints[38337]);
     }
 
     [Fact]
     public void WindowCallsWriteIntoTheirWindows()
     {
         MainCanvas* c = Kit.Start();
-        int line = c->msn[38358];
+        int line = c->ints[38358];
         Module1.ShowProvince(c, 3);
-        Assert.Equal("Sarn", Kit.Row(c, c->msn[38351], 1));
-        Assert.Equal("To 60", Kit.Row(c, c->msn[38351], 3));
+        Assert.Equal("Sarn", Kit.Row(c, c->ints[38351], 1));
+        Assert.Equal("To 60", Kit.Row(c, c->ints[38351], 3));
         Module1.ShowProvince(c, -1);
-        Assert.Equal("", Kit.Row(c, c->msn[38351], 1));
+        Assert.Equal("", Kit.Row(c, c->ints[38351], 1));
         Module1.ShowMessageLine(c, 58);
         Assert.Equal("Gold", Kit.Row(c, line, 0));
         Module1.ShowClanName(c, 3);
         Assert.Equal("Kael", Kit.Row(c, line, 0));
         Module1.ShowNews(c, Kit.Text(c, 34), 9, Kit.Text(c, 37));
         Assert.Equal("SpringWinter", Kit.Row(c, line, 0));
-        Assert.Equal(9, c->TUJ_messagenum);
+        Assert.Equal(9, c->messageNum);
         Module1.ShowBattleTitle(c, Kit.Text(c, 58), 50, 10);
         Assert.Equal("Gold (10-50)?", Kit.Row(c, line, 0));
-        Assert.Equal("        10", Kit.Row(c, c->TUJ_batitleno, 0));
-        Assert.Equal(-2, c->TUJ_winmo);
-        int screen = c->msn[38350];
+        Assert.Equal("        10", Kit.Row(c, c->battleTitleWindow, 0));
+        Assert.Equal(-2, c->winmo);
+        int screen = c->ints[38350];
         Module1.BGT_setString(Kit.Text(c, 35), 0, 0, 255);
         Module1.BGT_cls();
         Module1.BGT_setString(Kit.Text(c, 36), 1, 2, 255, 0, 3);

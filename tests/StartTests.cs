@@ -15,7 +15,7 @@ public unsafe class StartTests
         // Sea stays the cleared background
         Assert.Equal(Color.Black.ToArgb(), bitmap.GetPixel(1, 1).ToArgb());
         // The money window: white frame, "Gold" in colour 242 (green 7, red 4, blue 2) on black
-        int w = c->msn[38359];
+        int w = c->ints[38359];
         int left = Module1.WindowLeft(c, w), top = Module1.WindowTop(c, w);
         Assert.Equal(Color.White.ToArgb(), bitmap.GetPixel(left + 1, top + 1).ToArgb());
         // (smoothed: green over blue over red)
@@ -53,9 +53,9 @@ public unsafe class StartTests
     public void ScratchpadWritesAndReadsBack()
     {
         MainCanvas* c = Kit.Start();
-        Assert.Equal(1, c->TUJ_datawork[0]);
+        Assert.Equal(1, c->dataWork[0]);
         Assert.Equal(-1, Module1.ProvinceAt(c, 0, 0));
-        c->TUJ_datawork[26492] = 7;
+        c->dataWork[26492] = 7;
         Module1.SaveData(c);
         c = Module1.NewCanvas(240, 240);
         // Read back: no fresh map over it
@@ -67,7 +67,7 @@ public unsafe class StartTests
     public void TextAndNumbersLandInAWindowsRows()
     {
         MainCanvas* c = Kit.Start();
-        int w = c->msn[38350];
+        int w = c->ints[38350];
         Module1.ClearWindow(c, w);
         Module1.WriteNumber(c, 42, 4);
         Module1.WriteNumber(c, -5, 0);
@@ -93,7 +93,7 @@ public unsafe class StartTests
     public void KeysMoveAWindowsCursor()
     {
         MainCanvas* c = Kit.Start();
-        int w = c->msn[38350];
+        int w = c->ints[38350];
         Module1.keysSeen = 1 << 19;
         Module1.ReadKeys(c);
         Assert.Equal(1, Module1.MoveCursorByKey(c, w));
@@ -118,7 +118,7 @@ public unsafe class StartTests
     public void WindowRules()
     {
         MainCanvas* c = Kit.Start();
-        int w = c->msn[38350];
+        int w = c->ints[38350];
         int top = Module1.WindowTop(c, w), left = Module1.WindowLeft(c, w);
         Assert.Equal(-1, Module1.WindowLineAt(c, w, top + 1, left - 1));
         Assert.Equal(-1, Module1.WindowLineAt(c, w, top, left + 5));
@@ -126,13 +126,13 @@ public unsafe class StartTests
         Assert.Equal(1, Module1.WindowOverlaps(c, w, top - 5, left - 5, top, left));
         Assert.Equal(0, Module1.WindowOverlaps(c, w, 0, 0, top - 1, left - 1));
         // Cursor line in swapped colours
-        c->TUJ_win_a[c->msn[32786] + 256 + Module1.WindowSlot(c, w)] = 0x1d2;
+        c->workArea[c->ints[32786] + 256 + Module1.WindowSlot(c, w)] = 0x1d2;
         Module1.SetCursor(c, w, 3);
         Assert.Equal(3, Module1.CursorLine(c, w));
         Module1.ColourLines(c, w);
-        Assert.Equal(1, c->ss[32 + w + 18 + 24 * 6 + 24 * 3]);
-        Assert.Equal(-46, c->ss[32 + w + 18 + 24 * 6 * 2 + 24 * 3]);
-        Assert.Equal(-46, c->ss[32 + w + 18 + 24 * 6]);
+        Assert.Equal(1, c->bytes[32 + w + 18 + 24 * 6 + 24 * 3]);
+        Assert.Equal(-46, c->bytes[32 + w + 18 + 24 * 6 * 2 + 24 * 3]);
+        Assert.Equal(-46, c->bytes[32 + w + 18 + 24 * 6]);
         // Closing frees the slot and the block
         Assert.Equal(1, Module1.CloseWindow(c, w));
         Assert.Equal(-1, Module1.WindowSlot(c, w));

@@ -9,9 +9,9 @@ internal partial class Module1
 		{
 			{
 				var ddg = 0;
-				for (v = 0; v < 6 && canvas->TUJ_gu_a[a*6+5585+v] != -1; v = v + 1)
+				for (v = 0; v < 6 && canvas->data[a*6+5585+v] != -1; v = v + 1)
 				{
-					if (canvas->TUJ_gu_a[a*6+5585+v] == b)
+					if (canvas->data[a*6+5585+v] == b)
 					{
 						ddg = 1;
 						break;
@@ -24,7 +24,7 @@ internal partial class Module1
 		{
 			for (p = 0; p < 66; p = p + 1)
 			{
-				if (canvas->TUJ_mbr[p*7+4688] == b)
+				if (canvas->data[p*7+4688] == b)
 				{
 					if (a == 0)
 					{
@@ -32,7 +32,7 @@ internal partial class Module1
 					}
 					else if (a == 1)
 					{
-						n = n + canvas->TUJ_mbr[p*7+4684];
+						n = n + canvas->data[p*7+4684];
 					}
 					else
 					{
@@ -55,9 +55,9 @@ internal partial class Module1
 				{
 					by = 99 - UnitField(canvas, b, 144);
 				}
-				if (canvas->TUJ_tech_a[canvas->TUJ_mbr[i*7+4688]+28] / 5 < by)
+				if (canvas->data[canvas->data[i*7+4688]+28] / 5 < by)
 				{
-					bt = canvas->TUJ_tech_a[canvas->TUJ_mbr[i*7+4688]+28] / 5;
+					bt = canvas->data[canvas->data[i*7+4688]+28] / 5;
 				}
 				else
 				{
@@ -90,10 +90,10 @@ internal partial class Module1
 					{
 						ai = 99 - UnitField(canvas, b, 144);
 					}
-					if (canvas->TUJ_tech_a[canvas->TUJ_mbr[i*7+4688]+28] / 5 < ai)
+					if (canvas->data[canvas->data[i*7+4688]+28] / 5 < ai)
 					{
 						{
-							var bc2 = canvas->TUJ_tech_a[canvas->TUJ_mbr[i*7+4688]+28] / 5;
+							var bc2 = canvas->data[canvas->data[i*7+4688]+28] / 5;
 							ai = bc2;
 						}
 					}
@@ -118,23 +118,23 @@ internal partial class Module1
 				}
 				h = bc;
 			}
-			else if (ProvinceSoldiers(canvas, b) == 0 || canvas->TUJ_mbr[b*7+4687] >= 50)
+			else if (ProvinceSoldiers(canvas, b) == 0 || canvas->data[b*7+4687] >= 50)
 			{
 				h = 0;
 			}
 			else
 			{
-				if (50 - canvas->TUJ_mbr[b*7+4687] < canvas->TUJ_tech_a[canvas->TUJ_mbr[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b))
+				if (50 - canvas->data[b*7+4687] < canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b))
 				{
 					{
-						var dr = 50 - canvas->TUJ_mbr[b*7+4687];
+						var dr = 50 - canvas->data[b*7+4687];
 						h = dr;
 					}
 				}
 				else
 				{
 					{
-						var fw = canvas->TUJ_tech_a[canvas->TUJ_mbr[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b);
+						var fw = canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b);
 						h = fw;
 					}
 				}
@@ -160,40 +160,40 @@ internal partial class Module1
 			}
 			else
 			{
-				h = canvas->TUJ_mbr[b*7+4685] / 2;
+				h = canvas->data[b*7+4685] / 2;
 			}
 		}
 		else if (func == 4)
 		{
-			h = AttackStrength(canvas, a) * ProvinceSoldiers(canvas, a) * canvas->TUJ_mbr[a*7+4687];
+			h = AttackStrength(canvas, a) * ProvinceSoldiers(canvas, a) * canvas->data[a*7+4687];
 		}
 		else
 		{
 			if (func == 5)
 			{
-				canvas->TUJ_bAUTO_ZOKUSEI = 1;
-				canvas->TUJ_init_now = 1;
-				canvas->TUJ_atai_a[canvas->TUJ_hTYPE_SEL] = 0;
-				canvas->TUJ_atai_a[canvas->TUJ_hAI_SENGUN] = 1;
-				canvas->TUJ_atai_a[canvas->TUJ_hFI_KOUBUN] = 1;
-				canvas->TUJ_atai_a[canvas->TUJ_hAI_TURIKANE] = 0;
-				canvas->TUJ_atai_a[canvas->TUJ_hMAX_TEIZEI] = 0;
-				canvas->TUJ_atai_a[canvas->TUJ_hBITS_ZOKUSEI] = 1;
-				ShowWindow(canvas, canvas->TUJ_hBITS_ZOKUSEI, a, 0);
-				ShowWindow(canvas, canvas->TUJ_hAI_SENGUN);
-				ShowWindow(canvas, canvas->TUJ_hFI_KOUBUN, canvas->TUJ_mbr[a*7+4688], 0);
-				canvas->TUJ_NewData = 1;
+				canvas->bAUTO_ZOKUSEI = 1;
+				canvas->initNow = 1;
+				canvas->heap[canvas->hTYPE_SEL] = 0;
+				canvas->heap[canvas->dateWindow] = 1;
+				canvas->heap[canvas->moneyWindow] = 1;
+				canvas->heap[canvas->hAI_TURIKANE] = 0;
+				canvas->heap[canvas->hMAX_TEIZEI] = 0;
+				canvas->heap[canvas->provinceWindow] = 1;
+				ShowWindow(canvas, canvas->provinceWindow, a, 0);
+				ShowWindow(canvas, canvas->dateWindow);
+				ShowWindow(canvas, canvas->moneyWindow, canvas->data[a*7+4688], 0);
+				canvas->newData = 1;
 			}
 			if (func == 8)
 			{
 				l = 0;
-				w = canvas->TUJ_mbr[b*7+4688];
+				w = canvas->data[b*7+4688];
 				if (a == 0)
 				{
-					for (g = 0; g < 6 && canvas->TUJ_gu_a[b*6+5585+g] != -1; g = g + 1)
+					for (g = 0; g < 6 && canvas->data[b*6+5585+g] != -1; g = g + 1)
 					{
-						y = canvas->TUJ_mbr[canvas->TUJ_gu_a[b*6+5585+g]*7+4688];
-						if (w != y && canvas->TUJ_hihai[w*48+2380+y] < 8)
+						y = canvas->data[canvas->data[b*6+5585+g]*7+4688];
+						if (w != y && canvas->data[w*48+2380+y] < 8)
 						{
 							l = l + 1;
 						}
@@ -203,22 +203,22 @@ internal partial class Module1
 				else
 				{
 					t = -1;
-					var levels = canvas->TUJ_tech_a[canvas->TUJ_mbr[b*7+4688]+8285] + 20;
-					for (g = 0; g < 6 && canvas->TUJ_gu_a[b*6+5585+g] != -1; g = g + 1)
+					var levels = canvas->data[canvas->data[b*7+4688]+8285] + 20;
+					for (g = 0; g < 6 && canvas->data[b*6+5585+g] != -1; g = g + 1)
 					{
-						canvas->TUJ_access_a[g+8333] = -1;
+						canvas->data[g+8333] = -1;
 					}
 					l = b;
-					for (g = 0; g < 6 && canvas->TUJ_gu_a[b*6+5585+g] != -1; g = g + 1)
+					for (g = 0; g < 6 && canvas->data[b*6+5585+g] != -1; g = g + 1)
 					{
-						s = canvas->TUJ_gu_a[b*6+5585+g];
-						x = canvas->TUJ_mbr[s*7+4688];
-						if (w == x || canvas->TUJ_hihai[w*48+2380+x] >= 8)
+						s = canvas->data[b*6+5585+g];
+						x = canvas->data[s*7+4688];
+						if (w == x || canvas->data[w*48+2380+x] >= 8)
 						{
 							continue;
 						}
 						r = ProvinceInfo(canvas, 4, s, 0);
-						canvas->TUJ_access_a[g+8333] = r;
+						canvas->data[g+8333] = r;
 						if (a == 1)
 						{
 							if (t < r)
@@ -229,7 +229,7 @@ internal partial class Module1
 						}
 						else
 						{
-							var canuseknowledge = canvas->TUJ_tech_a[canvas->TUJ_mbr[b*7+4688]*48+76+canvas->TUJ_mbr[s*7+4688]];
+							var canuseknowledge = canvas->data[canvas->data[b*7+4688]*48+76+canvas->data[s*7+4688]];
 							if (t == -1 || r < t)
 							{
 								if (canuseknowledge < levels)
@@ -252,20 +252,20 @@ internal partial class Module1
 	}
 	internal static unsafe void ShowNews(MainCanvas* canvas, sbyte* s, int t, sbyte* s2)
 	{
-		canvas->TUJ_win_a[canvas->TUJ_winmax+4] = canvas->TUJ_wColWhite;
-		canvas->TUJ_win_a[canvas->TUJ_winmax+0] = 0;
-		canvas->TUJ_win_a[canvas->TUJ_winmax+1] = 0;
-		canvas->TUJ_win_a[canvas->TUJ_winmax+2] = 255;
+		canvas->workArea[canvas->textState+4] = canvas->messageLine;
+		canvas->workArea[canvas->textState+0] = 0;
+		canvas->workArea[canvas->textState+1] = 0;
+		canvas->workArea[canvas->textState+2] = 255;
 		WriteMessage(canvas, 30);
-		canvas->TUJ_win_a[canvas->TUJ_winmax+0] = 0;
-		canvas->TUJ_win_a[canvas->TUJ_winmax+1] = 0;
+		canvas->workArea[canvas->textState+0] = 0;
+		canvas->workArea[canvas->textState+1] = 0;
 		WriteString(canvas, s);
 		if (s2 != null)
 			WriteString(canvas, s2);
-		canvas->TUJ_cmd_a[canvas->TUJ_win_a[canvas->TUJ_winmax+4]+17] = 1;
-		canvas->TUJ_wbSELECT = 1;
-		canvas->TUJ_messagepos = 127;
-		canvas->TUJ_messagenum = t;
+		canvas->heap[canvas->workArea[canvas->textState+4]+17] = 1;
+		canvas->windowsChanged = 1;
+		canvas->messagePos = 127;
+		canvas->messageNum = t;
 	}
 	internal static unsafe void ShowBattleTitle(MainCanvas* canvas, sbyte* s, int ma, int mi)
 	{
@@ -275,19 +275,19 @@ internal partial class Module1
 		}
 		else
 		{
-			canvas->TUJ_cmd_a[canvas->TUJ_batitleno] = 1;
-			canvas->TUJ_batitlemin = mi;
-			WriteNumber(canvas, canvas->TUJ_batitlemin, 3, 0, 7, 255, 0, canvas->TUJ_batitleno);
-			canvas->TUJ_cmd_a[canvas->TUJ_batitleno+17] = 1;
-			canvas->TUJ_wbSELECT = 1;
-			canvas->TUJ_win_a[canvas->TUJ_winmax+4] = canvas->TUJ_wColWhite;
-			canvas->TUJ_win_a[canvas->TUJ_winmax+0] = 0;
-			canvas->TUJ_win_a[canvas->TUJ_winmax+1] = 0;
-			canvas->TUJ_win_a[canvas->TUJ_winmax+2] = 255;
-			canvas->TUJ_win_a[canvas->TUJ_winmax+3] = 0;
+			canvas->heap[canvas->battleTitleWindow] = 1;
+			canvas->battleTitleMin = mi;
+			WriteNumber(canvas, canvas->battleTitleMin, 3, 0, 7, 255, 0, canvas->battleTitleWindow);
+			canvas->heap[canvas->battleTitleWindow+17] = 1;
+			canvas->windowsChanged = 1;
+			canvas->workArea[canvas->textState+4] = canvas->messageLine;
+			canvas->workArea[canvas->textState+0] = 0;
+			canvas->workArea[canvas->textState+1] = 0;
+			canvas->workArea[canvas->textState+2] = 255;
+			canvas->workArea[canvas->textState+3] = 0;
 			WriteMessage(canvas, 30);
-			canvas->TUJ_win_a[canvas->TUJ_winmax+0] = 0;
-			canvas->TUJ_win_a[canvas->TUJ_winmax+1] = 0;
+			canvas->workArea[canvas->textState+0] = 0;
+			canvas->workArea[canvas->textState+1] = 0;
 			WriteString(canvas, s);
 			WriteMessage(canvas, 100);
 			WriteNumber(canvas, mi, 0);
@@ -295,11 +295,11 @@ internal partial class Module1
 			WriteNumber(canvas, ma, 0);
 			WriteMessage(canvas, 101);
 			WriteMessage(canvas, 52);
-			canvas->TUJ_winmo = -2;
-			canvas->TUJ_winmomo = ma;
-			canvas->TUJ_winmomomo = mi;
-			canvas->TUJ_cmd_a[canvas->TUJ_win_a[canvas->TUJ_winmax+4]+17] = 1;
-			canvas->TUJ_wbSELECT = 1;
+			canvas->winmo = -2;
+			canvas->winmomo = ma;
+			canvas->winmomomo = mi;
+			canvas->heap[canvas->workArea[canvas->textState+4]+17] = 1;
+			canvas->windowsChanged = 1;
 		}
 	}
 	internal static unsafe ushort ReadWord(MainCanvas* canvas, sbyte* sIn, int* iIdx)
@@ -319,7 +319,7 @@ internal partial class Module1
 		sbyte b;
 		do
 		{
-			canvas->TUJ_datawork[iPos] = sbp[iIdx];
+			canvas->dataWork[iPos] = sbp[iIdx];
 			iPos = iPos + 1;
 			b = sbp[iIdx];
 			iIdx = iIdx + 1;
@@ -332,13 +332,13 @@ internal partial class Module1
 	}
 	internal static unsafe void StoreByte(MainCanvas* canvas, int iIdx, int iIn)
 	{
-		canvas->TUJ_datawork[iIdx] = unchecked((sbyte)(iIn));
+		canvas->dataWork[iIdx] = unchecked((sbyte)(iIn));
 	}
 	internal static unsafe void StoreWord(MainCanvas* canvas, int iPos, ushort wdIn)
 	{
-		canvas->TUJ_datawork[iPos] = unchecked((sbyte)(wdIn & ((ushort)((1u << 8) - 1))));
+		canvas->dataWork[iPos] = unchecked((sbyte)(wdIn & ((ushort)((1u << 8) - 1))));
 		iPos = iPos + 1;
-		canvas->TUJ_datawork[iPos] = unchecked((sbyte)(wdIn >> 8));
+		canvas->dataWork[iPos] = unchecked((sbyte)(wdIn >> 8));
 	}
 	internal static unsafe void StoreWord(MainCanvas* canvas, int iPos, sbyte* sbp, int iIdx)
 	{
@@ -352,41 +352,41 @@ internal partial class Module1
 	{
 		for (var b = 1; b < 39116; b = b + 1)
 		{
-			canvas->TUJ_datawork[b] = 0;
+			canvas->dataWork[b] = 0;
 		}
-		canvas->TUJ_datawork[0] = 1;
+		canvas->dataWork[0] = 1;
 	}
 	internal static unsafe void Annex(MainCanvas* canvas, int a, int b)
 	{
 		int g = 0;
-		int h = canvas->TUJ_mbr[a*7+4688];
-		int i = canvas->TUJ_mbr[b*7+4688];
+		int h = canvas->data[a*7+4688];
+		int i = canvas->data[b*7+4688];
 		if (Capital(canvas, h) == a)
 		{
-			SetUnitField(canvas, canvas->TUJ_bugun_zik[h+2944], 136, -1);
+			SetUnitField(canvas, canvas->units[h+2944], 136, -1);
 			for (g = 0; g < 66; g = g + 1)
 			{
-				if (canvas->TUJ_mbr[g*7+4688] == h)
+				if (canvas->data[g*7+4688] == h)
 				{
-					canvas->TUJ_mbr[g*7+4688] = i;
-					canvas->TUJ_mbr[g*7+4689] = canvas->TUJ_mbr[b*7+4689];
-					if (canvas->TUJ_mbr[g+5212] == 1)
+					canvas->data[g*7+4688] = i;
+					canvas->data[g*7+4689] = canvas->data[b*7+4689];
+					if (canvas->data[g+5212] == 1)
 					{
-						canvas->TUJ_mbr[g+5212] = -1;
-						FreeInts(canvas, canvas->TUJ_mbr[g+5476]);
-						canvas->TUJ_mbr[g+5476] = 0;
+						canvas->data[g+5212] = -1;
+						FreeInts(canvas, canvas->data[g+5476]);
+						canvas->data[g+5476] = 0;
 					}
 				}
 			}
 		}
-		canvas->TUJ_mbr[a*7+4688] = canvas->TUJ_mbr[b*7+4688];
-		canvas->TUJ_mbr[a*7+4689] = canvas->TUJ_mbr[b*7+4689];
+		canvas->data[a*7+4688] = canvas->data[b*7+4688];
+		canvas->data[a*7+4689] = canvas->data[b*7+4689];
 		MarkBorders(canvas);
 	}
 	internal static unsafe void LoadData(MainCanvas* canvas)
 	{
 		Scratchpad(canvas, (sbyte*)((long)canvas + 402873), 0);
-		if (canvas->TUJ_datawork[0] < 1)
+		if (canvas->dataWork[0] < 1)
 		{
 			ClearDataWork(canvas);
 			if (FreshMap(canvas) == 1)
@@ -402,7 +402,7 @@ internal partial class Module1
 		{
 			for (var n = 0; n < 48; n = n + 1)
 			{
-				canvas->TUJ_tech_a[b*48+5981+n] = 0;
+				canvas->data[b*48+5981+n] = 0;
 			}
 		}
 		int c = 0, g = 0, h = 0, i = 0, l = 0;
@@ -410,35 +410,35 @@ internal partial class Module1
 		{
 			for (l = 0; l < 6; l = l + 1)
 			{
-				h = canvas->TUJ_gu_a[b*6+5585+l];
+				h = canvas->data[b*6+5585+l];
 				if (h == -1)
 				{
 					break;
 				}
-				h = canvas->TUJ_mbr[h*7+4688];
-				if (h != canvas->TUJ_mbr[b*7+4688])
+				h = canvas->data[h*7+4688];
+				if (h != canvas->data[b*7+4688])
 				{
-					canvas->TUJ_tech_a[canvas->TUJ_mbr[b*7+4688]*48+5981+h] = 1;
+					canvas->data[canvas->data[b*7+4688]*48+5981+h] = 1;
 				}
 			}
 		}
 		for (b = 0; b < 48; b = b + 1)
 		{
-			if (canvas->TUJ_sys_a[125]%2 == 0)
+			if (canvas->sys[125]%2 == 0)
 			{
 				continue;
 			}
 			for (c = b + 1; c < 48; c = c + 1)
 			{
-				if (canvas->TUJ_tech_a[b*48+5981+c] == 1)
+				if (canvas->data[b*48+5981+c] == 1)
 				{
-					if (canvas->TUJ_tech_a[b*48+76+c] < 254)
+					if (canvas->data[b*48+76+c] < 254)
 					{
-						canvas->TUJ_tech_a[b*48+76+c] = canvas->TUJ_tech_a[b*48+76+c] + 1;
+						canvas->data[b*48+76+c] = canvas->data[b*48+76+c] + 1;
 					}
-					if (canvas->TUJ_tech_a[c*48+76+b] < 254)
+					if (canvas->data[c*48+76+b] < 254)
 					{
-						canvas->TUJ_tech_a[c*48+76+b] = canvas->TUJ_tech_a[c*48+76+b] + 1;
+						canvas->data[c*48+76+b] = canvas->data[c*48+76+b] + 1;
 					}
 				}
 			}
@@ -449,15 +449,15 @@ internal partial class Module1
 			int p = 0;
 			for (g = 0; g < 48; g = g + 1)
 			{
-				if (canvas->TUJ_tech_a[b*48+5981+g] != 0)
+				if (canvas->data[b*48+5981+g] != 0)
 				{
 					i = i + 1;
-					p = p + canvas->TUJ_tech_a[b*48+76+g];
+					p = p + canvas->data[b*48+76+g];
 				}
 			}
 			if (i > 0)
 			{
-				canvas->TUJ_tech_a[b+8285] = p / i;
+				canvas->data[b+8285] = p / i;
 			}
 		}
 	}
@@ -467,7 +467,7 @@ internal partial class Module1
 	}
 	internal static unsafe void SaveData(MainCanvas* canvas, TUJ_byte_a* s)
 	{
-		int b = 0, c = 0, g = canvas->TUJ_pjpo*97 + 14;
+		int b = 0, c = 0, g = canvas->pjpo*97 + 14;
 		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
 		StoreString(canvas, g, s, (int)(b));
 		b = c;
@@ -533,9 +533,9 @@ internal partial class Module1
 	}
 	internal static unsafe void TrainMarchers(MainCanvas* canvas, int a, int b, int c)
 	{
-		for (var h = 1; h <= canvas->TUJ_tonari[a*129+0]; h = h + 1)
+		for (var h = 1; h <= canvas->marchLists[a*129+0]; h = h + 1)
 		{
-			TrainUnit(canvas, canvas->TUJ_tonari[a*129+h], b, c);
+			TrainUnit(canvas, canvas->marchLists[a*129+h], b, c);
 		}
 	}
 	internal static unsafe void TrainProvinceUnits(MainCanvas* canvas, int a, int b, int c)
@@ -554,25 +554,25 @@ internal partial class Module1
 		{
 			c = c * (UnitField(canvas, a, b*4+120)+1);
 		}
-		int h = canvas->TUJ_bugun_zik[a*4+2432+b] + c;
+		int h = canvas->units[a*4+2432+b] + c;
 		if (h >= 127 && c > 0)
 		{
 			if (ChangeSkill(canvas, a, b, 1) == 1)
 			{
-				canvas->TUJ_bugun_zik[a*4+2432+b] = 32;
+				canvas->units[a*4+2432+b] = 32;
 			}
 			else
 			{
-				canvas->TUJ_bugun_zik[a*4+2432+b] = 127;
+				canvas->units[a*4+2432+b] = 127;
 			}
 		}
 		else if (h > 96 && c > 0 && RandomNumber(canvas, 128 - h) == 0 && ChangeSkill(canvas, a, b, 1) == 1)
 		{
-			canvas->TUJ_bugun_zik[a*4+2432+b] = 32;
+			canvas->units[a*4+2432+b] = 32;
 		}
 		else if (h > 8)
 		{
-			canvas->TUJ_bugun_zik[a*4+2432+b] = unchecked((sbyte)(h));
+			canvas->units[a*4+2432+b] = unchecked((sbyte)(h));
 		}
 		else
 		{
@@ -582,13 +582,13 @@ internal partial class Module1
 			}
 			if (RandomNumber(canvas, h + 1) > 0 || c > 0)
 			{
-				canvas->TUJ_bugun_zik[a*4+2432+b] = unchecked((sbyte)(h));
+				canvas->units[a*4+2432+b] = unchecked((sbyte)(h));
 			}
 			else
 			{
 				if (ChangeSkill(canvas, a, b, -1) == 1)
 				{
-					canvas->TUJ_bugun_zik[a*4+2432+b] = 96;
+					canvas->units[a*4+2432+b] = 96;
 				}
 			}
 		}
@@ -633,13 +633,13 @@ internal partial class Module1
 	}
 	internal static unsafe void ShowFreshStart(MainCanvas* canvas, int a)
 	{
-		canvas->TUJ_init_now = a;
-		canvas->TUJ_cmd_a[canvas->TUJ_hFI_KOUBUN] = 0;
-		canvas->TUJ_cmd_a[canvas->TUJ_winhalt] = 0;
-		canvas->TUJ_cmd_a[canvas->TUJ_hBITS_ZOKUSEI] = 0;
-		canvas->TUJ_cmd_a[canvas->TUJ_hMAX_TEIZEI] = 1;
-		canvas->TUJ_cmd_a[canvas->TUJ_winemblem] = 0;
-		canvas->TUJ_NewData = 1;
+		canvas->initNow = a;
+		canvas->heap[canvas->moneyWindow] = 0;
+		canvas->heap[canvas->haltWindow] = 0;
+		canvas->heap[canvas->provinceWindow] = 0;
+		canvas->heap[canvas->hMAX_TEIZEI] = 1;
+		canvas->heap[canvas->emblemWindow] = 0;
+		canvas->newData = 1;
 	}
 	internal static unsafe int[] ChooseMarchers(MainCanvas* canvas, int a, int b, int c)
 	{
@@ -659,7 +659,7 @@ internal partial class Module1
 				r = r + p;
 				h = h + 1;
 				n[h] = l[i];
-				canvas->TUJ_tonari[b*129+h] = unchecked((short)(l[i]));
+				canvas->marchLists[b*129+h] = unchecked((short)(l[i]));
 				if (h == 6)
 				{
 					break;
@@ -667,27 +667,27 @@ internal partial class Module1
 			}
 		}
 		n[0] = h;
-		canvas->TUJ_tonari[b*129+0] = unchecked((short)(h));
+		canvas->marchLists[b*129+0] = unchecked((short)(h));
 		return n;
 	}
 	internal static unsafe int OpenTextWindow(MainCanvas* canvas, int iY, int iX, int iNum, int iLen, int iWaku)
 	{
-		canvas->TUJ_dspPARA[0] = unchecked((sbyte)(iY));
-		canvas->TUJ_dspPARA[1] = unchecked((sbyte)(iX));
-		canvas->TUJ_dspPARA[2] = unchecked((sbyte)(iNum));
-		canvas->TUJ_dspPARA[3] = unchecked((sbyte)(iLen));
-		canvas->TUJ_dspPARA[4] = 0;
-		canvas->TUJ_dspPARA[5] = 1;
-		canvas->TUJ_dspPARA[6] = 4;
-		canvas->TUJ_dspPARA[7] = 4;
-		canvas->TUJ_dspPARA[8] = 0;
-		canvas->TUJ_dspPARA[9] = 0;
-		canvas->TUJ_dspPARA[10] = 0;
-		canvas->TUJ_dspPARA[11] = unchecked((sbyte)(iWaku));
-		canvas->TUJ_dspPARA[12] = -1;
-		canvas->TUJ_dspPARA[13] = -1;
-		canvas->TUJ_dspPARA[14] = -1;
-		int b = OpenWindow(canvas, canvas->TUJ_dspPARA, 0);
+		canvas->windowParameters[0] = unchecked((sbyte)(iY));
+		canvas->windowParameters[1] = unchecked((sbyte)(iX));
+		canvas->windowParameters[2] = unchecked((sbyte)(iNum));
+		canvas->windowParameters[3] = unchecked((sbyte)(iLen));
+		canvas->windowParameters[4] = 0;
+		canvas->windowParameters[5] = 1;
+		canvas->windowParameters[6] = 4;
+		canvas->windowParameters[7] = 4;
+		canvas->windowParameters[8] = 0;
+		canvas->windowParameters[9] = 0;
+		canvas->windowParameters[10] = 0;
+		canvas->windowParameters[11] = unchecked((sbyte)(iWaku));
+		canvas->windowParameters[12] = -1;
+		canvas->windowParameters[13] = -1;
+		canvas->windowParameters[14] = -1;
+		int b = OpenWindow(canvas, canvas->windowParameters, 0);
 		return b;
 	}
 	internal static unsafe void DropEmptyUnits(MainCanvas* canvas, short* a)
@@ -716,16 +716,16 @@ internal partial class Module1
 		else if (b == 80)
 		{
 			b = b / 8;
-			g = UnsignedByte(canvas, canvas->TUJ_bugun_zik[a*19+b]) + (canvas->TUJ_bugun_zik[a*19+(b+1)] & 15)*256;
+			g = UnsignedByte(canvas, canvas->units[a*19+b]) + (canvas->units[a*19+(b+1)] & 15)*256;
 		}
 		else if (b >= 136)
 		{
-			g = canvas->TUJ_bugun_zik[a*19+b/8];
+			g = canvas->units[a*19+b/8];
 		}
 		else
 		{
 			b = b / 4;
-			var newb = UnsignedByte(canvas, canvas->TUJ_bugun_zik[a*19+b/2]);
+			var newb = UnsignedByte(canvas, canvas->units[a*19+b/2]);
 			if ((b & 1) == 0)
 			{
 				g = newb & 15;
@@ -746,7 +746,7 @@ internal partial class Module1
 		}
 		else
 		{
-			h = &canvas->TUJ_tonari[c*129];
+			h = &canvas->marchLists[c*129];
 		}
 		int i, l, n, p;
 		if (a == 0)
@@ -767,7 +767,7 @@ internal partial class Module1
 			n = 0;
 			for (i = 0; i < 128; i = i + 1)
 			{
-				if (canvas->TUJ_mbr[UnitField(canvas, i, 136)*7+4688] == b)
+				if (canvas->data[UnitField(canvas, i, 136)*7+4688] == b)
 				{
 					n = n + 1;
 					h[n] = unchecked((short)(i));
@@ -796,10 +796,10 @@ internal partial class Module1
 		}
 		else
 		{
-			b = canvas->TUJ_mbr[b*7+4688];
+			b = canvas->data[b*7+4688];
 			for (h = 0; h < 128; h = h + 1)
 			{
-				if (canvas->TUJ_mbr[UnitField(canvas, h, 136)*7+4688] == b)
+				if (canvas->data[UnitField(canvas, h, 136)*7+4688] == b)
 				{
 					l[g] = h;
 					g = g + 1;
@@ -826,7 +826,7 @@ internal partial class Module1
 	}
 	internal static unsafe int ClanLeader(MainCanvas* canvas, int a, int b)
 	{
-		int g = canvas->TUJ_bugun_zik[a + 2944 + b];
+		int g = canvas->units[a + 2944 + b];
 		return g;
 	}
 	internal static unsafe int ProvinceSoldiers(MainCanvas* canvas, int a)
@@ -845,14 +845,14 @@ internal partial class Module1
 	}
 	internal static unsafe int ProvinceColour(MainCanvas* canvas, int a)
 	{
-		int c = canvas->TUJ_mbr[a*7+4688], g;
-		if (c == canvas->TUJ_winsel)
+		int c = canvas->data[a*7+4688], g;
+		if (c == canvas->playerClan)
 		{
 			g = 39;
 		}
 		else
 		{
-			c = canvas->TUJ_tech_a[c*48+76+canvas->TUJ_winsel] / 16;
+			c = canvas->data[c*48+76+canvas->playerClan] / 16;
 			g = c / 2*32 + 28 - c / 2*4;
 		}
 		return g;
@@ -866,7 +866,7 @@ internal partial class Module1
 		}
 		else
 		{
-			b = canvas->TUJ_datawork[(y + canvas->TUJ_pro_x)*140+26492+x+canvas->TUJ_pro_y];
+			b = canvas->dataWork[(y + canvas->pro_x)*140+26492+x+canvas->pro_y];
 		}
 		return b;
 	}
@@ -879,11 +879,11 @@ internal partial class Module1
 	{
 		int g;
 		int h = 0;
-		for (g = 1; g <= canvas->TUJ_tonari[a*129+0]; g = g + 1)
+		for (g = 1; g <= canvas->marchLists[a*129+0]; g = g + 1)
 		{
-			if (h < UnitField(canvas, canvas->TUJ_tonari[a*129+g], b))
+			if (h < UnitField(canvas, canvas->marchLists[a*129+g], b))
 			{
-				h = UnitField(canvas, canvas->TUJ_tonari[a*129+g], b);
+				h = UnitField(canvas, canvas->marchLists[a*129+g], b);
 			}
 		}
 		int i = h;
@@ -896,11 +896,11 @@ internal partial class Module1
 		{
 			return;
 		}
-		int h = canvas->TUJ_mbr[b*7+4687] * ProvinceSoldiers(canvas, b) + canvas->TUJ_mbr[g*7+4687] * UnitField(canvas, a, 144);
+		int h = canvas->data[b*7+4687] * ProvinceSoldiers(canvas, b) + canvas->data[g*7+4687] * UnitField(canvas, a, 144);
 		SetUnitField(canvas, a, 136, b);
 		if (ProvinceSoldiers(canvas, b) != 0)
 		{
-			canvas->TUJ_mbr[b*7+4687] = h / ProvinceSoldiers(canvas, b);
+			canvas->data[b*7+4687] = h / ProvinceSoldiers(canvas, b);
 		}
 	}
 }
