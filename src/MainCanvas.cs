@@ -46,7 +46,7 @@ internal unsafe struct MainCanvas
     [FieldOffset(442260)] internal fixed short marchLists[8514];
 }
 
-// The converter's DoJa Graphics: the header of the canvas.
+// DoJa's Graphics: the header of the canvas.
 [StructLayout(LayoutKind.Explicit, Size = 32)]
 internal struct DJ_Graphics
 {
@@ -58,7 +58,7 @@ internal struct DJ_Graphics
     [FieldOffset(24)] internal int height;
 }
 
-// The converter's DoJa Font.
+// DoJa's Font.
 internal struct TUJ_Font
 {
     internal int handle;

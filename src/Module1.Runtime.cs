@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 
-// The runtime that the converted code runs on: heaps, drawing, keys, text and the scratchpad.
+// The runtime that the program runs on: heaps, drawing, keys, text and the scratchpad.
 internal partial class Module1
 {
     internal static unsafe MainCanvas* mc;
