@@ -742,7 +742,7 @@ internal partial class Module1
 		short* h;
 		if (c == -1)
 		{
-			h = (short*)@new(258u);
+			h = (short*)System.Runtime.InteropServices.Marshal.AllocHGlobal(258);
 		}
 		else
 		{

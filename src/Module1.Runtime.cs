@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text;
 
 // The runtime that the program runs on: heaps, drawing, keys, text and the scratchpad.
@@ -9,12 +8,6 @@ internal partial class Module1
     internal static unsafe MainCanvas* mc;
     internal static int keysHeld;
     internal static int keysSeen;
-
-    // C++ operator new
-    internal static unsafe void* @new(uint size)
-    {
-        return (void*)Marshal.AllocHGlobal((int)size);
-    }
 
     // Heap tables: t[0] = end of the table (bytes for unit 4, ints for unit 1), entries (start, end) from t[2],
     // room for 256 entries; blocks from t[514] up to limit
