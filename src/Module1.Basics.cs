@@ -1,9 +1,7 @@
 internal partial class Module1 {
     
     internal static unsafe int SendMessage(HWND__* hWnd,uint Msg,uint wParam,int lParam) {
-        int g = 0;
-        g = SendMessageA(hWnd, Msg, wParam, lParam);
-        return g;
+        return SendMessageA(hWnd, Msg, wParam, lParam);
     }
     
     internal static unsafe int MessageBox(HWND__* hWnd,
@@ -34,9 +32,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe HBRUSH__* ColourBrush(MainCanvas* canvas,byte sw) {
-        HBRUSH__* t = null;
-        t = CreateSolidBrush(ColourRef(canvas, sw));
-        return t;
+        return CreateSolidBrush(ColourRef(canvas, sw));
     }
     
     internal static unsafe int Abs(MainCanvas* canvas,int n) {
@@ -112,9 +108,7 @@ internal partial class Module1 {
     int iKeta,
     sbyte sb) {
         int iIdx = 0;
-        sbyte* t = null;
         int sw = 0;
-        sw = 0;
         if (iVal < 0) {
             iVal = -iVal;
             sw = 1;
@@ -140,8 +134,7 @@ internal partial class Module1 {
             }
             iIdx = iIdx / 10;
         }
-        t = sbp;
-        return t;
+        return sbp;
     }
     
     internal static unsafe sbyte* CopyBytes(MainCanvas* canvas,
@@ -150,14 +143,12 @@ internal partial class Module1 {
     sbyte* sbpSrc,
     int iSrc,
     int count) {
-        sbyte* t = null;
         while (count-- > 0) {
             sbpDest[iDest] = sbpSrc[iSrc];
             ++iDest;
             ++iSrc;
         }
-        t = sbpDest;
-        return t;
+        return sbpDest;
     }
     
     internal static unsafe sbyte* CopyBytes(MainCanvas* canvas,
@@ -166,24 +157,20 @@ internal partial class Module1 {
     TUJ_byte_a* sbpSrc,
     int iSrc,
     int count) {
-        sbyte* t = null;
-        t = CopyBytes(canvas, sbpDest, iDest, *(sbyte**)sbpSrc, iSrc, count);
-        return t;
+        return CopyBytes(canvas, sbpDest, iDest, *(sbyte**)sbpSrc, iSrc, count);
     }
     
     internal static unsafe int CopyInts(MainCanvas* canvas,
     int pDest,
     int pSrc,
     int count) {
-        int t = 0;
         int* workArea = (int*)((byte*)canvas + 98336);
         while (count-- > 0) {
             workArea[pDest] = workArea[pSrc];
             ++pDest;
             ++pSrc;
         }
-        t = pDest;
-        return t;
+        return pDest;
     }
     
     internal static unsafe sbyte* Fill(MainCanvas* canvas,
@@ -191,23 +178,19 @@ internal partial class Module1 {
     int iDest,
     sbyte c,
     int count) {
-        sbyte* t = null;
         while (count-- > 0) {
             sbpDest[iDest] = c;
             ++iDest;
         }
-        t = sbpDest;
-        return t;
+        return sbpDest;
     }
     
     internal static unsafe int Fill(MainCanvas* canvas,int dest,int c,int count) {
-        int t = 0;
         int* workArea = (int*)((byte*)canvas + 98336);
         while (count-- > 0) {
             workArea[dest + count] = c;
         }
-        t = dest;
-        return t;
+        return dest;
     }
     
     internal static unsafe int* Fill(MainCanvas* canvas,
@@ -215,13 +198,11 @@ internal partial class Module1 {
     int iDest,
     int c,
     int count) {
-        int* t = null;
         while (count-- > 0) {
             sdwpDest[iDest] = c;
             ++iDest;
         }
-        t = sdwpDest;
-        return t;
+        return sdwpDest;
     }
     
     internal static unsafe void* OpenFile(MainCanvas* canvas,
@@ -229,7 +210,6 @@ internal partial class Module1 {
     uint dw,
     int pos) {
         void* h = null;
-        void* t = null;
         uint sw = 0;
         sw = 3;
         if (dw == 1073741824) {
@@ -239,41 +219,33 @@ internal partial class Module1 {
         if (pos != 0) {
             SetFilePointer(h, pos, null, 0);
         }
-        t = h;
-        return t;
+        return h;
     }
     
     internal static unsafe int StringLength(MainCanvas* canvas,sbyte* sp) {
-        int t = 0;
-        t = lstrlenA(sp);
-        return t;
+        return lstrlenA(sp);
     }
     
     internal static unsafe int StringLength(MainCanvas* canvas,
     sbyte* sbp,
     int iIdx) {
-        int t = 0;
-        t = lstrlenA(sbp + iIdx);
-        return t;
+        return lstrlenA(sbp + iIdx);
     }
     
     internal static unsafe sbyte* CopyString(MainCanvas* canvas,
     sbyte* string1,
     sbyte* string2) {
-        sbyte* t = null;
         do {
             *string1 = *string2;
             ++string2;
         } while (((long)(*string1++)) != 0);
-        t = string1;
-        return t;
+        return string1;
     }
     
     internal static unsafe sbyte* CopyStringUpTo(MainCanvas* canvas,
     sbyte* string1,
     sbyte* string2,
     int count) {
-        sbyte* t = null;
         do {
             *string1 = *string2;
             ++string2;
@@ -283,25 +255,20 @@ internal partial class Module1 {
                 break;
             }
         } while (--count != 0);
-        t = string1;
-        return t;
+        return string1;
     }
     
     internal static unsafe sbyte* CopyStringPart(MainCanvas* canvas,
     sbyte* string1,
     sbyte* string2,
     int count) {
-        sbyte* t = null;
         CopyStringUpTo(canvas, string1, string2, count);
         string1[count] = 0;
-        t = string1;
-        return t;
+        return string1;
     }
     
     internal static unsafe int RandomNumber(MainCanvas* canvas) {
-        int t = 0;
-        t = RandomNumber(canvas, 256);
-        return t;
+        return RandomNumber(canvas, 256);
     }
     
     internal static unsafe int RandomNumber(MainCanvas* canvas,int n) {
@@ -314,14 +281,12 @@ internal partial class Module1 {
         if (*seed2 < 1 || *seed2 > 1048575) {
             *seed2 = 1;
         }
-        int t = 0;
         int iIdx = 0;
         iIdx = 1561650090;
         iIdx -= *seed2;
         iIdx /= *seed1;
         *seed1 = *seed1 + 1;
-        t = iIdx % n;
-        return t;
+        return iIdx % n;
     }
     
     internal static unsafe void PutInt(MainCanvas* canvas,
@@ -339,24 +304,18 @@ internal partial class Module1 {
     
     internal static unsafe int IntSqrt(MainCanvas* canvas,int i) {
         int sdw = 0;
-        int t = 0;
-        sdw = 0;
         while (sdw * sdw <= i) {
             ++sdw;
         }
-        t = sdw - 1;
-        return t;
+        return sdw - 1;
     }
     
     internal static unsafe uint LongSqrt(MainCanvas* canvas,long l) {
         uint dw = 0;
-        uint t = 0;
-        dw = 0;
         while ((long)((ulong)dw * dw) <= l) {
             ++dw;
         }
-        t = dw - 1;
-        return t;
+        return dw - 1;
     }
     
     internal static unsafe void IntsToBytes(MainCanvas* canvas,
@@ -365,7 +324,6 @@ internal partial class Module1 {
     int* ip,
     int iSize) {
         int i = 0;
-        i = 0;
         for (; i < iSize; ++i) {
             sbp[iIdx + i * 2] = (sbyte)((uint)ip[i] & 255);
             sbp[iIdx + i * 2 + 1] = (sbyte)((uint)ip[i] >>
@@ -386,7 +344,6 @@ internal partial class Module1 {
     int iIdx,
     int iSize) {
         int i = 0;
-        i = 0;
         for (; i < iSize; ++i) {
             ip[i] = UnsignedByte(canvas, sbp[iIdx + i * 2]) + sbp[iIdx + i * 2 + 1] * 256;
         }
@@ -402,13 +359,9 @@ internal partial class Module1 {
     internal static unsafe int GetInt(MainCanvas* canvas,
     sbyte* sbp,
     int iIdx) {
-        int iSt = 0;
-        int t = 0;
         uint sw = 0;
         sw = (uint)(UnsignedByte(canvas, sbp[iIdx]) + UnsignedByte(canvas, sbp[iIdx + 1]) * 256 + UnsignedByte(canvas, sbp[iIdx + 2]) * 65536 + UnsignedByte(canvas, sbp[iIdx + 3]) * 16777216);
-        iSt = (int)sw;
-        t = iSt;
-        return t;
+        return (int)sw;
     }
     
     internal static unsafe int UnsignedByte(MainCanvas* canvas,sbyte sb) {
@@ -424,8 +377,6 @@ internal partial class Module1 {
     internal static unsafe int ParseNumber(MainCanvas* canvas,sbyte* @string,int idx) {
         int iIdx = 0;
         int iVal = 0;
-        int t = 0;
-        iVal = 0;
         iIdx = idx;
         int iMul = 1;
         while (@string[iIdx] >= 48 && @string[iIdx] <= 57) {
@@ -435,8 +386,7 @@ internal partial class Module1 {
             iVal += (@string[iIdx] - 48) * iMul;
             iMul *= 10;
         }
-        t = iVal;
-        return t;
+        return iVal;
     }
     
     internal static unsafe void IndexMessages(MainCanvas* canvas,
@@ -477,9 +427,7 @@ internal partial class Module1 {
     TUJ_byte_a* strToken,
     int iIndex,
     sbyte cDelimit) {
-        int t = 0;
-        t = NextToken(canvas, *(sbyte**)strToken, iIndex, cDelimit);
-        return t;
+        return NextToken(canvas, *(sbyte**)strToken, iIndex, cDelimit);
     }
     
     internal static unsafe int NextToken(MainCanvas* canvas,
@@ -489,8 +437,6 @@ internal partial class Module1 {
         int j = 0;
         sbyte sb = 0;
         int iRes = 0;
-        int t = 0;
-        iRes = 0;
         while ((sb = strToken[iIndex++]) != 0) {
             for (j = 0; strDelimit[j] != 0; ++j) {
                 if (strToken[iIndex - 1] == strDelimit[j]) {
@@ -500,14 +446,11 @@ internal partial class Module1 {
             }
             iRes = iIndex;
         }
-        t = iRes;
-        return t;
+        return iRes;
     }
     
     internal static unsafe int ByteColourRgb(MainCanvas* canvas,byte sb) {
-        int t = 0;
-        t = (sb >> 5) * 255 / 7 * 65536 + ((sb >> 2) & 7) * 255 / 7 * 256 + (sb & 3) * 255 / 3;
-        return t;
+        return (sb >> 5) * 255 / 7 * 65536 + ((sb >> 2) & 7) * 255 / 7 * 256 + (sb & 3) * 255 / 3;
     }
     
     internal static unsafe int ByteBlockSize(MainCanvas* canvas,int ptr) {
@@ -546,7 +489,6 @@ internal partial class Module1 {
         int iVal = 0;
         int j = 0;
         int sw = 0;
-        int t = 0;
         int k = 0;
         int l = 0;
         int iIdx = 0;
@@ -576,15 +518,13 @@ internal partial class Module1 {
                 i += k;
             }
         }
-        t = iIdx;
-        return t;
+        return iIdx;
     }
     
     internal static unsafe int RankOrder(MainCanvas* canvas,int p,int n) {
         int sdw = 0;
         int i = 0;
         int j = 0;
-        int t = 0;
         int k = 0;
         int* workArea = (int*)((byte*)canvas + 98336);
         sdw = AllocInts(canvas, n);
@@ -597,8 +537,7 @@ internal partial class Module1 {
                 }
             }
         }
-        t = sdw;
-        return t;
+        return sdw;
     }
     
     internal static unsafe int RgbToColourRef(MainCanvas* canvas,int clr) {
@@ -609,9 +548,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe int ColourRefOf(MainCanvas* canvas,int g,int r,int b) {
-        int t = 0;
-        t = g + r * 256 + b * 65536;
-        return t;
+        return g + r * 256 + b * 65536;
     }
     
     internal static unsafe void ClearScreen(MainCanvas* canvas) {
@@ -622,9 +559,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe int PackRgb(MainCanvas* canvas,int r,int g,int b) {
-        int t = 0;
-        t = r * 256 + g * 65536 + b;
-        return t;
+        return r * 256 + g * 65536 + b;
     }
     
     internal static unsafe void MakeFonts(MainCanvas* canvas,int sw) {
@@ -635,11 +570,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe int ReadClock(MainCanvas* canvas) {
-        int rtc = 0;
-        int t = 0;
-        rtc = 0;
-        t = rtc;
-        return t;
+        return 0;
     }
     
     internal static unsafe void LoadScratchpad(MainCanvas* canvas,sbyte* sbp) {
@@ -722,7 +653,6 @@ internal partial class Module1 {
     int* ip,
     int iIdx) {
         int iImage = 0;
-        int t = 0;
         sbyte* heap = (sbyte*)canvas + 32;
         iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
         heap[iImage + 1] = (sbyte)ip[iIdx];
@@ -740,15 +670,13 @@ internal partial class Module1 {
         heap[iImage + 16] = 32;
         ClearWindow(canvas,
         iImage);
-        t = iImage;
-        return t;
+        return iImage;
     }
     
     internal static unsafe int MakeWindowRecord(MainCanvas* canvas,
     sbyte* ip,
     int iIdx) {
         int iImage = 0;
-        int t = 0;
         sbyte* heap = (sbyte*)canvas + 32;
         iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
         heap[iImage + 1] = ip[iIdx];
@@ -769,8 +697,7 @@ internal partial class Module1 {
         heap[iImage + 16] = 32;
         ClearWindow(canvas,
         iImage);
-        t = iImage;
-        return t;
+        return iImage;
     }
     
     internal static unsafe void ClearWindow(MainCanvas* canvas,
@@ -803,7 +730,6 @@ internal partial class Module1 {
     
     internal static unsafe int LineGap(MainCanvas* canvas,int iNo) {
         int iRes = 0;
-        int t = 0;
         sbyte* heap = (sbyte*)canvas + 32;
         iRes = heap[iNo + 6];
         if (((long)iRes) < 0) {
@@ -811,8 +737,7 @@ internal partial class Module1 {
         } else {
             iRes = iRes * getHeight() / 120;
         }
-        t = iRes;
-        return t;
+        return iRes;
     }
     
     internal static unsafe int CellFore(MainCanvas* canvas,
@@ -918,23 +843,19 @@ internal partial class Module1 {
     
     internal static unsafe int WindowWidth(MainCanvas* canvas,int iNo) {
         int iRes = 0;
-        int t = 0;
         sbyte* heap = (sbyte*)canvas + 32;
         iRes = heap[iNo + 4] * LineHeight(canvas, iNo) / 2 + heap[iNo +
         8] * getWidth() / 120;
-        t = iRes;
-        return t;
+        return iRes;
     }
     
     internal static unsafe int WindowHeight(MainCanvas* canvas,int iNo) {
         int iRes = 0;
-        int t = 0;
         int sw = 0;
         sbyte* heap = (sbyte*)canvas + 32;
         sw = LineGap(canvas, iNo);
         iRes = heap[iNo + 3] * LineHeight(canvas, iNo) + heap[iNo + 7] * getHeight() / 120
         + sw * (heap[iNo + 3] - 1);
-        t = iRes;
-        return t;
+        return iRes;
     }
 }
