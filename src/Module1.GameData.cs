@@ -63,17 +63,11 @@ internal partial class Module1
 				{
 					if (999 - ProvinceSoldiers(canvas, i) < 99 - UnitField(canvas, b, 144))
 					{
-						{
-							var ck = 999 - ProvinceSoldiers(canvas, i);
-							bt = ck;
-						}
+						bt = 999 - ProvinceSoldiers(canvas, i);
 					}
 					else
 					{
-						{
-							var fg = 99 - UnitField(canvas, b, 144);
-							bt = fg;
-						}
+						bt = 99 - UnitField(canvas, b, 144);
 					}
 				}
 				if (99 < bt)
@@ -92,26 +86,17 @@ internal partial class Module1
 					}
 					if (canvas->data[canvas->data[i*7+4688]+28] / 5 < ai)
 					{
-						{
-							var bc2 = canvas->data[canvas->data[i*7+4688]+28] / 5;
-							ai = bc2;
-						}
+						ai = canvas->data[canvas->data[i*7+4688]+28] / 5;
 					}
 					else
 					{
 						if (999 - ProvinceSoldiers(canvas, i) < 99 - UnitField(canvas, b, 144))
 						{
-							{
-								var ia = 999 - ProvinceSoldiers(canvas, i);
-								ai = ia;
-							}
+							ai = 999 - ProvinceSoldiers(canvas, i);
 						}
 						else
 						{
-							{
-								var ft = 99 - UnitField(canvas, b, 144);
-								ai = ft;
-							}
+							ai = 99 - UnitField(canvas, b, 144);
 						}
 					}
 					bc = ai;
@@ -126,17 +111,11 @@ internal partial class Module1
 			{
 				if (50 - canvas->data[b*7+4687] < canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b))
 				{
-					{
-						var dr = 50 - canvas->data[b*7+4687];
-						h = dr;
-					}
+					h = 50 - canvas->data[b*7+4687];
 				}
 				else
 				{
-					{
-						var fw = canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b);
-						h = fw;
-					}
+					h = canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b);
 				}
 			}
 		}
@@ -311,8 +290,7 @@ internal partial class Module1
 	}
 	internal static unsafe sbyte* DataWorkAt(MainCanvas* canvas, int iIdx, int iMax)
 	{
-		sbyte* b = (sbyte*)((long)canvas + 402873 + (long)iIdx);
-		return b;
+		return &canvas->dataWork[iIdx];
 	}
 	internal static unsafe void StoreString(MainCanvas* canvas, int iPos, sbyte* sbp, int iIdx)
 	{
@@ -332,13 +310,13 @@ internal partial class Module1
 	}
 	internal static unsafe void StoreByte(MainCanvas* canvas, int iIdx, int iIn)
 	{
-		canvas->dataWork[iIdx] = unchecked((sbyte)(iIn));
+		canvas->dataWork[iIdx] = (sbyte)iIn;
 	}
 	internal static unsafe void StoreWord(MainCanvas* canvas, int iPos, ushort wdIn)
 	{
-		canvas->dataWork[iPos] = unchecked((sbyte)(wdIn & ((ushort)((1u << 8) - 1))));
+		canvas->dataWork[iPos] = (sbyte)(wdIn & 255);
 		iPos = iPos + 1;
-		canvas->dataWork[iPos] = unchecked((sbyte)(wdIn >> 8));
+		canvas->dataWork[iPos] = (sbyte)(wdIn >> 8);
 	}
 	internal static unsafe void StoreWord(MainCanvas* canvas, int iPos, sbyte* sbp, int iIdx)
 	{
@@ -385,7 +363,7 @@ internal partial class Module1
 	}
 	internal static unsafe void LoadData(MainCanvas* canvas)
 	{
-		Scratchpad(canvas, (sbyte*)((long)canvas + 402873), 0);
+		Scratchpad(canvas, canvas->dataWork, 0);
 		if (canvas->dataWork[0] < 1)
 		{
 			ClearDataWork(canvas);
@@ -463,43 +441,43 @@ internal partial class Module1
 	}
 	internal static unsafe void SaveData(MainCanvas* canvas)
 	{
-		Scratchpad(canvas, (sbyte*)((long)canvas + 402873), 39116);
+		Scratchpad(canvas, canvas->dataWork, 39116);
 	}
 	internal static unsafe void SaveData(MainCanvas* canvas, TUJ_byte_a* s)
 	{
 		int b = 0, c = 0, g = canvas->pjpo*97 + 14;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreString(canvas, g, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreString(canvas, g, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreWord(canvas, g + 19, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreWord(canvas, g + 19, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreString(canvas, g + 21, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreString(canvas, g + 21, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreWord(canvas, g + 37, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreWord(canvas, g + 37, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreString(canvas, g + 39, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreString(canvas, g + 39, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreWord(canvas, g + 55, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreWord(canvas, g + 55, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreString(canvas, g + 57, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreString(canvas, g + 57, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreWord(canvas, g + 73, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreWord(canvas, g + 73, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreWord(canvas, g + 75, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreWord(canvas, g + 75, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreWord(canvas, g + 77, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreWord(canvas, g + 77, s, b);
 		b = c;
-		c = NextToken(canvas, s, b, unchecked((sbyte)(44)));
-		StoreString(canvas, 6, s, (int)(b));
+		c = NextToken(canvas, s, b, (sbyte)44);
+		StoreString(canvas, 6, s, b);
 		b = c;
 		SaveData(canvas);
 	}
@@ -572,7 +550,7 @@ internal partial class Module1
 		}
 		else if (h > 8)
 		{
-			canvas->units[a*4+2432+b] = unchecked((sbyte)(h));
+			canvas->units[a*4+2432+b] = (sbyte)h;
 		}
 		else
 		{
@@ -582,7 +560,7 @@ internal partial class Module1
 			}
 			if (RandomNumber(canvas, h + 1) > 0 || c > 0)
 			{
-				canvas->units[a*4+2432+b] = unchecked((sbyte)(h));
+				canvas->units[a*4+2432+b] = (sbyte)h;
 			}
 			else
 			{
@@ -604,8 +582,7 @@ internal partial class Module1
 		{
 			c = getWidth() / 60;
 		}
-		int b = c;
-		return b;
+		return c;
 	}
 	internal static unsafe int UnitToReinforce(MainCanvas* canvas, int a)
 	{
@@ -659,7 +636,7 @@ internal partial class Module1
 				r = r + p;
 				h = h + 1;
 				n[h] = l[i];
-				canvas->marchLists[b*129+h] = unchecked((short)(l[i]));
+				canvas->marchLists[b*129+h] = (short)l[i];
 				if (h == 6)
 				{
 					break;
@@ -667,15 +644,15 @@ internal partial class Module1
 			}
 		}
 		n[0] = h;
-		canvas->marchLists[b*129+0] = unchecked((short)(h));
+		canvas->marchLists[b*129+0] = (short)h;
 		return n;
 	}
 	internal static unsafe int OpenTextWindow(MainCanvas* canvas, int iY, int iX, int iNum, int iLen, int iWaku)
 	{
-		canvas->windowParameters[0] = unchecked((sbyte)(iY));
-		canvas->windowParameters[1] = unchecked((sbyte)(iX));
-		canvas->windowParameters[2] = unchecked((sbyte)(iNum));
-		canvas->windowParameters[3] = unchecked((sbyte)(iLen));
+		canvas->windowParameters[0] = (sbyte)iY;
+		canvas->windowParameters[1] = (sbyte)iX;
+		canvas->windowParameters[2] = (sbyte)iNum;
+		canvas->windowParameters[3] = (sbyte)iLen;
 		canvas->windowParameters[4] = 0;
 		canvas->windowParameters[5] = 1;
 		canvas->windowParameters[6] = 4;
@@ -683,12 +660,11 @@ internal partial class Module1
 		canvas->windowParameters[8] = 0;
 		canvas->windowParameters[9] = 0;
 		canvas->windowParameters[10] = 0;
-		canvas->windowParameters[11] = unchecked((sbyte)(iWaku));
+		canvas->windowParameters[11] = (sbyte)iWaku;
 		canvas->windowParameters[12] = -1;
 		canvas->windowParameters[13] = -1;
 		canvas->windowParameters[14] = -1;
-		int b = OpenWindow(canvas, canvas->windowParameters, 0);
-		return b;
+		return OpenWindow(canvas, canvas->windowParameters, 0);
 	}
 	internal static unsafe void DropEmptyUnits(MainCanvas* canvas, short* a)
 	{
@@ -757,10 +733,10 @@ internal partial class Module1
 				if (UnitField(canvas, l, 136) == b)
 				{
 					p = p + 1;
-					h[p] = unchecked((short)(l));
+					h[p] = (short)l;
 				}
 			}
-			h[0] = unchecked((short)(p));
+			h[0] = (short)p;
 		}
 		if (a == 1)
 		{
@@ -770,13 +746,12 @@ internal partial class Module1
 				if (canvas->data[UnitField(canvas, i, 136)*7+4688] == b)
 				{
 					n = n + 1;
-					h[n] = unchecked((short)(i));
+					h[n] = (short)i;
 				}
 			}
-			h[0] = unchecked((short)(n));
+			h[0] = (short)n;
 		}
-		short* r = h;
-		return r;
+		return h;
 	}
 	internal static unsafe int[] UnitArray(MainCanvas* canvas, int a, int b)
 	{
@@ -807,8 +782,7 @@ internal partial class Module1
 			}
 		}
 		System.Array.Resize(ref l, g);
-		int[] n = l;
-		return n;
+		return l;
 	}
 	internal static unsafe int UnitCount(MainCanvas* canvas, int a)
 	{
@@ -821,13 +795,11 @@ internal partial class Module1
 				g = g + 1;
 			}
 		}
-		int h = g;
-		return h;
+		return g;
 	}
 	internal static unsafe int ClanLeader(MainCanvas* canvas, int a, int b)
 	{
-		int g = canvas->units[a + 2944 + b];
-		return g;
+		return canvas->units[a + 2944 + b];
 	}
 	internal static unsafe int ProvinceSoldiers(MainCanvas* canvas, int a)
 	{
@@ -840,8 +812,7 @@ internal partial class Module1
 				g = g + UnitField(canvas, c, 144);
 			}
 		}
-		int h = g;
-		return h;
+		return g;
 	}
 	internal static unsafe int ProvinceColour(MainCanvas* canvas, int a)
 	{
@@ -872,8 +843,7 @@ internal partial class Module1
 	}
 	internal static unsafe int Capital(MainCanvas* canvas, int a)
 	{
-		int c = UnitField(canvas, ClanLeader(canvas, a, 0), 136);
-		return c;
+		return UnitField(canvas, ClanLeader(canvas, a, 0), 136);
 	}
 	internal static unsafe int MarchListBest(MainCanvas* canvas, int a, int b)
 	{
@@ -886,8 +856,7 @@ internal partial class Module1
 				h = UnitField(canvas, canvas->marchLists[a*129+g], b);
 			}
 		}
-		int i = h;
-		return i;
+		return h;
 	}
 	internal static unsafe void MoveUnit(MainCanvas* canvas, int a, int b)
 	{

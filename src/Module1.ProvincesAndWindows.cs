@@ -188,51 +188,37 @@ unsafe internal partial class Module1
 
     internal static int MixColours(MainCanvas *canvas, int col1, int col2)
     {
-        int n;
-        n = (((col1 >> 5) + (col2 >> 5)) / 2 << 5) + (((col1 >> 2 & 7) + (col2 >> 2 & 7)) / 2 << 2) + ((col1 & 3) + (col2 & 3)) / 2;
-        return n;
+        return (((col1 >> 5) + (col2 >> 5)) / 2 << 5) + (((col1 >> 2 & 7) + (col2 >> 2 & 7)) / 2 << 2) + ((col1 & 3) + (col2 & 3)) / 2;
     }
 
     internal static int GovernStrength(MainCanvas *canvas, int iCou)
     {
-        int n;
-        n = (ProvinceBest(canvas, iCou, 96) + 8) * SkillScale(canvas, ProvinceBest(canvas, iCou, 112));
-        return n;
+        return (ProvinceBest(canvas, iCou, 96) + 8) * SkillScale(canvas, ProvinceBest(canvas, iCou, 112));
     }
 
     internal static int EconomyStrength(MainCanvas *canvas, int iCou)
     {
-        int n;
-        n = (ProvinceBest(canvas, iCou, 96) + 8) * (ProvinceBest(canvas, iCou, 100) + 8) * SkillScale(canvas, ProvinceBest(canvas, iCou, 116)) / 0x10;
-        return n;
+        return (ProvinceBest(canvas, iCou, 96) + 8) * (ProvinceBest(canvas, iCou, 100) + 8) * SkillScale(canvas, ProvinceBest(canvas, iCou, 116)) / 0x10;
     }
 
     internal static int DefenceStrength(MainCanvas *canvas, int iCou)
     {
-        int n;
-        n = (ProvinceBest(canvas, iCou, 96) + 8) * (ProvinceBest(canvas, iCou, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, iCou, 108)) / 0x100;
-        return n;
+        return (ProvinceBest(canvas, iCou, 96) + 8) * (ProvinceBest(canvas, iCou, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, iCou, 108)) / 0x100;
     }
 
     internal static int MarchDefenceStrength(MainCanvas *canvas, int iCou)
     {
-        int n;
-        n = (MarchListBest(canvas, iCou, 96) + 8) * (MarchListBest(canvas, iCou, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, iCou, 108)) / 0x100;
-        return n;
+        return (MarchListBest(canvas, iCou, 96) + 8) * (MarchListBest(canvas, iCou, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, iCou, 108)) / 0x100;
     }
 
     internal static int AttackStrength(MainCanvas *canvas, int iCou)
     {
-        int n;
-        n = (ProvinceBest(canvas, iCou, 92) + 8) * (ProvinceBest(canvas, iCou, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, iCou, 104)) / 0x100;
-        return n;
+        return (ProvinceBest(canvas, iCou, 92) + 8) * (ProvinceBest(canvas, iCou, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, iCou, 104)) / 0x100;
     }
 
     internal static int MarchAttackStrength(MainCanvas *canvas, int iCou)
     {
-        int n;
-        n = (MarchListBest(canvas, iCou, 92) + 8) * (MarchListBest(canvas, iCou, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, iCou, 104)) / 0x100;
-        return n;
+        return (MarchListBest(canvas, iCou, 92) + 8) * (MarchListBest(canvas, iCou, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, iCou, 104)) / 0x100;
     }
 
     internal static void ShowMessageLine(MainCanvas *canvas, int iMsg)
