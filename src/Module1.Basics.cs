@@ -547,8 +547,8 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int ColourRefOf(MainCanvas* canvas,int g,int r,int b) {
-        return g + r * 256 + b * 65536;
+    internal static unsafe int ColourRefOf(MainCanvas* canvas,int red,int green,int blue) {
+        return red + green * 256 + blue * 65536;
     }
     
     internal static unsafe void ClearScreen(MainCanvas* canvas) {

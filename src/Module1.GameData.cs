@@ -334,20 +334,20 @@ internal partial class Module1
 		}
 		canvas->dataWork[0] = 1;
 	}
-	internal static unsafe void Annex(MainCanvas* canvas, int a, int b)
+	internal static unsafe void Annex(MainCanvas* canvas, int province, int conqueror)
 	{
 		int g = 0;
-		int h = canvas->data[a*7+4688];
-		int i = canvas->data[b*7+4688];
-		if (Capital(canvas, h) == a)
+		int oldClan = canvas->data[province*7+4688];
+		int newClan = canvas->data[conqueror*7+4688];
+		if (Capital(canvas, oldClan) == province)
 		{
-			SetUnitField(canvas, canvas->units[h+2944], 136, -1);
+			SetUnitField(canvas, canvas->units[oldClan+2944], 136, -1);
 			for (g = 0; g < 66; g = g + 1)
 			{
-				if (canvas->data[g*7+4688] == h)
+				if (canvas->data[g*7+4688] == oldClan)
 				{
-					canvas->data[g*7+4688] = i;
-					canvas->data[g*7+4689] = canvas->data[b*7+4689];
+					canvas->data[g*7+4688] = newClan;
+					canvas->data[g*7+4689] = canvas->data[conqueror*7+4689];
 					if (canvas->data[g+5212] == 1)
 					{
 						canvas->data[g+5212] = -1;
@@ -357,8 +357,8 @@ internal partial class Module1
 				}
 			}
 		}
-		canvas->data[a*7+4688] = canvas->data[b*7+4688];
-		canvas->data[a*7+4689] = canvas->data[b*7+4689];
+		canvas->data[province*7+4688] = canvas->data[conqueror*7+4688];
+		canvas->data[province*7+4689] = canvas->data[conqueror*7+4689];
 		MarkBorders(canvas);
 	}
 	internal static unsafe void LoadData(MainCanvas* canvas)
@@ -481,92 +481,92 @@ internal partial class Module1
 		b = c;
 		SaveData(canvas);
 	}
-	internal static unsafe void AddUnitField(MainCanvas* canvas, int a, int b, int c)
+	internal static unsafe void AddUnitField(MainCanvas* canvas, int unit, int field, int amount)
 	{
-		SetUnitField(canvas, a, b, UnitField(canvas, a, b) + c);
+		SetUnitField(canvas, unit, field, UnitField(canvas, unit, field) + amount);
 	}
-	internal static unsafe int ShadeColour(MainCanvas* canvas, int a, int b)
+	internal static unsafe int ShadeColour(MainCanvas* canvas, int colour, int shade)
 	{
 		int g;
-		int l = (a >> 5) + b < 0? 0: (a >> 5) + b;
-		int n = (a >> 2 & 7) + b < 0? 0: (a >> 2 & 7) + b;
-		int p = (a & 3) + b < 0? 0: (a & 3) + b;
+		int l = (colour >> 5) + shade < 0? 0: (colour >> 5) + shade;
+		int n = (colour >> 2 & 7) + shade < 0? 0: (colour >> 2 & 7) + shade;
+		int p = (colour & 3) + shade < 0? 0: (colour & 3) + shade;
 		g = (l << 5) + (n << 2) + p;
 		return g;
 	}
-	internal static unsafe int ChangeSkill(MainCanvas* canvas, int a, int b, int c)
+	internal static unsafe int ChangeSkill(MainCanvas* canvas, int unit, int skill, int change)
 	{
 		int h;
-		c = c + UnitField(canvas, a, b*4+104);
-		if (c < 0 || c > 15)
+		change = change + UnitField(canvas, unit, skill*4+104);
+		if (change < 0 || change > 15)
 		{
 			h = 0;
 		}
 		else
 		{
-			SetUnitField(canvas, a, b*4+104, c);
+			SetUnitField(canvas, unit, skill*4+104, change);
 			h = 1;
 		}
 		return h;
 	}
-	internal static unsafe void TrainMarchers(MainCanvas* canvas, int a, int b, int c)
+	internal static unsafe void TrainMarchers(MainCanvas* canvas, int province, int skill, int amount)
 	{
-		for (var h = 1; h <= canvas->marchLists[a*129+0]; h = h + 1)
+		for (var h = 1; h <= canvas->marchLists[province*129+0]; h = h + 1)
 		{
-			TrainUnit(canvas, canvas->marchLists[a*129+h], b, c);
+			TrainUnit(canvas, canvas->marchLists[province*129+h], skill, amount);
 		}
 	}
-	internal static unsafe void TrainProvinceUnits(MainCanvas* canvas, int a, int b, int c)
+	internal static unsafe void TrainProvinceUnits(MainCanvas* canvas, int province, int skill, int amount)
 	{
 		for (var h = 0; h < 128; h = h + 1)
 		{
-			if (UnitField(canvas, h, 136) == a)
+			if (UnitField(canvas, h, 136) == province)
 			{
-				TrainUnit(canvas, h, b, c);
+				TrainUnit(canvas, h, skill, amount);
 			}
 		}
 	}
-	internal static unsafe void TrainUnit(MainCanvas* canvas, int a, int b, int c)
+	internal static unsafe void TrainUnit(MainCanvas* canvas, int unit, int skill, int amount)
 	{
-		if (c > 0)
+		if (amount > 0)
 		{
-			c = c * (UnitField(canvas, a, b*4+120)+1);
+			amount = amount * (UnitField(canvas, unit, skill*4+120)+1);
 		}
-		int h = canvas->units[a*4+2432+b] + c;
-		if (h >= 127 && c > 0)
+		int experience = canvas->units[unit*4+2432+skill] + amount;
+		if (experience >= 127 && amount > 0)
 		{
-			if (ChangeSkill(canvas, a, b, 1) == 1)
+			if (ChangeSkill(canvas, unit, skill, 1) == 1)
 			{
-				canvas->units[a*4+2432+b] = 32;
+				canvas->units[unit*4+2432+skill] = 32;
 			}
 			else
 			{
-				canvas->units[a*4+2432+b] = 127;
+				canvas->units[unit*4+2432+skill] = 127;
 			}
 		}
-		else if (h > 96 && c > 0 && RandomNumber(canvas, 128 - h) == 0 && ChangeSkill(canvas, a, b, 1) == 1)
+		else if (experience > 96 && amount > 0 && RandomNumber(canvas, 128 - experience) == 0 && ChangeSkill(canvas, unit, skill, 1) == 1)
 		{
-			canvas->units[a*4+2432+b] = 32;
+			canvas->units[unit*4+2432+skill] = 32;
 		}
-		else if (h > 8)
+		else if (experience > 8)
 		{
-			canvas->units[a*4+2432+b] = (sbyte)h;
+			canvas->units[unit*4+2432+skill] = (sbyte)experience;
 		}
 		else
 		{
-			if (h < 0)
+			if (experience < 0)
 			{
-				h = 0;
+				experience = 0;
 			}
-			if (RandomNumber(canvas, h + 1) > 0 || c > 0)
+			if (RandomNumber(canvas, experience + 1) > 0 || amount > 0)
 			{
-				canvas->units[a*4+2432+b] = (sbyte)h;
+				canvas->units[unit*4+2432+skill] = (sbyte)experience;
 			}
 			else
 			{
-				if (ChangeSkill(canvas, a, b, -1) == 1)
+				if (ChangeSkill(canvas, unit, skill, -1) == 1)
 				{
-					canvas->units[a*4+2432+b] = 96;
+					canvas->units[unit*4+2432+skill] = 96;
 				}
 			}
 		}
@@ -584,33 +584,33 @@ internal partial class Module1
 		}
 		return c;
 	}
-	internal static unsafe int UnitToReinforce(MainCanvas* canvas, int a)
+	internal static unsafe int UnitToReinforce(MainCanvas* canvas, int province)
 	{
-		int[] c = null;
-		c = UnitArray(canvas, 0, a);
+		int[] units = null;
+		units = UnitArray(canvas, 0, province);
 		int g, h;
-		if (c.Length == 0)
+		if (units.Length == 0)
 		{
 			h = -1;
 		}
 		else
 		{
-			SortUnitsByAttack(canvas, c);
-			h = c[0];
-			for (g = 0; g < c.Length - 1; g = g + 1)
+			SortUnitsByAttack(canvas, units);
+			h = units[0];
+			for (g = 0; g < units.Length - 1; g = g + 1)
 			{
-				if (UnitField(canvas, c[g], 144)*2 < UnitField(canvas, c[g+1], 144)*3)
+				if (UnitField(canvas, units[g], 144)*2 < UnitField(canvas, units[g+1], 144)*3)
 				{
-					h = c[g];
+					h = units[g];
 					break;
 				}
 			}
 		}
 		return h;
 	}
-	internal static unsafe void ShowFreshStart(MainCanvas* canvas, int a)
+	internal static unsafe void ShowFreshStart(MainCanvas* canvas, int mode)
 	{
-		canvas->initNow = a;
+		canvas->initNow = mode;
 		canvas->heap[canvas->moneyWindow] = 0;
 		canvas->heap[canvas->haltWindow] = 0;
 		canvas->heap[canvas->provinceWindow] = 0;
@@ -618,36 +618,36 @@ internal partial class Module1
 		canvas->heap[canvas->emblemWindow] = 0;
 		canvas->newData = 1;
 	}
-	internal static unsafe int[] ChooseMarchers(MainCanvas* canvas, int a, int b, int c)
+	internal static unsafe int[] ChooseMarchers(MainCanvas* canvas, int mode, int province, int limit)
 	{
-		int h, i;
-		int[] l = null;
-		int[] n = null;
-		l = UnitArray(canvas, a, b);
-		SortUnitsByAttack(canvas, l);
-		n = new int[7];
-		h = 0;
-		int p, r = 0;
-		for (i = 0; i < l.Length; i = i + 1)
+		int count, i;
+		int[] units = null;
+		int[] chosen = null;
+		units = UnitArray(canvas, mode, province);
+		SortUnitsByAttack(canvas, units);
+		chosen = new int[7];
+		count = 0;
+		int soldiers, total = 0;
+		for (i = 0; i < units.Length; i = i + 1)
 		{
-			p = UnitField(canvas, l[i], 144);
-			if (0 < p && r + p <= c)
+			soldiers = UnitField(canvas, units[i], 144);
+			if (0 < soldiers && total + soldiers <= limit)
 			{
-				r = r + p;
-				h = h + 1;
-				n[h] = l[i];
-				canvas->marchLists[b*129+h] = (short)l[i];
-				if (h == 6)
+				total = total + soldiers;
+				count = count + 1;
+				chosen[count] = units[i];
+				canvas->marchLists[province*129+count] = (short)units[i];
+				if (count == 6)
 				{
 					break;
 				}
 			}
 		}
-		n[0] = h;
-		canvas->marchLists[b*129+0] = (short)h;
-		return n;
+		chosen[0] = count;
+		canvas->marchLists[province*129+0] = (short)count;
+		return chosen;
 	}
-	internal static unsafe int OpenTextWindow(MainCanvas* canvas, int iY, int iX, int iNum, int iLen, int iWaku)
+	internal static unsafe int OpenTextWindow(MainCanvas* canvas, int iY, int iX, int iNum, int iLen, int iBorder)
 	{
 		canvas->windowParameters[0] = (sbyte)iY;
 		canvas->windowParameters[1] = (sbyte)iX;
@@ -660,49 +660,49 @@ internal partial class Module1
 		canvas->windowParameters[8] = 0;
 		canvas->windowParameters[9] = 0;
 		canvas->windowParameters[10] = 0;
-		canvas->windowParameters[11] = (sbyte)iWaku;
+		canvas->windowParameters[11] = (sbyte)iBorder;
 		canvas->windowParameters[12] = -1;
 		canvas->windowParameters[13] = -1;
 		canvas->windowParameters[14] = -1;
 		return OpenWindow(canvas, canvas->windowParameters, 0);
 	}
-	internal static unsafe void DropEmptyUnits(MainCanvas* canvas, short* a)
+	internal static unsafe void DropEmptyUnits(MainCanvas* canvas, short* list)
 	{
-		for (var c = 1; c <= a[0]; c = c + 1)
+		for (var c = 1; c <= list[0]; c = c + 1)
 		{
-			if (UnitField(canvas, a[c], 144) == 0)
+			if (UnitField(canvas, list[c], 144) == 0)
 			{
-				a[0] = (short)(a[0] - 1);
+				list[0] = (short)(list[0] - 1);
 				int g;
-				for (g = c; g <= a[0]; g = g + 1)
+				for (g = c; g <= list[0]; g = g + 1)
 				{
-					a[g] = a[g + 1];
+					list[g] = list[g + 1];
 				}
 				c = c - 1;
 			}
 		}
 	}
-	internal static unsafe int UnitField(MainCanvas* canvas, int a, int b)
+	internal static unsafe int UnitField(MainCanvas* canvas, int unit, int field)
 	{
 		int g;
-		if (a < 0 || a >= 128)
+		if (unit < 0 || unit >= 128)
 		{
 			g = -1;
 		}
-		else if (b == 80)
+		else if (field == 80)
 		{
-			b = b / 8;
-			g = UnsignedByte(canvas, canvas->units[a*19+b]) + (canvas->units[a*19+(b+1)] & 15)*256;
+			field = field / 8;
+			g = UnsignedByte(canvas, canvas->units[unit*19+field]) + (canvas->units[unit*19+(field+1)] & 15)*256;
 		}
-		else if (b >= 136)
+		else if (field >= 136)
 		{
-			g = canvas->units[a*19+b/8];
+			g = canvas->units[unit*19+field/8];
 		}
 		else
 		{
-			b = b / 4;
-			var newb = UnsignedByte(canvas, canvas->units[a*19+b/2]);
-			if ((b & 1) == 0)
+			field = field / 4;
+			var newb = UnsignedByte(canvas, canvas->units[unit*19+field/2]);
+			if ((field & 1) == 0)
 			{
 				g = newb & 15;
 			}
@@ -713,24 +713,24 @@ internal partial class Module1
 		}
 		return g;
 	}
-	internal static unsafe short* UnitList(MainCanvas* canvas, int a, int b, int c)
+	internal static unsafe short* UnitList(MainCanvas* canvas, int mode, int target, int list)
 	{
 		short* h;
-		if (c == -1)
+		if (list == -1)
 		{
 			h = (short*)System.Runtime.InteropServices.Marshal.AllocHGlobal(258);
 		}
 		else
 		{
-			h = &canvas->marchLists[c*129];
+			h = &canvas->marchLists[list*129];
 		}
 		int i, l, n, p;
-		if (a == 0)
+		if (mode == 0)
 		{
 			p = 0;
 			for (l = 0; l < 128; l = l + 1)
 			{
-				if (UnitField(canvas, l, 136) == b)
+				if (UnitField(canvas, l, 136) == target)
 				{
 					p = p + 1;
 					h[p] = (short)l;
@@ -738,12 +738,12 @@ internal partial class Module1
 			}
 			h[0] = (short)p;
 		}
-		if (a == 1)
+		if (mode == 1)
 		{
 			n = 0;
 			for (i = 0; i < 128; i = i + 1)
 			{
-				if (canvas->data[UnitField(canvas, i, 136)*7+4688] == b)
+				if (canvas->data[UnitField(canvas, i, 136)*7+4688] == target)
 				{
 					n = n + 1;
 					h[n] = (short)i;
@@ -753,70 +753,70 @@ internal partial class Module1
 		}
 		return h;
 	}
-	internal static unsafe int[] UnitArray(MainCanvas* canvas, int a, int b)
+	internal static unsafe int[] UnitArray(MainCanvas* canvas, int mode, int target)
 	{
 		int g, h;
-		int[] l = new int[128];
+		int[] units = new int[128];
 		g = 0;
-		if (a == 0)
+		if (mode == 0)
 		{
 			for (int i = 0; i < 128; i = i + 1)
 			{
-				if (UnitField(canvas, i, 136) == b)
+				if (UnitField(canvas, i, 136) == target)
 				{
-					l[g] = i;
+					units[g] = i;
 					g = g + 1;
 				}
 			}
 		}
 		else
 		{
-			b = canvas->data[b*7+4688];
+			target = canvas->data[target*7+4688];
 			for (h = 0; h < 128; h = h + 1)
 			{
-				if (canvas->data[UnitField(canvas, h, 136)*7+4688] == b)
+				if (canvas->data[UnitField(canvas, h, 136)*7+4688] == target)
 				{
-					l[g] = h;
+					units[g] = h;
 					g = g + 1;
 				}
 			}
 		}
-		System.Array.Resize(ref l, g);
-		return l;
+		System.Array.Resize(ref units, g);
+		return units;
 	}
-	internal static unsafe int UnitCount(MainCanvas* canvas, int a)
+	internal static unsafe int UnitCount(MainCanvas* canvas, int province)
 	{
 		int c;
 		int g = 0;
 		for (c = 0; c < 128; c = c + 1)
 		{
-			if (UnitField(canvas, c, 136) == a)
+			if (UnitField(canvas, c, 136) == province)
 			{
 				g = g + 1;
 			}
 		}
 		return g;
 	}
-	internal static unsafe int ClanLeader(MainCanvas* canvas, int a, int b)
+	internal static unsafe int ClanLeader(MainCanvas* canvas, int clan, int index)
 	{
-		return canvas->units[a + 2944 + b];
+		return canvas->units[clan + 2944 + index];
 	}
-	internal static unsafe int ProvinceSoldiers(MainCanvas* canvas, int a)
+	internal static unsafe int ProvinceSoldiers(MainCanvas* canvas, int province)
 	{
 		int c;
 		int g = 0;
 		for (c = 0; c < 128; c = c + 1)
 		{
-			if (UnitField(canvas, c, 136) == a)
+			if (UnitField(canvas, c, 136) == province)
 			{
 				g = g + UnitField(canvas, c, 144);
 			}
 		}
 		return g;
 	}
-	internal static unsafe int ProvinceColour(MainCanvas* canvas, int a)
+	internal static unsafe int ProvinceColour(MainCanvas* canvas, int province)
 	{
-		int c = canvas->data[a*7+4688], g;
+		int c = canvas->data[province*7+4688], g;
 		if (c == canvas->playerClan)
 		{
 			g = 39;
@@ -841,35 +841,35 @@ internal partial class Module1
 		}
 		return b;
 	}
-	internal static unsafe int Capital(MainCanvas* canvas, int a)
+	internal static unsafe int Capital(MainCanvas* canvas, int clan)
 	{
-		return UnitField(canvas, ClanLeader(canvas, a, 0), 136);
+		return UnitField(canvas, ClanLeader(canvas, clan, 0), 136);
 	}
-	internal static unsafe int MarchListBest(MainCanvas* canvas, int a, int b)
+	internal static unsafe int MarchListBest(MainCanvas* canvas, int province, int field)
 	{
 		int g;
 		int h = 0;
-		for (g = 1; g <= canvas->marchLists[a*129+0]; g = g + 1)
+		for (g = 1; g <= canvas->marchLists[province*129+0]; g = g + 1)
 		{
-			if (h < UnitField(canvas, canvas->marchLists[a*129+g], b))
+			if (h < UnitField(canvas, canvas->marchLists[province*129+g], field))
 			{
-				h = UnitField(canvas, canvas->marchLists[a*129+g], b);
+				h = UnitField(canvas, canvas->marchLists[province*129+g], field);
 			}
 		}
 		return h;
 	}
-	internal static unsafe void MoveUnit(MainCanvas* canvas, int a, int b)
+	internal static unsafe void MoveUnit(MainCanvas* canvas, int unit, int province)
 	{
-		int g = UnitField(canvas, a, 136);
-		if (g == b)
+		int from = UnitField(canvas, unit, 136);
+		if (from == province)
 		{
 			return;
 		}
-		int h = canvas->data[b*7+4687] * ProvinceSoldiers(canvas, b) + canvas->data[g*7+4687] * UnitField(canvas, a, 144);
-		SetUnitField(canvas, a, 136, b);
-		if (ProvinceSoldiers(canvas, b) != 0)
+		int drill = canvas->data[province*7+4687] * ProvinceSoldiers(canvas, province) + canvas->data[from*7+4687] * UnitField(canvas, unit, 144);
+		SetUnitField(canvas, unit, 136, province);
+		if (ProvinceSoldiers(canvas, province) != 0)
 		{
-			canvas->data[b*7+4687] = h / ProvinceSoldiers(canvas, b);
+			canvas->data[province*7+4687] = drill / ProvinceSoldiers(canvas, province);
 		}
 	}
 }

@@ -4,60 +4,60 @@ using System.Text;
 internal partial class Module1
 {
     // Write a unit field as UnitField reads it
-    internal static unsafe void SetUnitField(MainCanvas* canvas, int a, int b, int v)
+    internal static unsafe void SetUnitField(MainCanvas* canvas, int unit, int field, int value)
     {
-        if (a < 0 || a >= 128)
+        if (unit < 0 || unit >= 128)
             return;
-        sbyte* u = &canvas->units[a * 19];
-        if (b == 80)
+        sbyte* u = &canvas->units[unit * 19];
+        if (field == 80)
         {
-            u[10] = (sbyte)(v & 255);
-            u[11] = (sbyte)((u[11] & 0xf0) | (v >> 8 & 15));
+            u[10] = (sbyte)(value & 255);
+            u[11] = (sbyte)((u[11] & 0xf0) | (value >> 8 & 15));
         }
-        else if (b >= 136)
+        else if (field >= 136)
         {
-            u[b / 8] = (sbyte)v;
+            u[field / 8] = (sbyte)value;
         }
-        else if ((b / 4 & 1) == 0)
+        else if ((field / 4 & 1) == 0)
         {
-            u[b / 8] = (sbyte)((u[b / 8] & 0xf0) | (v & 15));
+            u[field / 8] = (sbyte)((u[field / 8] & 0xf0) | (value & 15));
         }
         else
         {
-            u[b / 8] = (sbyte)((u[b / 8] & 15) | (v & 15) << 4);
+            u[field / 8] = (sbyte)((u[field / 8] & 15) | (value & 15) << 4);
         }
     }
 
     // Sort a unit list ([0] count) by a field, highest first, keeping the order of equals
-    internal static unsafe short* SortUnitList(MainCanvas* canvas, short* a, int b)
+    internal static unsafe short* SortUnitList(MainCanvas* canvas, short* list, int field)
     {
-        for (int i = 2; i <= a[0]; i++)
+        for (int i = 2; i <= list[0]; i++)
         {
-            short u = a[i];
+            short u = list[i];
             int j = i - 1;
-            while (j >= 1 && UnitField(canvas, a[j], b) < UnitField(canvas, u, b))
+            while (j >= 1 && UnitField(canvas, list[j], field) < UnitField(canvas, u, field))
             {
-                a[j + 1] = a[j];
+                list[j + 1] = list[j];
                 j--;
             }
-            a[j + 1] = u;
+            list[j + 1] = u;
         }
-        return a;
+        return list;
     }
 
     // Sort units by strength in the field, best first
-    internal static unsafe void SortUnitsByAttack(MainCanvas* canvas, int[] a)
+    internal static unsafe void SortUnitsByAttack(MainCanvas* canvas, int[] units)
     {
-        for (int i = 1; i < a.Length; i++)
+        for (int i = 1; i < units.Length; i++)
         {
-            int u = a[i];
+            int u = units[i];
             int j = i - 1;
-            while (j >= 0 && UnitAttack(canvas, a[j]) < UnitAttack(canvas, u))
+            while (j >= 0 && UnitAttack(canvas, units[j]) < UnitAttack(canvas, u))
             {
-                a[j + 1] = a[j];
+                units[j + 1] = units[j];
                 j--;
             }
-            a[j + 1] = u;
+            units[j + 1] = u;
         }
     }
 
@@ -149,15 +149,15 @@ internal partial class Module1
         return 1;
     }
 
-    // Move p's units to the richest own neighbour with at least a in record 0 and fewer than b soldiers
-    internal static unsafe int MarchToRichest(MainCanvas* canvas, int p, int a, int b)
+    // Move p's units to the richest own neighbour with a farm of at least minFarm and fewer than maxSoldiers soldiers
+    internal static unsafe int MarchToRichest(MainCanvas* canvas, int p, int minFarm, int maxSoldiers)
     {
         int best = -1;
         int rich = -1;
         for (int g = 0; g < 6 && canvas->data[p * 6 + 5585 + g] != -1; g++)
         {
             int q = canvas->data[p * 6 + 5585 + g];
-            if (canvas->data[q * 7 + 4688] == canvas->data[p * 7 + 4688] && canvas->data[q * 7 + 4684] >= a && ProvinceSoldiers(canvas, q) < b && canvas->data[q * 7 + 4684] > rich)
+            if (canvas->data[q * 7 + 4688] == canvas->data[p * 7 + 4688] && canvas->data[q * 7 + 4684] >= minFarm && ProvinceSoldiers(canvas, q) < maxSoldiers && canvas->data[q * 7 + 4684] > rich)
             {
                 rich = canvas->data[q * 7 + 4684];
                 best = q;

@@ -14,16 +14,16 @@ unsafe internal partial class Module1
         return result;
     }
 
-    //文明の数値取得
-    internal static int ProvinceBest(MainCanvas *canvas, int iCou, int iOfs)
+    // The best value of a field among a province's units
+    internal static int ProvinceBest(MainCanvas *canvas, int province, int field)
     {
         int n;
         int result = 0;
         for (n = 0; n < 128; n++)
         {
-            if ((iCou == UnitField(canvas, n, 136)) && (result < UnitField(canvas, n, iOfs)))
+            if ((province == UnitField(canvas, n, 136)) && (result < UnitField(canvas, n, field)))
             {
-                result = UnitField(canvas, n, iOfs);
+                result = UnitField(canvas, n, field);
             }
         }
         return result;
@@ -191,34 +191,34 @@ unsafe internal partial class Module1
         return (((col1 >> 5) + (col2 >> 5)) / 2 << 5) + (((col1 >> 2 & 7) + (col2 >> 2 & 7)) / 2 << 2) + ((col1 & 3) + (col2 & 3)) / 2;
     }
 
-    internal static int GovernStrength(MainCanvas *canvas, int iCou)
+    internal static int GovernStrength(MainCanvas *canvas, int province)
     {
-        return (ProvinceBest(canvas, iCou, 96) + 8) * SkillScale(canvas, ProvinceBest(canvas, iCou, 112));
+        return (ProvinceBest(canvas, province, 96) + 8) * SkillScale(canvas, ProvinceBest(canvas, province, 112));
     }
 
-    internal static int EconomyStrength(MainCanvas *canvas, int iCou)
+    internal static int EconomyStrength(MainCanvas *canvas, int province)
     {
-        return (ProvinceBest(canvas, iCou, 96) + 8) * (ProvinceBest(canvas, iCou, 100) + 8) * SkillScale(canvas, ProvinceBest(canvas, iCou, 116)) / 0x10;
+        return (ProvinceBest(canvas, province, 96) + 8) * (ProvinceBest(canvas, province, 100) + 8) * SkillScale(canvas, ProvinceBest(canvas, province, 116)) / 0x10;
     }
 
-    internal static int DefenceStrength(MainCanvas *canvas, int iCou)
+    internal static int DefenceStrength(MainCanvas *canvas, int province)
     {
-        return (ProvinceBest(canvas, iCou, 96) + 8) * (ProvinceBest(canvas, iCou, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, iCou, 108)) / 0x100;
+        return (ProvinceBest(canvas, province, 96) + 8) * (ProvinceBest(canvas, province, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, province, 108)) / 0x100;
     }
 
-    internal static int MarchDefenceStrength(MainCanvas *canvas, int iCou)
+    internal static int MarchDefenceStrength(MainCanvas *canvas, int province)
     {
-        return (MarchListBest(canvas, iCou, 96) + 8) * (MarchListBest(canvas, iCou, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, iCou, 108)) / 0x100;
+        return (MarchListBest(canvas, province, 96) + 8) * (MarchListBest(canvas, province, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, province, 108)) / 0x100;
     }
 
-    internal static int AttackStrength(MainCanvas *canvas, int iCou)
+    internal static int AttackStrength(MainCanvas *canvas, int province)
     {
-        return (ProvinceBest(canvas, iCou, 92) + 8) * (ProvinceBest(canvas, iCou, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, iCou, 104)) / 0x100;
+        return (ProvinceBest(canvas, province, 92) + 8) * (ProvinceBest(canvas, province, 100) + 112) * SkillScale(canvas, ProvinceBest(canvas, province, 104)) / 0x100;
     }
 
-    internal static int MarchAttackStrength(MainCanvas *canvas, int iCou)
+    internal static int MarchAttackStrength(MainCanvas *canvas, int province)
     {
-        return (MarchListBest(canvas, iCou, 92) + 8) * (MarchListBest(canvas, iCou, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, iCou, 104)) / 0x100;
+        return (MarchListBest(canvas, province, 92) + 8) * (MarchListBest(canvas, province, 100) + 112) * SkillScale(canvas, MarchListBest(canvas, province, 104)) / 0x100;
     }
 
     internal static void ShowMessageLine(MainCanvas *canvas, int iMsg)
@@ -594,16 +594,16 @@ unsafe internal partial class Module1
         }
     }
 
-    internal static void ShowProvince(MainCanvas *canvas, int iCou)
+    internal static void ShowProvince(MainCanvas *canvas, int province)
     {
-        if (iCou < 0)
+        if (province < 0)
         {
             ClearWindow(canvas, canvas->ints[38353]);
             ClearWindow(canvas, canvas->ints[38351]);
         }
         else
         {
-            ShowWindow(canvas, canvas->ints[38351], iCou, 0);
+            ShowWindow(canvas, canvas->ints[38351], province, 0);
         }
     }
 
