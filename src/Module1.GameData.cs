@@ -4,20 +4,20 @@ internal partial class Module1
 {
 	internal static unsafe int ProvinceInfo(MainCanvas* canvas, int func, int a, int b)
 	{
-		int g = 0, h = 0, i = 0, l = 0, n = 0, p = 0, r = 0, s = 0, t = 0, v = 0, w = 0, x = 0, y = 0, ai = 0, bc = 0, bt = 0, by = 0;
+		int g = 0, result = 0, province = 0, l = 0, total = 0, p = 0, strength = 0, neighbour = 0, best = 0, v = 0, clan = 0, otherClan = 0, neighbourClan = 0, limit = 0, recruits = 0, affordable = 0, room = 0;
 		if (func == 0)
 		{
 			{
-				var ddg = 0;
+				var found = 0;
 				for (v = 0; v < 6 && canvas->data[a*6+5585+v] != -1; v = v + 1)
 				{
 					if (canvas->data[a*6+5585+v] == b)
 					{
-						ddg = 1;
+						found = 1;
 						break;
 					}
 				}
-				h = ddg;
+				result = found;
 			}
 		}
 		else if (func == 1)
@@ -28,94 +28,94 @@ internal partial class Module1
 				{
 					if (a == 0)
 					{
-						n = n + 1;
+						total = total + 1;
 					}
 					else if (a == 1)
 					{
-						n = n + canvas->data[p*7+4684];
+						total = total + canvas->data[p*7+4684];
 					}
 					else
 					{
-						n = n + ProvinceSoldiers(canvas, p);
+						total = total + ProvinceSoldiers(canvas, p);
 					}
 				}
 			}
-			h = n;
+			result = total;
 		}
 		else if (func == 2)
 		{
 			if (a == 2)
 			{
-				i = UnitField(canvas, b, 136);
-				if (999 - ProvinceSoldiers(canvas, i) < 99 - UnitField(canvas, b, 144))
+				province = UnitField(canvas, b, 136);
+				if (999 - ProvinceSoldiers(canvas, province) < 99 - UnitField(canvas, b, 144))
 				{
-					by = 999 - ProvinceSoldiers(canvas, i);
+					room = 999 - ProvinceSoldiers(canvas, province);
 				}
 				else
 				{
-					by = 99 - UnitField(canvas, b, 144);
+					room = 99 - UnitField(canvas, b, 144);
 				}
-				if (canvas->data[canvas->data[i*7+4688]+28] / 5 < by)
+				if (canvas->data[canvas->data[province*7+4688]+28] / 5 < room)
 				{
-					bt = canvas->data[canvas->data[i*7+4688]+28] / 5;
-				}
-				else
-				{
-					if (999 - ProvinceSoldiers(canvas, i) < 99 - UnitField(canvas, b, 144))
-					{
-						bt = 999 - ProvinceSoldiers(canvas, i);
-					}
-					else
-					{
-						bt = 99 - UnitField(canvas, b, 144);
-					}
-				}
-				if (99 < bt)
-				{
-					bc = 99;
+					affordable = canvas->data[canvas->data[province*7+4688]+28] / 5;
 				}
 				else
 				{
-					if (999 - ProvinceSoldiers(canvas, i) < 99 - UnitField(canvas, b, 144))
+					if (999 - ProvinceSoldiers(canvas, province) < 99 - UnitField(canvas, b, 144))
 					{
-						ai = 999 - ProvinceSoldiers(canvas, i);
+						affordable = 999 - ProvinceSoldiers(canvas, province);
 					}
 					else
 					{
-						ai = 99 - UnitField(canvas, b, 144);
+						affordable = 99 - UnitField(canvas, b, 144);
 					}
-					if (canvas->data[canvas->data[i*7+4688]+28] / 5 < ai)
+				}
+				if (99 < affordable)
+				{
+					recruits = 99;
+				}
+				else
+				{
+					if (999 - ProvinceSoldiers(canvas, province) < 99 - UnitField(canvas, b, 144))
 					{
-						ai = canvas->data[canvas->data[i*7+4688]+28] / 5;
+						limit = 999 - ProvinceSoldiers(canvas, province);
 					}
 					else
 					{
-						if (999 - ProvinceSoldiers(canvas, i) < 99 - UnitField(canvas, b, 144))
+						limit = 99 - UnitField(canvas, b, 144);
+					}
+					if (canvas->data[canvas->data[province*7+4688]+28] / 5 < limit)
+					{
+						limit = canvas->data[canvas->data[province*7+4688]+28] / 5;
+					}
+					else
+					{
+						if (999 - ProvinceSoldiers(canvas, province) < 99 - UnitField(canvas, b, 144))
 						{
-							ai = 999 - ProvinceSoldiers(canvas, i);
+							limit = 999 - ProvinceSoldiers(canvas, province);
 						}
 						else
 						{
-							ai = 99 - UnitField(canvas, b, 144);
+							limit = 99 - UnitField(canvas, b, 144);
 						}
 					}
-					bc = ai;
+					recruits = limit;
 				}
-				h = bc;
+				result = recruits;
 			}
 			else if (ProvinceSoldiers(canvas, b) == 0 || canvas->data[b*7+4687] >= 50)
 			{
-				h = 0;
+				result = 0;
 			}
 			else
 			{
 				if (50 - canvas->data[b*7+4687] < canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b))
 				{
-					h = 50 - canvas->data[b*7+4687];
+					result = 50 - canvas->data[b*7+4687];
 				}
 				else
 				{
-					h = canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b);
+					result = canvas->data[canvas->data[b*7+4688]+28]*6/ProvinceSoldiers(canvas, b);
 				}
 			}
 		}
@@ -123,28 +123,28 @@ internal partial class Module1
 		{
 			if (a == 2)
 			{
-				h = 5;
+				result = 5;
 			}
 			else if (a == 3)
 			{
-				h = 5;
+				result = 5;
 			}
 			else if (a == 10)
 			{
-				h = 20;
+				result = 20;
 			}
 			else if (a == 5)
 			{
-				h = 10;
+				result = 10;
 			}
 			else
 			{
-				h = canvas->data[b*7+4685] / 2;
+				result = canvas->data[b*7+4685] / 2;
 			}
 		}
 		else if (func == 4)
 		{
-			h = AttackStrength(canvas, a) * ProvinceSoldiers(canvas, a) * canvas->data[a*7+4687];
+			result = AttackStrength(canvas, a) * ProvinceSoldiers(canvas, a) * canvas->data[a*7+4687];
 		}
 		else
 		{
@@ -166,23 +166,23 @@ internal partial class Module1
 			if (func == 8)
 			{
 				l = 0;
-				w = canvas->data[b*7+4688];
+				clan = canvas->data[b*7+4688];
 				if (a == 0)
 				{
 					for (g = 0; g < 6 && canvas->data[b*6+5585+g] != -1; g = g + 1)
 					{
-						y = canvas->data[canvas->data[b*6+5585+g]*7+4688];
-						if (w != y && canvas->data[w*48+2380+y] < 8)
+						neighbourClan = canvas->data[canvas->data[b*6+5585+g]*7+4688];
+						if (clan != neighbourClan && canvas->data[clan*48+2380+neighbourClan] < 8)
 						{
 							l = l + 1;
 						}
 					}
-					h = l;
+					result = l;
 				}
 				else
 				{
-					t = -1;
-					var levels = canvas->data[canvas->data[b*7+4688]+8285] + 20;
+					best = -1;
+					var threshold = canvas->data[canvas->data[b*7+4688]+8285] + 20;
 					for (g = 0; g < 6 && canvas->data[b*6+5585+g] != -1; g = g + 1)
 					{
 						canvas->data[g+8333] = -1;
@@ -190,44 +190,44 @@ internal partial class Module1
 					l = b;
 					for (g = 0; g < 6 && canvas->data[b*6+5585+g] != -1; g = g + 1)
 					{
-						s = canvas->data[b*6+5585+g];
-						x = canvas->data[s*7+4688];
-						if (w == x || canvas->data[w*48+2380+x] >= 8)
+						neighbour = canvas->data[b*6+5585+g];
+						otherClan = canvas->data[neighbour*7+4688];
+						if (clan == otherClan || canvas->data[clan*48+2380+otherClan] >= 8)
 						{
 							continue;
 						}
-						r = ProvinceInfo(canvas, 4, s, 0);
-						canvas->data[g+8333] = r;
+						strength = ProvinceInfo(canvas, 4, neighbour, 0);
+						canvas->data[g+8333] = strength;
 						if (a == 1)
 						{
-							if (t < r)
+							if (best < strength)
 							{
-								t = r;
-								l = s;
+								best = strength;
+								l = neighbour;
 							}
 						}
 						else
 						{
-							var canuseknowledge = canvas->data[canvas->data[b*7+4688]*48+76+canvas->data[s*7+4688]];
-							if (t == -1 || r < t)
+							var relation = canvas->data[canvas->data[b*7+4688]*48+76+canvas->data[neighbour*7+4688]];
+							if (best == -1 || strength < best)
 							{
-								if (canuseknowledge < levels)
+								if (relation < threshold)
 								{
-									t = r;
-									l = s;
+									best = strength;
+									l = neighbour;
 								}
 							}
 						}
 					}
-					h = l;
+					result = l;
 				}
 			}
 			else
 			{
-				h = 0;
+				result = 0;
 			}
 		}
-		return h;
+		return result;
 	}
 	internal static unsafe void ShowNews(MainCanvas* canvas, sbyte* s, int t, sbyte* s2)
 	{
@@ -496,18 +496,18 @@ internal partial class Module1
 	}
 	internal static unsafe int ChangeSkill(MainCanvas* canvas, int unit, int skill, int change)
 	{
-		int h;
+		int result;
 		change = change + UnitField(canvas, unit, skill*4+104);
 		if (change < 0 || change > 15)
 		{
-			h = 0;
+			result = 0;
 		}
 		else
 		{
 			SetUnitField(canvas, unit, skill*4+104, change);
-			h = 1;
+			result = 1;
 		}
-		return h;
+		return result;
 	}
 	internal static unsafe void TrainMarchers(MainCanvas* canvas, int province, int skill, int amount)
 	{
@@ -573,40 +573,40 @@ internal partial class Module1
 	}
 	internal static unsafe int CellSize(MainCanvas* canvas)
 	{
-		int c;
+		int size;
 		if (getHeight() / 60 < getWidth() / 60)
 		{
-			c = getHeight() / 60;
+			size = getHeight() / 60;
 		}
 		else
 		{
-			c = getWidth() / 60;
+			size = getWidth() / 60;
 		}
-		return c;
+		return size;
 	}
 	internal static unsafe int UnitToReinforce(MainCanvas* canvas, int province)
 	{
 		int[] units = null;
 		units = UnitArray(canvas, 0, province);
-		int g, h;
+		int g, result;
 		if (units.Length == 0)
 		{
-			h = -1;
+			result = -1;
 		}
 		else
 		{
 			SortUnitsByAttack(canvas, units);
-			h = units[0];
+			result = units[0];
 			for (g = 0; g < units.Length - 1; g = g + 1)
 			{
 				if (UnitField(canvas, units[g], 144)*2 < UnitField(canvas, units[g+1], 144)*3)
 				{
-					h = units[g];
+					result = units[g];
 					break;
 				}
 			}
 		}
-		return h;
+		return result;
 	}
 	internal static unsafe void ShowFreshStart(MainCanvas* canvas, int mode)
 	{
@@ -684,34 +684,34 @@ internal partial class Module1
 	}
 	internal static unsafe int UnitField(MainCanvas* canvas, int unit, int field)
 	{
-		int g;
+		int result;
 		if (unit < 0 || unit >= 128)
 		{
-			g = -1;
+			result = -1;
 		}
 		else if (field == 80)
 		{
 			field = field / 8;
-			g = UnsignedByte(canvas, canvas->units[unit*19+field]) + (canvas->units[unit*19+(field+1)] & 15)*256;
+			result = UnsignedByte(canvas, canvas->units[unit*19+field]) + (canvas->units[unit*19+(field+1)] & 15)*256;
 		}
 		else if (field >= 136)
 		{
-			g = canvas->units[unit*19+field/8];
+			result = canvas->units[unit*19+field/8];
 		}
 		else
 		{
 			field = field / 4;
-			var newb = UnsignedByte(canvas, canvas->units[unit*19+field/2]);
+			var pair = UnsignedByte(canvas, canvas->units[unit*19+field/2]);
 			if ((field & 1) == 0)
 			{
-				g = newb & 15;
+				result = pair & 15;
 			}
 			else
 			{
-				g = newb >> 4;
+				result = pair >> 4;
 			}
 		}
-		return g;
+		return result;
 	}
 	internal static unsafe short* UnitList(MainCanvas* canvas, int mode, int target, int list)
 	{
@@ -787,15 +787,15 @@ internal partial class Module1
 	internal static unsafe int UnitCount(MainCanvas* canvas, int province)
 	{
 		int c;
-		int g = 0;
+		int count = 0;
 		for (c = 0; c < 128; c = c + 1)
 		{
 			if (UnitField(canvas, c, 136) == province)
 			{
-				g = g + 1;
+				count = count + 1;
 			}
 		}
-		return g;
+		return count;
 	}
 	internal static unsafe int ClanLeader(MainCanvas* canvas, int clan, int index)
 	{
@@ -804,42 +804,42 @@ internal partial class Module1
 	internal static unsafe int ProvinceSoldiers(MainCanvas* canvas, int province)
 	{
 		int c;
-		int g = 0;
+		int total = 0;
 		for (c = 0; c < 128; c = c + 1)
 		{
 			if (UnitField(canvas, c, 136) == province)
 			{
-				g = g + UnitField(canvas, c, 144);
+				total = total + UnitField(canvas, c, 144);
 			}
 		}
-		return g;
+		return total;
 	}
 	internal static unsafe int ProvinceColour(MainCanvas* canvas, int province)
 	{
-		int c = canvas->data[province*7+4688], g;
+		int c = canvas->data[province*7+4688], colour;
 		if (c == canvas->playerClan)
 		{
-			g = 39;
+			colour = 39;
 		}
 		else
 		{
 			c = canvas->data[c*48+76+canvas->playerClan] / 16;
-			g = c / 2*32 + 28 - c / 2*4;
+			colour = c / 2*32 + 28 - c / 2*4;
 		}
-		return g;
+		return colour;
 	}
 	internal static unsafe int ProvinceAt(MainCanvas* canvas, int y, int x)
 	{
-		int b;
+		int result;
 		if (y < 0 || y >= 80 || x < 0 || x >= 140)
 		{
-			b = -1;
+			result = -1;
 		}
 		else
 		{
-			b = canvas->dataWork[(y + canvas->pro_x)*140+26492+x+canvas->pro_y];
+			result = canvas->dataWork[(y + canvas->pro_x)*140+26492+x+canvas->pro_y];
 		}
-		return b;
+		return result;
 	}
 	internal static unsafe int Capital(MainCanvas* canvas, int clan)
 	{
@@ -848,15 +848,15 @@ internal partial class Module1
 	internal static unsafe int MarchListBest(MainCanvas* canvas, int province, int field)
 	{
 		int g;
-		int h = 0;
+		int best = 0;
 		for (g = 1; g <= canvas->marchLists[province*129+0]; g = g + 1)
 		{
-			if (h < UnitField(canvas, canvas->marchLists[province*129+g], field))
+			if (best < UnitField(canvas, canvas->marchLists[province*129+g], field))
 			{
-				h = UnitField(canvas, canvas->marchLists[province*129+g], field);
+				best = UnitField(canvas, canvas->marchLists[province*129+g], field);
 			}
 		}
-		return h;
+		return best;
 	}
 	internal static unsafe void MoveUnit(MainCanvas* canvas, int unit, int province)
 	{
