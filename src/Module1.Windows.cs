@@ -7,9 +7,9 @@ internal partial class Module1
     private const int WorkOffset = 98336;
     private const int TextStateOffset = 131140;
     private const int WindowTableOffset = 131144;
-    private const int ButtonStateOffset = 131148;
+    private const int DataOffset = 131148;
     private const int RefreshRequestOffset = 131168;
-    private const int ButtonPageOffset = 131176;
+    private const int TurnClanOffset = 131176;
     private const int InputChangedOffset = 153348;
     private const int WindowChangedOffset = 153356;
     private const int InputModeOffset = 153364;
@@ -67,9 +67,9 @@ internal partial class Module1
         return WorkArea(canvas) + *IntField(canvas, WindowTableOffset);
     }
 
-    private static unsafe int* ButtonState(MainCanvas* canvas, int button)
+    private static unsafe int* DiplomaticState(MainCanvas* canvas, int button)
     {
-        return IntField(canvas, ButtonStateOffset) + *IntField(canvas, ButtonPageOffset) * 48 + 2380 + button;
+        return IntField(canvas, DataOffset) + *IntField(canvas, TurnClanOffset) * 48 + 2380 + button;
     }
 
     private static unsafe void SetTextState(MainCanvas* canvas, int iY, int iX, int iFC, int iBC, int iNo)
@@ -607,59 +607,59 @@ internal partial class Module1
     // Event check
     internal static unsafe int CheckEvents(MainCanvas* canvas)
     {
-        int b;
-        for (b = 0; b < 48; b += 1)
+        int clan;
+        for (clan = 0; clan < 48; clan += 1)
         {
-            if (*ButtonState(canvas, b) == 1)
+            if (*DiplomaticState(canvas, clan) == 1)
             {
-                *ButtonState(canvas, b) = 0;
-                ShowClanName(canvas, b);
+                *DiplomaticState(canvas, clan) = 0;
+                ShowClanName(canvas, clan);
                 WriteMessage(canvas, 126);
                 *IntField(canvas, RefreshRequestOffset) = 1;
                 return 1;
             }
         }
-        for (b = 0; b < 48; b += 1)
+        for (clan = 0; clan < 48; clan += 1)
         {
-            if (*ButtonState(canvas, b) == 3)
+            if (*DiplomaticState(canvas, clan) == 3)
             {
-                *ButtonState(canvas, b) = 0;
-                ShowClanName(canvas, b);
+                *DiplomaticState(canvas, clan) = 0;
+                ShowClanName(canvas, clan);
                 WriteMessage(canvas, 129);
                 *IntField(canvas, RefreshRequestOffset) = 1;
                 return 1;
             }
-            else if (*ButtonState(canvas, b) == 8)
+            else if (*DiplomaticState(canvas, clan) == 8)
             {
-                *ButtonState(canvas, b) = 9;
-                ShowClanName(canvas, b);
+                *DiplomaticState(canvas, clan) = 9;
+                ShowClanName(canvas, clan);
                 WriteMessage(canvas, 128);
                 *IntField(canvas, RefreshRequestOffset) = 1;
                 return 1;
             }
         }
-        // Input buttons
-        for (b = 0; b < 48; b += 1)
+        // Proposals that wait for the player's answer
+        for (clan = 0; clan < 48; clan += 1)
         {
-            if (*ButtonState(canvas, b) == 5)
+            if (*DiplomaticState(canvas, clan) == 5)
             {
                 if (*IntField(canvas, InputModeOffset) == 2)
                 {
                     *IntField(canvas, InputModeOffset) = 0;
                     Memory(canvas)[*IntField(canvas, InputFlagOffset)] = 0;
                     *IntField(canvas, InputChangedOffset) = 1;
-                    *ButtonState(canvas, b) = 7;
+                    *DiplomaticState(canvas, clan) = 7;
                 }
                 else if (*IntField(canvas, InputModeOffset) >= 3)
                 {
                     *IntField(canvas, InputModeOffset) = 0;
                     Memory(canvas)[*IntField(canvas, InputFlagOffset)] = 0;
                     *IntField(canvas, InputChangedOffset) = 1;
-                    *ButtonState(canvas, b) = 4;
+                    *DiplomaticState(canvas, clan) = 4;
                 }
                 else
                 {
-                    ShowClanName(canvas, b);
+                    ShowClanName(canvas, clan);
                     WriteMessage(canvas, 127);
                     Memory(canvas)[*IntField(canvas, InputFlagOffset)] = 1;
                     *IntField(canvas, InputChangedOffset) = 1;
