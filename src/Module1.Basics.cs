@@ -24,15 +24,15 @@ internal partial class Module1 {
         paint(canvas, *(DJ_Graphics*)canvas);
     }
     
-    internal static unsafe uint ByteColourRef(MainCanvas* canvas,byte sw) {
+    internal static unsafe uint ByteColourRef(MainCanvas* canvas,byte colour) {
         uint t = 0;
-        t = (uint)(byte)(((sw >> 2) & 7) * 255 / 7) | (uint)(byte)((sw >>
-        5) * 255 / 7) << 8 | (uint)(byte)((sw & 3) * 255 / 3) << 16;
+        t = (uint)(byte)(((colour >> 2) & 7) * 255 / 7) | (uint)(byte)((colour >>
+        5) * 255 / 7) << 8 | (uint)(byte)((colour & 3) * 255 / 3) << 16;
         return t;
     }
     
-    internal static unsafe HBRUSH__* ColourBrush(MainCanvas* canvas,byte sw) {
-        return CreateSolidBrush(ColourRef(canvas, sw));
+    internal static unsafe HBRUSH__* ColourBrush(MainCanvas* canvas,byte colour) {
+        return CreateSolidBrush(ColourRef(canvas, colour));
     }
     
     internal static unsafe int Abs(MainCanvas* canvas,int n) {
@@ -45,9 +45,9 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe int IsNonZero(MainCanvas* canvas,int i) {
+    internal static unsafe int IsNonZero(MainCanvas* canvas,int value) {
         int t = 0;
-        if (i == 0) {
+        if (value == 0) {
             t = 0;
         } else {
             t = 1;
@@ -55,22 +55,22 @@ internal partial class Module1 {
         return t;
     }
     
-    internal static unsafe uint ColourRef(MainCanvas* canvas,int bt) {
+    internal static unsafe uint ColourRef(MainCanvas* canvas,int colour) {
         uint t = 0;
-        t = (uint)(byte)(((bt >> 2) & 7) * 255 / 7) | (uint)(byte)((bt >>
-        5) * 255 / 7) << 8 | (uint)(byte)((bt & 3) * 255 / 3) << 16;
+        t = (uint)(byte)(((colour >> 2) & 7) * 255 / 7) | (uint)(byte)((colour >>
+        5) * 255 / 7) << 8 | (uint)(byte)((colour & 3) * 255 / 3) << 16;
         return t;
     }
     
-    internal static unsafe int DigitCount(MainCanvas* canvas,int i) {
+    internal static unsafe int DigitCount(MainCanvas* canvas,int value) {
         int t = 0;
-        if (i > 9999) {
+        if (value > 9999) {
             t = 5;
-        } else if (i > 999) {
+        } else if (value > 999) {
             t = 4;
-        } else if (i > 99) {
+        } else if (value > 99) {
             t = 3;
-        } else if (i > 9) {
+        } else if (value > 9) {
             t = 2;
         } else {
             t = 1;
@@ -108,22 +108,22 @@ internal partial class Module1 {
     int iKeta,
     sbyte sb) {
         int iIdx = 0;
-        int sw = 0;
+        int negative = 0;
         if (iVal < 0) {
             iVal = -iVal;
-            sw = 1;
+            negative = 1;
         }
         if (iKeta == 0) {
-            iKeta = DigitCount(canvas, iVal) + sw;
+            iKeta = DigitCount(canvas, iVal) + negative;
         }
         sbp[iKeta] = 0;
         sbp[iKeta - 1] = 48;
         iIdx = iVal;
         while (iKeta-- > 0) {
             if (iIdx == 0) {
-                if (sw == 1) {
+                if (negative == 1) {
                     sbp[iKeta] = 45;
-                    sw = 0;
+                    negative = 0;
                 } else if (iVal == 0) {
                     iVal = -1;
                 } else {
@@ -206,20 +206,20 @@ internal partial class Module1 {
     }
     
     internal static unsafe void* OpenFile(MainCanvas* canvas,
-    sbyte* s,
-    uint dw,
+    sbyte* name,
+    uint access,
     int pos) {
-        void* h = null;
-        uint sw = 0;
-        sw = 3;
-        if (dw == 1073741824) {
-            sw = 2;
+        void* handle = null;
+        uint creation = 0;
+        creation = 3;
+        if (access == 1073741824) {
+            creation = 2;
         }
-        h = CreateFileA(s, dw, 0, null, sw, 128, null);
+        handle = CreateFileA(name, access, 0, null, creation, 128, null);
         if (pos != 0) {
-            SetFilePointer(h, pos, null, 0);
+            SetFilePointer(handle, pos, null, 0);
         }
-        return h;
+        return handle;
     }
     
     internal static unsafe int StringLength(MainCanvas* canvas,sbyte* sp) {
@@ -281,12 +281,12 @@ internal partial class Module1 {
         if (*seed2 < 1 || *seed2 > 1048575) {
             *seed2 = 1;
         }
-        int iIdx = 0;
-        iIdx = 1561650090;
-        iIdx -= *seed2;
-        iIdx /= *seed1;
+        int value = 0;
+        value = 1561650090;
+        value -= *seed2;
+        value /= *seed1;
         *seed1 = *seed1 + 1;
-        return iIdx % n;
+        return value % n;
     }
     
     internal static unsafe void PutInt(MainCanvas* canvas,
@@ -303,19 +303,19 @@ internal partial class Module1 {
     }
     
     internal static unsafe int IntSqrt(MainCanvas* canvas,int i) {
-        int sdw = 0;
-        while (sdw * sdw <= i) {
-            ++sdw;
+        int root = 0;
+        while (root * root <= i) {
+            ++root;
         }
-        return sdw - 1;
+        return root - 1;
     }
     
     internal static unsafe uint LongSqrt(MainCanvas* canvas,long l) {
-        uint dw = 0;
-        while ((long)((ulong)dw * dw) <= l) {
-            ++dw;
+        uint root = 0;
+        while ((long)((ulong)root * root) <= l) {
+            ++root;
         }
-        return dw - 1;
+        return root - 1;
     }
     
     internal static unsafe void IntsToBytes(MainCanvas* canvas,
@@ -359,9 +359,9 @@ internal partial class Module1 {
     internal static unsafe int GetInt(MainCanvas* canvas,
     sbyte* sbp,
     int iIdx) {
-        uint sw = 0;
-        sw = (uint)(UnsignedByte(canvas, sbp[iIdx]) + UnsignedByte(canvas, sbp[iIdx + 1]) * 256 + UnsignedByte(canvas, sbp[iIdx + 2]) * 65536 + UnsignedByte(canvas, sbp[iIdx + 3]) * 16777216);
-        return (int)sw;
+        uint value = 0;
+        value = (uint)(UnsignedByte(canvas, sbp[iIdx]) + UnsignedByte(canvas, sbp[iIdx + 1]) * 256 + UnsignedByte(canvas, sbp[iIdx + 2]) * 65536 + UnsignedByte(canvas, sbp[iIdx + 3]) * 16777216);
+        return (int)value;
     }
     
     internal static unsafe int UnsignedByte(MainCanvas* canvas,sbyte sb) {
@@ -449,8 +449,8 @@ internal partial class Module1 {
         return iRes;
     }
     
-    internal static unsafe int ByteColourRgb(MainCanvas* canvas,byte sb) {
-        return (sb >> 5) * 255 / 7 * 65536 + ((sb >> 2) & 7) * 255 / 7 * 256 + (sb & 3) * 255 / 3;
+    internal static unsafe int ByteColourRgb(MainCanvas* canvas,byte colour) {
+        return (colour >> 5) * 255 / 7 * 65536 + ((colour >> 2) & 7) * 255 / 7 * 256 + (colour & 3) * 255 / 3;
     }
     
     internal static unsafe int ByteBlockSize(MainCanvas* canvas,int ptr) {
@@ -522,22 +522,22 @@ internal partial class Module1 {
     }
     
     internal static unsafe int RankOrder(MainCanvas* canvas,int p,int n) {
-        int sdw = 0;
+        int order = 0;
         int i = 0;
         int j = 0;
         int k = 0;
         int* workArea = (int*)((byte*)canvas + 98336);
-        sdw = AllocInts(canvas, n);
+        order = AllocInts(canvas, n);
         j = 0;
         for (i = 0; i < n; ++i) {
             for (k = 0; k < n; ++k) {
                 if (workArea[p + k] == i) {
-                    workArea[sdw + j] = k;
+                    workArea[order + j] = k;
                     ++j;
                 }
             }
         }
-        return sdw;
+        return order;
     }
     
     internal static unsafe int RgbToColourRef(MainCanvas* canvas,int clr) {
@@ -562,11 +562,11 @@ internal partial class Module1 {
         return r * 256 + g * 65536 + b;
     }
     
-    internal static unsafe void MakeFonts(MainCanvas* canvas,int sw) {
+    internal static unsafe void MakeFonts(MainCanvas* canvas,int font) {
         getFont((TUJ_Font*)((byte*)canvas + 131116), 273);
         getFont((TUJ_Font*)((byte*)canvas + 131124), 274);
         getFont((TUJ_Font*)((byte*)canvas + 131132), 275);
-        UseFont(canvas, sw);
+        UseFont(canvas, font);
     }
     
     internal static unsafe int ReadClock(MainCanvas* canvas) {
@@ -767,12 +767,12 @@ internal partial class Module1 {
     }
     
     internal static unsafe int LineHeight(MainCanvas* canvas,int p) {
-        int sw = 0;
+        int height = 0;
         int t = 0;
         sbyte* heap = (sbyte*)canvas + 32;
-        sw = heap[p + 5];
-        if (((long)sw) != 0) {
-            t = sw;
+        height = heap[p + 5];
+        if (((long)height) != 0) {
+            t = height;
         } else {
             t = *(int*)((byte*)canvas + 164788);
         }
@@ -851,11 +851,11 @@ internal partial class Module1 {
     
     internal static unsafe int WindowHeight(MainCanvas* canvas,int iNo) {
         int iRes = 0;
-        int sw = 0;
+        int gap = 0;
         sbyte* heap = (sbyte*)canvas + 32;
-        sw = LineGap(canvas, iNo);
+        gap = LineGap(canvas, iNo);
         iRes = heap[iNo + 3] * LineHeight(canvas, iNo) + heap[iNo + 7] * getHeight() / 120
-        + sw * (heap[iNo + 3] - 1);
+        + gap * (heap[iNo + 3] - 1);
         return iRes;
     }
 }

@@ -120,9 +120,9 @@ internal partial class Module1
         f->handle = CreateFontA(f->height, f->height / 2, 0, 0, 400, 0, 0, 0, 0, 0, 0, 0, 1, null);
     }
 
-    internal static unsafe void UseFont(MainCanvas* canvas, int n)
+    internal static unsafe void UseFont(MainCanvas* canvas, int font)
     {
-        TUJ_Font* f = (TUJ_Font*)((byte*)canvas + 131116) + n;
+        TUJ_Font* f = (TUJ_Font*)((byte*)canvas + 131116) + font;
         ((DJ_Graphics*)canvas)->font = f->handle;
         canvas->data[8410] = f->height;
     }
