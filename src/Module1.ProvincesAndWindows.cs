@@ -1,6 +1,6 @@
 unsafe internal partial class Module1
 {
-    // 接続チェック
+    // 1 when iTo can be reached from iFrom through provinces of iFrom's clan
     internal static int Connected(MainCanvas *canvas, int iFrom, int iTo)
     {
         int[] n = { 0 };
@@ -538,7 +538,7 @@ unsafe internal partial class Module1
             }
         }
 
-        // 兵士数値
+        // The unit's values
         if (iNo == canvas->ints[38361])
         {
             ClearWindow(canvas, iNo, (sbyte)32);

@@ -530,7 +530,7 @@ internal partial class Module1
     {
         WriteLines(canvas, pWnd, Memory(canvas), pStr, n, w, v);
     }
-    // Function   : Draw Lines
+    // Draw lines
     internal static unsafe void WriteLines(MainCanvas* canvas, int pWnd, sbyte* sbp, int pStr, int n, int w, int v)
     {
         ClearWindow(canvas, pWnd, (sbyte)32);
