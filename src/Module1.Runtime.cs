@@ -89,16 +89,16 @@ internal partial class Module1
 
     internal static unsafe void fillRect(DJ_Graphics* g, int x, int y, int w, int h)
     {
-        paintRect(g, x, y, w, h, 0);
+        PaintRect(g, x, y, w, h, 0);
     }
 
     internal static unsafe void drawRect(DJ_Graphics* g, int x, int y, int w, int h)
     {
-        paintRect(g, x, y, w, h, 1);
+        PaintRect(g, x, y, w, h, 1);
     }
 
     // Fill (frame 0) or frame a rectangle in the colour
-    internal static unsafe void paintRect(DJ_Graphics* g, int x, int y, int w, int h, int frame)
+    internal static unsafe void PaintRect(DJ_Graphics* g, int x, int y, int w, int h, int frame)
     {
         int* r = stackalloc int[4];
         r[0] = x;
