@@ -238,7 +238,7 @@ internal partial class Module1 {
         do {
             *string1 = *string2;
             ++string2;
-        } while (((long)(*string1++)) != 0);
+        } while (*string1++ != 0);
         return string1;
     }
     
@@ -251,7 +251,7 @@ internal partial class Module1 {
             ++string2;
             sbyte sw = 0;
             sw = *string1++;
-            if (((long)sw) == 0) {
+            if (sw == 0) {
                 break;
             }
         } while (--count != 0);
@@ -366,7 +366,7 @@ internal partial class Module1 {
     
     internal static unsafe int UnsignedByte(MainCanvas* canvas,sbyte sb) {
         int t = 0;
-        if (((long)sb) < 0) {
+        if (sb < 0) {
             t = sb + 256;
         } else {
             t = sb;
@@ -732,7 +732,7 @@ internal partial class Module1 {
         int iRes = 0;
         sbyte* heap = (sbyte*)canvas + 32;
         iRes = heap[iNo + 6];
-        if (((long)iRes) < 0) {
+        if (iRes < 0) {
             iRes = LineHeight(canvas, iNo) / -iRes;
         } else {
             iRes = iRes * getHeight() / 120;
@@ -771,7 +771,7 @@ internal partial class Module1 {
         int t = 0;
         sbyte* heap = (sbyte*)canvas + 32;
         height = heap[p + 5];
-        if (((long)height) != 0) {
+        if (height != 0) {
             t = height;
         } else {
             t = *(int*)((byte*)canvas + 164788);
