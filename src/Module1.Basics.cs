@@ -164,7 +164,7 @@ internal partial class Module1 {
     int pDest,
     int pSrc,
     int count) {
-        int* workArea = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
         while (count-- > 0) {
             workArea[pDest] = workArea[pSrc];
             ++pDest;
@@ -186,7 +186,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe int Fill(MainCanvas* canvas,int dest,int c,int count) {
-        int* workArea = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
         while (count-- > 0) {
             workArea[dest + count] = c;
         }
@@ -455,7 +455,7 @@ internal partial class Module1 {
     
     internal static unsafe int ByteBlockSize(MainCanvas* canvas,int ptr) {
         int iIdx = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         iIdx = 8;
         while (iIdx < GetInt(canvas,
         heap, 0)) {
@@ -470,7 +470,7 @@ internal partial class Module1 {
     
     internal static unsafe int IntBlockSize(MainCanvas* canvas,int ptr) {
         int iIdx = 0;
-        int* workArea = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
         iIdx = 2;
         while (iIdx < workArea[0]) {
             if (workArea[iIdx] == ptr) {
@@ -492,7 +492,7 @@ internal partial class Module1 {
         int k = 0;
         int l = 0;
         int iIdx = 0;
-        int* workArea = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
         iIdx = AllocInts(canvas, n);
         Fill(canvas, iIdx, 0, n);
         if (b == 0) {
@@ -526,7 +526,7 @@ internal partial class Module1 {
         int i = 0;
         int j = 0;
         int k = 0;
-        int* workArea = (int*)((byte*)canvas + 98336);
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
         order = AllocInts(canvas, n);
         j = 0;
         for (i = 0; i < n; ++i) {
@@ -553,7 +553,7 @@ internal partial class Module1 {
     
     internal static unsafe void ClearScreen(MainCanvas* canvas) {
         setColor((DJ_Graphics*)canvas, RgbToColourRef(canvas,
-        *(int*)((byte*)canvas + 164800)));
+        *(int*)((byte*)canvas + DrawBackColorOffset)));
         fillRect((DJ_Graphics*)canvas, 0, 0, getWidth(),
         getHeight());
     }
@@ -611,7 +611,7 @@ internal partial class Module1 {
     internal static unsafe void ReadKeys(MainCanvas* canvas) {
         int iIdx = 0;
         int sdw = 0;
-        int* data = (int*)((byte*)canvas + 131148);
+        int* data = (int*)((byte*)canvas + DataOffset);
         sdw = getKeypadState(canvas);
         for (iIdx = 0; iIdx < 19; ++iIdx) {
             if ((sdw &
@@ -639,8 +639,8 @@ internal partial class Module1 {
     }
     
     internal static unsafe void MakeTextState(MainCanvas* canvas) {
-        int* workArea = (int*)((byte*)canvas + 98336);
-        int* textState = (int*)((byte*)canvas + 131140);
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
+        int* textState = (int*)((byte*)canvas + TextStateOffset);
         *textState = AllocInts(canvas, 5);
         Fill(canvas,
         workArea,
@@ -653,7 +653,7 @@ internal partial class Module1 {
     int* ip,
     int iIdx) {
         int iImage = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
         heap[iImage + 1] = (sbyte)ip[iIdx];
         heap[iImage + 2] = (sbyte)ip[iIdx + 1];
@@ -677,7 +677,7 @@ internal partial class Module1 {
     sbyte* ip,
     int iIdx) {
         int iImage = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         iImage = AllocBytes(canvas, ip[iIdx + 2] * ip[iIdx + 3] * 3 + 18);
         heap[iImage + 1] = ip[iIdx];
         heap[iImage + 2] = ip[iIdx + 1];
@@ -709,9 +709,9 @@ internal partial class Module1 {
     internal static unsafe void ClearWindow(MainCanvas* canvas,
     int iNo,
     sbyte sb) {
-        sbyte* heap = (sbyte*)canvas + 32;
-        int* workArea = (int*)((byte*)canvas + 98336);
-        int* textState = (int*)((byte*)canvas + 131140);
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
+        int* textState = (int*)((byte*)canvas + TextStateOffset);
         int iW = heap[iNo + 3] * heap[iNo + 4];
         Fill(canvas,
         heap,
@@ -730,7 +730,7 @@ internal partial class Module1 {
     
     internal static unsafe int LineGap(MainCanvas* canvas,int iNo) {
         int iRes = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         iRes = heap[iNo + 6];
         if (iRes < 0) {
             iRes = LineHeight(canvas, iNo) / -iRes;
@@ -743,9 +743,9 @@ internal partial class Module1 {
     internal static unsafe int CellFore(MainCanvas* canvas,
     int iY,
     int iX) {
-        sbyte* heap = (sbyte*)canvas + 32;
-        int* workArea = (int*)((byte*)canvas + 98336);
-        int iImage = workArea[*(int*)((byte*)canvas + 131140) + 4];
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
+        int iImage = workArea[*(int*)((byte*)canvas + TextStateOffset) + 4];
         int iWidth = heap[iImage + 4];
         int iPlane = heap[iImage + 3] * iWidth;
         int iPos = iImage + 18 + iY * iWidth + iX;
@@ -756,9 +756,9 @@ internal partial class Module1 {
     internal static unsafe int CellBack(MainCanvas* canvas,
     int iY,
     int iX) {
-        sbyte* heap = (sbyte*)canvas + 32;
-        int* workArea = (int*)((byte*)canvas + 98336);
-        int iImage = workArea[*(int*)((byte*)canvas + 131140) + 4];
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
+        int* workArea = (int*)((byte*)canvas + WorkOffset);
+        int iImage = workArea[*(int*)((byte*)canvas + TextStateOffset) + 4];
         int iWidth = heap[iImage + 4];
         int iPlane = heap[iImage + 3] * iWidth;
         int iPos = iImage + 18 + iY * iWidth + iX;
@@ -769,7 +769,7 @@ internal partial class Module1 {
     internal static unsafe int LineHeight(MainCanvas* canvas,int p) {
         int height = 0;
         int t = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         height = heap[p + 5];
         if (height != 0) {
             t = height;
@@ -781,7 +781,7 @@ internal partial class Module1 {
     
     internal static unsafe int TextLeft(MainCanvas* canvas,int pNo) {
         int t = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         t = WindowLeft(canvas, pNo) +
         heap[pNo + 8] * getWidth() / 240;
         return t;
@@ -789,7 +789,7 @@ internal partial class Module1 {
     
     internal static unsafe int TextTop(MainCanvas* canvas,int pNo) {
         int t = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         t = WindowTop(canvas, pNo) +
         heap[pNo + 7] * getHeight() / 240;
         return t;
@@ -798,7 +798,7 @@ internal partial class Module1 {
     internal static unsafe int WindowLeft(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int t = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         iRes = heap[iNo + 2];
         if (iRes >= 0) {
             t = iRes * getWidth() / 120;
@@ -821,7 +821,7 @@ internal partial class Module1 {
         int iRes = 0;
         int iB = 0;
         int t = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         iA = LineHeight(canvas, iNo);
         iB = LineGap(canvas, iNo);
         iRes = heap[iNo + 1];
@@ -843,7 +843,7 @@ internal partial class Module1 {
     
     internal static unsafe int WindowWidth(MainCanvas* canvas,int iNo) {
         int iRes = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         iRes = heap[iNo + 4] * LineHeight(canvas, iNo) / 2 + heap[iNo +
         8] * getWidth() / 120;
         return iRes;
@@ -852,7 +852,7 @@ internal partial class Module1 {
     internal static unsafe int WindowHeight(MainCanvas* canvas,int iNo) {
         int iRes = 0;
         int gap = 0;
-        sbyte* heap = (sbyte*)canvas + 32;
+        sbyte* heap = (sbyte*)canvas + MemoryOffset;
         gap = LineGap(canvas, iNo);
         iRes = heap[iNo + 3] * LineHeight(canvas, iNo) + heap[iNo + 7] * getHeight() / 120
         + gap * (heap[iNo + 3] - 1);

@@ -223,7 +223,7 @@ unsafe internal partial class Module1
 
     internal static void ShowMessageLine(MainCanvas *canvas, int iMsg)
     {
-        canvas->ints[24584 + (canvas->ints[32785] + 4)] = canvas->ints[38358];
+        canvas->ints[24584 + (canvas->ints[32785] + 4)] = canvas->messageLine;
         canvas->ints[24584 + canvas->ints[32785]] = 0;
         canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
         canvas->ints[24584 + (canvas->ints[32785] + 2)] = 255;
@@ -233,12 +233,12 @@ unsafe internal partial class Module1
         canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
         WriteMessage(canvas, iMsg);
         canvas->bytes[32 + (canvas->ints[24584 + (canvas->ints[32785] + 4)] + 17)] = 1;
-        canvas->ints[38339] = 1;
+        canvas->windowsChanged = 1;
     }
 
     internal static void ShowClanName(MainCanvas *canvas, int n)
     {
-        canvas->ints[24584 + (canvas->ints[32785] + 4)] = canvas->ints[38358];
+        canvas->ints[24584 + (canvas->ints[32785] + 4)] = canvas->messageLine;
         canvas->ints[24584 + canvas->ints[32785]] = 0;
         canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
         canvas->ints[24584 + (canvas->ints[32785] + 2)] = 255;
@@ -248,7 +248,7 @@ unsafe internal partial class Module1
         canvas->ints[24584 + (canvas->ints[32785] + 1)] = 0;
         WriteClanName(canvas, n, 6);
         canvas->bytes[32 + (canvas->ints[24584 + (canvas->ints[32785] + 4)] + 17)] = 1;
-        canvas->ints[38339] = 1;
+        canvas->windowsChanged = 1;
     }
 
     internal static void WriteClanName(MainCanvas *canvas, int iNat, int iLen)
@@ -260,11 +260,11 @@ unsafe internal partial class Module1
     {
         canvas->bytes[32 + iNo] = 1;
         canvas->bytes[32 + iNo + 17] = 1;
-        canvas->ints[38339] = 1;
+        canvas->windowsChanged = 1;
 
-        if (iNo == canvas->ints[38364])
+        if (iNo == canvas->dateWindow)
         {
-            WriteNumber(canvas, canvas->ints[32813], 4, 0, 0, 255, 0, canvas->ints[38364]);
+            WriteNumber(canvas, canvas->ints[32813], 4, 0, 0, 255, 0, canvas->dateWindow);
             WriteMessage(canvas, 33);
             WriteMessage(canvas, canvas->ints[32800] + 34, 0, 7, 255);
         }
@@ -275,14 +275,14 @@ unsafe internal partial class Module1
         canvas->bytes[32 + iNo] = 1;
         canvas->bytes[32 + iNo + 17] = 1;
 
-        canvas->ints[38339] = 1;
+        canvas->windowsChanged = 1;
 
-        if (iNo == canvas->ints[38351] || iNo == canvas->ints[38352])
+        if (iNo == canvas->ints[38351] || iNo == canvas->provinceWindow)
         {
 
             ClearWindow(canvas, iNo);
             int iWidth = 4;
-            if (iNo == canvas->ints[38352])
+            if (iNo == canvas->provinceWindow)
             {
                 iWidth = 6;
             }
@@ -293,12 +293,12 @@ unsafe internal partial class Module1
 
             WriteString(canvas, &canvas->bytes[399352], ClanLeader(canvas, canvas->ints[32787 + (iTarget * 7 + 4688)], 0) * 19, iWidth);
 
-            if (iNo == canvas->ints[38352])
+            if (iNo == canvas->provinceWindow)
             {
                 WriteMessage(canvas, 66);
             }
             iWidth = 4;
-            if (iNo == canvas->ints[38352])
+            if (iNo == canvas->provinceWindow)
             {
                 iWidth = 8;
             }
@@ -309,7 +309,7 @@ unsafe internal partial class Module1
             WriteString(canvas, &canvas->bytes[402344], iTarget * 8, iWidth);
 
             iWidth = 2;
-            if (iNo == canvas->ints[38352])
+            if (iNo == canvas->provinceWindow)
             {
                 iWidth = 4;
             }
@@ -333,7 +333,7 @@ unsafe internal partial class Module1
 
             iWidth = 3;
             int iCol = 2;
-            if (iNo == canvas->ints[38352])
+            if (iNo == canvas->provinceWindow)
             {
                 iWidth = 4;
                 iCol = 4;
@@ -392,7 +392,7 @@ unsafe internal partial class Module1
 
         }
 
-        if (iNo == canvas->ints[38359])
+        if (iNo == canvas->moneyWindow)
         {
             ClearWindow(canvas, iNo);
             WriteMessage(canvas, 58, 0, 0, 242);
